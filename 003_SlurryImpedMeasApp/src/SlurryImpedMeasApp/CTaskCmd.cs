@@ -8,7 +8,7 @@ namespace SlurryImpedMeasApp
     /// <summary>
     /// コマンド用タスク
     /// </summary>
-    internal class CTaskCmd : CTaskBase
+    internal class CTaskCmd : CTaskThreadBase
     {
         /// <summary>
         /// タスク実行周期[ms]

@@ -24,7 +24,7 @@ namespace SlurryImpedMeasApp
     /// <summary>
     /// 接続処理用タスククラス
     /// </summary>
-    internal class CTaskConnect : CTaskBase
+    internal class CTaskConnect : CTaskThreadBase
     {
         /// <summary>
         /// 接続処理状態

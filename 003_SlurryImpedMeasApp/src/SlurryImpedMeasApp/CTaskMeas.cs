@@ -4,14 +4,13 @@ using System.Diagnostics;
 
 using DS.LogSpace;
 
-using ModelHelper;
 
 namespace SlurryImpedMeasApp
 {
     /// <summary>
     /// Meas main task.
     /// </summary>
-    internal class CTaskMeas : TaskCtrl.CTaskBase
+    internal class CTaskMeas : TaskCtrl.CTaskThreadBase
     {
         //=================================================================
         // Define
@@ -1245,10 +1244,10 @@ namespace SlurryImpedMeasApp
                 m_cmdInitSet = m_meas.CreateInitSetCmd(E_DEVTYP_NO.DNO_LCR_MET, null, m_condition);
 
                 // Required command
-                m_cmdReq = m_meas.CreateReqCmd(E_DEVTYP_NO.DNO_LCR_MET);
+                m_cmdReq = m_meas.CreateReqCmd(E_DEVTYP_NO.DNO_LCR_MET, null);
 
                 // Meas command
-                m_cmdMeasMain = m_meas.CreateMeasCmd(E_DEVTYP_NO.DNO_LCR_MET);
+                m_cmdMeasMain = m_meas.CreateMeasCmd(E_DEVTYP_NO.DNO_LCR_MET, null);
                 m_cmdMeasList.Add(E_DEVTYP_NO.DNO_LCR_MET, m_cmdMeasMain);
 
                 return true;
