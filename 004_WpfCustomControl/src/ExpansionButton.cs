@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace WpfCustomControl
+{
+    public class ExpansionButton : Button
+    {
+    }
+}
