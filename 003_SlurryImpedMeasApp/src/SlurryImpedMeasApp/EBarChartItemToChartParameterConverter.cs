@@ -5,7 +5,6 @@ using System;
 using System.Globalization;
 using System.Text;
 using System.Windows.Data;
-using static WpfCustomControl.EBarCPDChartUC;
 
 namespace SlurryImpedMeasApp
 {
