@@ -1,5 +1,4 @@
 using DS.LogSpace;
-using Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;

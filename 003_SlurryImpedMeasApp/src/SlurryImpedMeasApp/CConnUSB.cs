@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
-using DataDevInfo = XV021Analysis.Dev.CDevInfo;
 using DS.LogSpace;
 
 namespace SlurryImpedMeasApp {

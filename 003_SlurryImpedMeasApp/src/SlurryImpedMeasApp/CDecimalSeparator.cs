@@ -1,5 +1,4 @@
 using DS.Tools;
-using Indexes;
 using PreprocEngine;
 using System.Globalization;
 using System.Threading;

@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using System.Diagnostics;
 
 using DS.LogSpace;
-using XV021v2;
 
 namespace SlurryImpedMeasApp
 {

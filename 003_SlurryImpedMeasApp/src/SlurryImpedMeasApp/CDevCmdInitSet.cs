@@ -1,5 +1,4 @@
 using System;
-using DS;
 using DS.LogSpace;
 
 

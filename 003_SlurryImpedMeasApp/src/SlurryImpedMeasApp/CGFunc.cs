@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Controls;
 
 using DS.Tools;
-using SlurryImpedMeasApp.Page.Measure;
 using GALRALIX.Helper;
 
 namespace SlurryImpedMeasApp

@@ -1,7 +1,6 @@
 using System;
 using HiokiLicenseFile;
 using CaltaLix;
-using DS;
 using DS.LogSpace;
 
 namespace SlurryImpedMeasApp {

@@ -1,6 +1,5 @@
 using GALRALIX.Helper;
 using DS.LogSpace;
-using Indexes;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DS;
 using DS.LogSpace;
 
 namespace SlurryImpedMeasApp

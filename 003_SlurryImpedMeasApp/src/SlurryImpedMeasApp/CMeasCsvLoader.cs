@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DS.Tools;
-using DS.ServiceAdapter.TkNet40.Logger;
-using DS.ServiceAdapter.TkNet40.Model.Measure;
-using SlurryImpedMeasApp.Helper;
+using GALRALIX.Helper;
 
 namespace SlurryImpedMeasApp
 {

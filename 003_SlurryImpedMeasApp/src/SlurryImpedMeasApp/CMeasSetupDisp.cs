@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using BrilavelCommonGUI;
-using static BrilavelCommonGUI.CGDefine;
+using static SlurryImpedMeasApp.CGDefine;
 
 
 namespace SlurryImpedMeasApp

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DS;
 using GALRALIX.Helper;
 using DS.LogSpace;
 using DS.Tools;

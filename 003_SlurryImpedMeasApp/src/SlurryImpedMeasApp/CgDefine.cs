@@ -1,4 +1,3 @@
-using SlurryImpedMeasApp.Page.Measure;
 using System.IO;
 using System.Reflection;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using Wlog;
 
 namespace SlurryImpedMeasApp
 {

@@ -9,8 +9,6 @@ using System.Windows.Controls.Primitives;
 
 using Microsoft.Win32;
 
-using DS;
-using DS.WPF;
 using GALRALIX.Helper;
 using DS.LogSpace;
 

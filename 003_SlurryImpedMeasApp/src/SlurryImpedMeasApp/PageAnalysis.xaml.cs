@@ -11,12 +11,8 @@ using DS.Tools;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DataPageViewer;
-using DS.Enum.v20210807;
-using DS.CryptLicense;
-using DS.Ini.Serializable;
+using static SlurryImpedMeasApp.DataPageViewer;
 using WpfCustomControl;
-using DS.Serialize;
 
 namespace SlurryImpedMeasApp
 {

@@ -1,7 +1,3 @@
-using CommonPlotLib;
-using DS.Preproc.Base;
-using FileLib;
-using BrilavelTranslation;
 using Microsoft.Win32;
 using OxyPlot.Wpf;
 using System;
@@ -14,8 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using WpfCustomControl;
-using static SlurryImpedMeasApp.CDevStatusInfo;
-using static SlurryImpedMeasApp.CPageBase;
+using static SlurryImpedMeasApp.CDevieStatusInfo;
 using static SlurryImpedMeasApp.CPageMeasViewModel;
 
 namespace SlurryImpedMeasApp
