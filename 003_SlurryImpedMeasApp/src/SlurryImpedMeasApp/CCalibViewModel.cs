@@ -374,7 +374,7 @@ namespace SlurryImpedMeasApp
 			if (Data == null) { return false; }
 
 			E_DEVTYP_NO devNo = E_DEVTYP_NO.DNO_LCR_MET;
-			var calibData = new HiokiXV021.CInductanceMeterBase.DataCalibraton() {
+			var calibData = new CInductanceMeterBase.DataCalibraton() {
 				CalibType = E_CALIB_TYPE.LCR_SHORT,
 			};
 			var cmdInfo = new CDevCommandInfo();
@@ -405,7 +405,7 @@ namespace SlurryImpedMeasApp
 			E_DEVTYP_NO devNo = E_DEVTYP_NO.DNO_LCR_MET;
 			// The open sequence first sends an LCR_INIT calibration to the meter, then LCR_OPEN;
 			// both go to the same device.
-			var calibData = new HiokiXV021.CInductanceMeterBase.DataCalibraton() {
+			var calibData = new CInductanceMeterBase.DataCalibraton() {
 				CalibType = E_CALIB_TYPE.LCR_INIT,
 			};
 			var cmdInfo = new CDevCommandInfo();
@@ -420,7 +420,7 @@ namespace SlurryImpedMeasApp
 			// Second step of the open sequence; reached only if the LCR_INIT command above
 			// succeeded, so a failed first step leaves LcrOpen.ExecDateTime unchanged and reports
 			// ERR020-003 instead of ERR020-001.
-			calibData = new HiokiXV021.CInductanceMeterBase.DataCalibraton() {
+			calibData = new CInductanceMeterBase.DataCalibraton() {
 				CalibType = E_CALIB_TYPE.LCR_OPEN,
 			};
 			cmdInfo = new CDevCommandInfo();

@@ -11,7 +11,7 @@ namespace SlurryImpedMeasApp
     public class CDevieStatusInfo : CNotificationObject
     {
         /// <summary>LCRメータ接続情報</summary>
-        private E_CONN_DEVICE m_statLCRM = E_CONN_DEVICE.NC;
+        private E_CONN_DEVICE m_statLCRM = E_CONN_DEVICE.DISCONNECTED;
         /// <summary>LCRメータ接続情報プロパティ</summary>
         public E_CONN_DEVICE StatLCR
         {
@@ -76,7 +76,7 @@ namespace SlurryImpedMeasApp
             set { this.SetProperty(ref m_status, value); }
         }
         /// <summary>ステータスフラグ (EnumApp.cs参照)</summary>
-        E_STATUS m_status = E_STATUS.OK;
+        E_STATUS m_status = E_STATUS.SUCCESS;
     }
 
     /// <summary>

@@ -772,7 +772,7 @@ namespace SlurryImpedMeasApp
                         App.AppSettingsData.Csv.WithHeader,
                         fileName
                 );
-                if (errcs != CMeasCsv.E_ERR_CD.NO_ERR)
+                if (errcs != CMeasCsv.E_ERR_CD.SUCCESS)
                 {
                     m_wlog.LogErr($"Failed save measurement csv.(cd:{errcs})");
                     return false;

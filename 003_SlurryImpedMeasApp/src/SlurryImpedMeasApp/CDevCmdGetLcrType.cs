@@ -132,7 +132,7 @@ namespace SlurryImpedMeasApp
             try
             {
                 //Only LCR meter processing
-                if (m_dev.DevNo != CApp.E_DEV_ID.LCR_METER)
+                if (m_dev.DevNo != E_DEVTYP_NO.DNO_LCR_MET)
                 {
                     SetErr(E_DEV_CMD_ERR.ERR_INTERNAL);
                     return null;

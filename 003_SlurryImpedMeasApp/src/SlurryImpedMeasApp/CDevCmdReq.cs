@@ -80,7 +80,7 @@ namespace SlurryImpedMeasApp
 
                 switch (m_dev.DevNo)
                 {
-                    case CApp.E_DEV_ID.LCR_METER:
+                    case E_DEVTYP_NO.DNO_LCR_MET:
                         {
                             //Process only LCR meter
                             lcr = m_dev as CInductanceMeterBase;

@@ -712,7 +712,7 @@ namespace SlurryImpedMeasApp
         {
             string[] cmds = null;
             // レンジ設定
-            if (lcr.RangeAuto == E_ONOFF.ON)
+            if (lcr.RangeAuto == E_ON_OFF.ON)
             {
                 cmds = new string[] { ":RANG:AUTO ON" };
             }
@@ -851,7 +851,7 @@ namespace SlurryImpedMeasApp
                         E_STATUS status = CDevStatMgr.GetStatus(eValErr);
                         switch (status)
                         {
-                            case E_STATUS.WARN:
+                            case E_STATUS.WARNING:
                                 m_wlog.LogWrn(string.Format("Get warning value.({0}, {1})", eValErr, dataLcrOutVal18.OrgAsciiResponse));
                                 break;
                             case E_STATUS.ERROR:

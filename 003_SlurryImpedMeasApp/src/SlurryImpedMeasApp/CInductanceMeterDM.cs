@@ -325,7 +325,7 @@ namespace SlurryImpedMeasApp
                 mlcr.TimeStamp = DateTime.Now;
 
                 var errorCode = m_devErr.GetErr("Value", true);
-                if (errorCode != E_MEAS_VAL_ERR_LCR.NONE)
+                if (errorCode != E_MEAS_VAL_ERR_LCR.NORMAL)
                 {
                     m_wlog.LogErr(string.Format("Error occur. ({0})", errorCode));
                 }

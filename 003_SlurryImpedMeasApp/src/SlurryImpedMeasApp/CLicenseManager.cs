@@ -119,7 +119,7 @@ namespace SlurryImpedMeasApp {
                 m_licenseData = (settings != null) ? settings : App.LicenseSettingsData;
 
                 //①-1-1 ライセンス設定が「USBキー」の場合。
-                if (m_licenseData.LicenseType == E_LICENSE_TYPE.USB_KEY) {
+                if (m_licenseData.LicenseType == E_LICENSE_TYPE.USB_DONGLE) {
                     return CheckUsb();
                 }
                 //①-1-2 ライセンス設定が「USBキー」以外(ファイル、None)の場合。
@@ -161,7 +161,7 @@ namespace SlurryImpedMeasApp {
             } finally {
                 //ライセンス設定が「USBキー」の場合、コピーしたライセンスファイルを削除。
                 //失敗しても関数側でログは出している。
-                if (m_licenseData != null && m_licenseData.LicenseType == E_LICENSE_TYPE.USB_KEY) {
+                if (m_licenseData != null && m_licenseData.LicenseType == E_LICENSE_TYPE.USB_DONGLE) {
                     RemoveCopyLicenseFile(m_licenseFileName);
                 }
             }

@@ -137,8 +137,8 @@ namespace SlurryImpedMeasApp
                 return false; //未定義のステータス
             }
             E_MEAS_VAL_ERR_LCR code = (E_MEAS_VAL_ERR_LCR)record.Data.AcStatus;
-            E_MEAS_VAL_LEVEL_LCR level = CDevStatMgr.GetStatus(code);
-            if (E_MEAS_VAL_LEVEL_LCR.NORMAL != level)
+            E_STATUS level = CDevStatMgr.GetStatus(code);
+            if (E_STATUS.SUCCESS != level)
             {
                 return false; //正常でないステータス
             }

@@ -163,19 +163,19 @@ namespace SlurryImpedMeasApp
 
       try {
         //解析アプリフォーマットエラーなしで読めるか(ヘッダ無し)
-        if (m_loader.Load(fileName, APP_SPECIFIC_FORMAT_WITHOUT_HEADER, out impedance) == E_IMPORT_ERR.SUCCESS) {
+        if (m_loader.Load(fileName, APP_SPECIFIC_FORMAT_WITHOUT_HEADER, out impedance) == CMeasCsvLoader.E_ERR_CD.SUCCESS) {
           FormatType = E_FORMAT_TYPE.APP_WITHOUT_HEADER;
           return true;
         }
 
         //解析アプリフォーマットエラーなしで読めるか(ヘッダ有り)
-        if (m_loader.Load(fileName, APP_SPECIFIC_FORMAT_WITH_HEADER, out impedance) == E_IMPORT_ERR.SUCCESS) {
+        if (m_loader.Load(fileName, APP_SPECIFIC_FORMAT_WITH_HEADER, out impedance) == CMeasCsvLoader.E_ERR_CD.SUCCESS) {
           FormatType = E_FORMAT_TYPE.APP_WITH_HEADER;
           return true;
         }
 
         //原本フォーマットエラーなしで読めるか
-        if (ORIGINAL_FORMAT != null && m_loader.Load(fileName, ORIGINAL_FORMAT, out impedance) == E_IMPORT_ERR.SUCCESS) {
+        if (ORIGINAL_FORMAT != null && m_loader.Load(fileName, ORIGINAL_FORMAT, out impedance) == CMeasCsvLoader.E_ERR_CD.SUCCESS) {
           FormatType = E_FORMAT_TYPE.ORGINAL;
           return true;
         }

@@ -114,7 +114,7 @@ namespace SlurryImpedMeasApp
 
             // Auto level shows the auto signal mode and voltage; any other level value takes the
             // manual branch.
-            if (levelInfo.MeasLevel == E_MEAS_LEVEL.Auto)
+            if (levelInfo.MeasLevel == E_MEAS_LEVEL.AUTO)
             {
                 builder.Append( "Auto "
                     + CGDefine.LcrSignalModeEnum[levelInfo.AutoSignalMode] + " " + GetExtDoubleString(levelInfo.AutoVoltage) + " V"
@@ -124,10 +124,10 @@ namespace SlurryImpedMeasApp
             {
                 switch (levelInfo.ManualSignalMode)
                 {
-                    // CV, CV_AC_DC and any unlisted mode all show the manual voltage in volts;
+                    // V, CV and any unlisted mode all show the manual voltage in volts;
                     // only CC shows the current in amperes.
                     case E_LCR_SIGNAL_MODE.CV:
-                    case E_LCR_SIGNAL_MODE.CV_AC_DC:
+                    case E_LCR_SIGNAL_MODE.V:
                     default:
                         builder.Append(CGDefine.LcrSignalModeEnum[levelInfo.ManualSignalMode] + " " + GetExtDoubleString(levelInfo.ManualVoltage));
                         builder.Append(" V");

@@ -505,14 +505,14 @@ namespace SlurryImpedMeasApp
         {
             switch (e.PropertyName)
             {
-                case nameof(SerializedAnlsSettings.RelaxationNumMode):
-                case nameof(SerializedAnlsSettings.InitValue):
+                case nameof(DataAnlsSettings.RelaxationNumMode):
+                case nameof(DataAnlsSettings.InitValue):
                     {
                         //プロパティを監視
                         UpdateRelaxationNumMode(m_vm.AnalysisData.AnlsSettings.RelaxationNumMode, m_vm.AnalysisData.AnlsSettings.InitValue);
                         break;
                     }
-                case nameof(SerializedAnlsSettings.CutoffMode):
+                case nameof(DataAnlsSettings.CutoffMode):
                     {
                         //プロパティを監視
                         m_vm.ModifyFrequency();

@@ -382,7 +382,7 @@ namespace SlurryImpedMeasApp
             {
                 // One file can yield several records; each is paired with its file name.
                 CAnlsCsv.E_ERR_CD err = anlsCsv.Load(fileName, out List<DataFileAnalysisProperty> anlsPropList);
-                if (err != CAnlsCsv.E_ERR_CD.ERR_NONE)
+                if (err != CAnlsCsv.E_ERR_CD.SUCCESS)
                 {
                     m_wlog.LogErr($"Error Analysis result csv file load.(err:{err}, file:{fileName})");
                     wrnFileList.Add((err, fileName));
@@ -409,7 +409,7 @@ namespace SlurryImpedMeasApp
             {
                 // Stops at the first failure; records added before it stay registered.
                 DataPageViewer.E_ERR_CD err = m_vm.ViewerData.AddAnalysis(item.anlsProp, item.fileName);
-                if (err != DataPageViewer.E_ERR_CD.ERR_NONE)
+                if (err != DataPageViewer.E_ERR_CD.SUCCESS)
                 {
                     Mouse.OverrideCursor = null;
                     m_wlog.LogErr($"Error register analysis result list.(err:{err})");
