@@ -8,7 +8,7 @@ namespace SlurryImpedMeasApp
     /// <summary>
     /// USBデバイスの通信コントロールクラス.
     /// </summary>
-    class CCommCtrlUSB : ICommControl<CSerialSettings>
+    class CCommCtrlUSB : ICommControl, ICommControl<CSerialSettings>
     {
         // 通信ログ.
         private CLocalLogWrapper m_wlog;

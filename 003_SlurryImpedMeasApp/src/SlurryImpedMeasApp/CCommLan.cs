@@ -11,7 +11,7 @@ namespace SlurryImpedMeasApp
     /// <summary>
     /// TCP/LANデバイスの通信コントロールクラス.
     /// </summary>
-    class CCommLan : ICommControl<CTcpSettings>
+    class CCommLan : ICommControl, ICommControl<CTcpSettings>
     {
         // 通信ログ.
         private CLocalLogWrapper m_wlog;

@@ -365,7 +365,7 @@ namespace SlurryImpedMeasApp
         /// 現在、更新対象デバイスごとの接続エラーを取得する。
         /// </summary>
         /// <returns>デバイス番号とエラーコードのリスト</returns>
-        public List<(E_DEVTYP_NO devNo, E_ERR_CONN_CODE errCode)> GetErrors()
+        public List<(E_DEVTYP_NO type, E_ERR_CONN_CODE code)> GetErrors()
         {
             return m_connTbl.Select(item => (item.Key.DevNo, item.Value.ErrCode)).ToList();
         }

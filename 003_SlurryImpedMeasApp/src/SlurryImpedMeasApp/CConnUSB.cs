@@ -465,7 +465,7 @@ namespace SlurryImpedMeasApp {
         /// <para>現在発生しているエラーを返す。</para>
         /// </summary>
         /// <returns>機器とそのエラーに対応する情報</returns>
-        public List<(E_DEVTYP_NO devType, E_ERR_CONN_CODE errCode)> GetErrors()
+        public List<(E_DEVTYP_NO type, E_ERR_CONN_CODE code)> GetErrors()
         {
             List<(E_DEVTYP_NO, E_ERR_CONN_CODE)> ret = new List<(E_DEVTYP_NO, E_ERR_CONN_CODE)>();
             // One entry per registered device, giving its type and last connection error,

@@ -279,7 +279,7 @@ namespace SlurryImpedMeasApp
                 // failed or threw.
                 if (m_usbCtrl.IsPortOpen() && !m_usbCtrl.PortClose())
                 {
-                    m_wlog.LogErr("Failed close port. (" + m_usbCtrl.ConnPortInfo.PortName + ")");
+                    m_wlog.LogErr("Failed close port. (" + ((ICommControl<CSerialSettings>)m_usbCtrl).ConnPortInfo.PortName + ")");
                 }
             }
         }
