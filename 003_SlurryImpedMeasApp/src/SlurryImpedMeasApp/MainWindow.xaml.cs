@@ -531,6 +531,18 @@ namespace SlurryImpedMeasApp
             }
         }
 
+        // 言語の切り替え (Settings > Language)
+        private void MenuItemLang_Click(object sender, RoutedEventArgs e)
+        {
+            CLangSwitcher.E_LANG lang = (sender == menuItemLangJpn) ? CLangSwitcher.E_LANG.JPN : CLangSwitcher.E_LANG.ENG;
+            m_wlog.LogOpe("Click [Language " + lang + "].");
+
+            // Only one language item stays checked.
+            menuItemLangEng.IsChecked = (lang == CLangSwitcher.E_LANG.ENG);
+            menuItemLangJpn.IsChecked = (lang == CLangSwitcher.E_LANG.JPN);
+            m_vm.SelectLang(lang);
+        }
+
         // 計測設定を保存
         private void MenuItemSaveMeas_Click(object sender, RoutedEventArgs e)
         {
