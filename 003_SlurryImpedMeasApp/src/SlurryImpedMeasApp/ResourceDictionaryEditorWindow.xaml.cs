@@ -20,8 +20,8 @@ namespace SlurryImpedMeasApp
 
         /// <summary>
         /// Implements ICloseable so a view model can close this window without referencing the
-        /// Window type; the title bar buttons are declared in XAML but no click handlers are wired
-        /// here.
+        /// Window type: the title bar's close button and the Reset button are commands of the view
+        /// model, the other title bar buttons are handled here.
         /// </summary>
         public ResourceDictionaryEditorWindow()
         {
@@ -55,6 +55,21 @@ namespace SlurryImpedMeasApp
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
             m_wlog.LogOpe("Unloaded [Window].");
+        }
+
+        private void ButtonMinimize_Click(object sender, RoutedEventArgs e)
+        {
+            this.WindowState = WindowState.Minimized;
+        }
+
+        private void ButtonMaximize_Click(object sender, RoutedEventArgs e)
+        {
+            this.WindowState = WindowState.Maximized;
+        }
+
+        private void ButtonNormalize_Click(object sender, RoutedEventArgs e)
+        {
+            this.WindowState = WindowState.Normal;
         }
     }
 }
