@@ -1,5 +1,5 @@
 using System;
-using HiokiLicenseFile;
+using BrilavelLicenseFile;
 using CaltaLix;
 using DS.LogSpace;
 
