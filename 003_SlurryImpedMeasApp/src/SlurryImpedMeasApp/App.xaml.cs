@@ -122,9 +122,10 @@ namespace SlurryImpedMeasApp
                 CalibData = LoadSettings<DataCalib>(E_SCREEN_TYPE.CALIB);
                 MeasSetupData = LoadSettings<DataMeasSetup>(E_SCREEN_TYPE.SETTING);
                 PresetListSettingsData = LoadSettings<DataMeasCsvPresetList>(E_SCREEN_TYPE.PRESETLIST);
-                PageMeasSetting = LoadSettings<DataPageMeas>(E_SCREEN_TYPE.PAGE_MEAS);
-                PageAnalysisSetting = LoadSettings<DataPageAnalysis>(E_SCREEN_TYPE.PAGE_ANA);
-                PageViewerSetting = LoadSettings<DataPageViewer>(E_SCREEN_TYPE.PAGE_VIEW);
+                // 各画面の設定は、メインウィンドウが作る画面のViewModelが Load() で読み込む
+                PageMeasSetting = new DataPageMeas();
+                PageAnalysisSetting = new DataPageAnalysis();
+                PageViewerSetting = new DataPageViewer();
                 MeasRefSetupData = new DataMeasRefSetup();
                 MeasRefSetupData.Copy(MeasSetupData);
 
