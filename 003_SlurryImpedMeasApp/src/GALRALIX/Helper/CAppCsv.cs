@@ -1,4 +1,5 @@
 using System;
+using SlurryImpedMeasApp;
 
 namespace GALRALIX.Helper
 {
@@ -6,14 +7,17 @@ namespace GALRALIX.Helper
     /// Wraps CCsv so that failures do not throw. Reads return null and writes return false, and the
     /// exception is kept in LastException.
     /// </summary>
-    internal class CCsvWrapper : CCsv
+    internal class CAppCsv : CCsv
     {
-        public CCsvWrapper(
+        public CAppCsv(
             string filePath,
             string mode = "r"
         )
             : base(filePath, mode)
         {
+            // The program's own files use the delimiter of the application settings, the one
+            // CMeasCsvLoadManager reads them back with.
+            Delimiter = CSwitchingCsv.ToDelimiter(App.AppSettingsData?.Csv.Delimiters ?? E_CSV_DELIMITERS.COMMA);
         }
 
         public String DecimalSeparator { get; set; } = ".";
