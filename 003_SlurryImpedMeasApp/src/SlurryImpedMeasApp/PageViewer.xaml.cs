@@ -350,6 +350,20 @@ namespace SlurryImpedMeasApp
             }
         }
 
+        private void buttonAnaDeleteSelect_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                m_wlog.LogOpe("Click [Delete Selected].");
+                m_vm.DeleteSelectedAnalysis();
+            }
+            catch (Exception ex)
+            {
+                m_wlog.LogErr(ex);
+                CMessageBox.ShowErrorMessage("ERR000-001");
+            }
+        }
+
         private void buttonGraphExpansion_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -475,7 +489,7 @@ namespace SlurryImpedMeasApp
                                                                            (item.Solvent == m_vm.ViewerData.SolventName) &&
                                                                            (item.Dispersant == m_vm.ViewerData.DispersantName)).ToList();
             // Update "RlaxationProcess"
-            m_vm.UpdateRadioRelaxationProcess(isResetValue);
+            m_vm.UpdateRadioRelaxationProcess(dataCombiList, isResetValue);
         }
 
         private void buttonAddEmptyGroup_Click(object sender, RoutedEventArgs e)
