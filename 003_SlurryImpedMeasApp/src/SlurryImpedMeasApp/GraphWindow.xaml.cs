@@ -84,6 +84,12 @@ namespace SlurryImpedMeasApp
             this.WindowState = WindowState.Normal;
         }
 
+        private void ButtonClose_Click(object sender, RoutedEventArgs e)
+        {
+            m_wlog.LogOpe($"TitleBar [Close] Click.");
+            this.Close();
+        }
+
         private void Window_StateChanged(object sender, EventArgs e)
         {
             // ウィンドウの状態変化
