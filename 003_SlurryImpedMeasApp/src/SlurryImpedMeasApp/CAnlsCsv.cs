@@ -81,7 +81,7 @@ namespace SlurryImpedMeasApp
         private const string DEFAULT_ANLS_DLL_VER = "V0.00.0";
 
         // ログ
-        private DS.LogSpace.ILocalLog m_log;
+        private DS.LogSpace.ILocalLog m_log = App.LogManager.App;
         private readonly string LOG_MOD_NAME = "";
         private CLocalLogWrapper m_wlog;
 

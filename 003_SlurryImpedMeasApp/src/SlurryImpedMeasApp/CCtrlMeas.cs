@@ -184,7 +184,7 @@ namespace SlurryImpedMeasApp
                 }
                 // Both the address and the port must match. A null IP on the stored connection
                 // would throw here rather than return false.
-                if (conn.IpAddress.Equals(lan.IpAddress) == false
+                if (conn.IpAddress.Equals(System.Net.IPAddress.TryParse(lan.IpAddress, out var ip) ? ip : null) == false
                     || conn.Port != lan.PortNo.Value)
                 {
                     return false;

@@ -105,7 +105,7 @@ namespace SlurryImpedMeasApp
                 {
                     //Get data from device
                     m_reqDevInfo = lcr.RequestSettings();
-                    if (m_reqDevInfo == null)
+                    if (m_reqDevInfo == null || !m_reqDevInfo.IsSuccess)
                     {
                         CInductanceMeterBase.E_ERR_CODE ovLcrErr;
                         // An unknown numeric error code is reported as an internal error; known

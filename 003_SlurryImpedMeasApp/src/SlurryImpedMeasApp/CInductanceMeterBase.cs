@@ -1045,9 +1045,7 @@ namespace SlurryImpedMeasApp
                 IsCancelCalibration = false;
 
                 var set = data as DataCalibraton;
-                // The null check is on the argument, so an object of another type passes and
-                // throws on set.CalibType, which the catch logs and rethrows.
-                if (data == null)
+                if (set == null)
                 {
                     m_wlog.LogErr("Not set calibration data of " + Name + ".");
                     SetLastErrCode(E_ERR_CODE.PROG_ERR, E_ERR_CODE.PROG_ERR);
@@ -1188,7 +1186,7 @@ namespace SlurryImpedMeasApp
                 }
 
                 var set = data as DataCalibraton;
-                if (data == null)
+                if (set == null)
                 {
                     m_wlog.LogErr("Not set calibration data of " + Name + ".");
                     SetLastErrCode(E_ERR_CODE.PROG_ERR, E_ERR_CODE.PROG_ERR);
@@ -1258,7 +1256,7 @@ namespace SlurryImpedMeasApp
                 }
 
                 var set = data as DataCalibraton;
-                if (data == null)
+                if (set == null)
                 {
                     m_wlog.LogErr("Not set calibration data of " + Name + ".");
                     SetLastErrCode(E_ERR_CODE.PROG_ERR, E_ERR_CODE.PROG_ERR);

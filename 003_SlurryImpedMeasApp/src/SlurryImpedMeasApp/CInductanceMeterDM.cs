@@ -299,7 +299,7 @@ namespace SlurryImpedMeasApp
             var mlcr = data as DataMeasLCR;
 
             // 検査
-            if (data == null)
+            if (mlcr == null)
             {
                 throw new ArgumentNullException("Argument(data) null.");
             }

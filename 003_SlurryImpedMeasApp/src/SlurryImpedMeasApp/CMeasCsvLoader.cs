@@ -44,7 +44,7 @@ namespace SlurryImpedMeasApp
             }
             catch (Exception ex)
             {
-                m_wlog.LogErr(ex);
+                App.LogManager.App.Err(LOG_MOD_NAME, ex);
                 throw;
             }
         }

@@ -1096,7 +1096,7 @@ namespace SlurryImpedMeasApp
             var output = m_cmdMeasMain.Output() as CDevCmdBase.DataOutput;
             m_outputLcr = output;
             // One-based: the first point of a sweep gets 1.
-            output.MeasData.NumberOfTimes = m_measCount + 1;
+            if (output != null) output.MeasData.NumberOfTimes = m_measCount + 1;
             // Every reading goes to PostProc before its status is checked, so error readings are
             // still delivered.
             PostProc?.Invoke(output);

@@ -78,7 +78,7 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// ロガー。
         /// </summary>
-        private ILocalLog m_log = null;
+        private ILocalLog m_log = App.LogManager.App;
 
         /// <summary>
         /// 保存ファイルパス。
