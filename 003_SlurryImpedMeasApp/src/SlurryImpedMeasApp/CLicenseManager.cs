@@ -149,7 +149,7 @@ namespace SlurryImpedMeasApp {
                     }
 
                     //①-1-2-3 認証したライセンスファイルをコピーし、ライセンス保存用ライセンスファイル名で保存しておく
-                    if (isRegister) {
+                    if (isRegister && ret == E_LICENSE_ERR.SUCCESS) {
                         CopyLicenseFile(filePath, m_licenseFileName);
                     }
 
