@@ -337,7 +337,7 @@ namespace SlurryImpedMeasApp
                 }
 
                 // 基準値設定 xmlファイルへ保存
-                App.MeasSetupData.WriteXml(CGFunc.GetSettingXmlFilePath(E_SCREEN_TYPE.PAGE_MEAS));
+                App.MeasSetupData.WriteXml(CGFunc.GetSettingXmlFilePath(E_SCREEN_TYPE.SETTING));
                 // The reference setup is copied from the values just saved, so a later Setup
                 // compares against the initialised settings.
                 App.MeasRefSetupData.Copy(App.MeasSetupData);
@@ -440,6 +440,8 @@ namespace SlurryImpedMeasApp
                 if (m_viewModel.DeviceStatInfo.CheckDispAllDeviceConnected())
                 {
                     CMessageBox.ShowInfoMessage("MSG011-005");
+                    // 接続試行中メッセージOFF
+                    m_viewModel.IsConnecting = false;
                     return;
                 }
 
@@ -617,6 +619,7 @@ namespace SlurryImpedMeasApp
                 if (result == true)
                 {
                     m_viewModel.SetMeasCsvName(dlg.FileName);
+                    csvPath = dlg.FileName;
                     retFlag = true;
                 }
             }
