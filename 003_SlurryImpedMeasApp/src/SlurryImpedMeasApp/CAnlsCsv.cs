@@ -401,7 +401,7 @@ namespace SlurryImpedMeasApp
                 }
 
                 // Uniformity1～8
-                if (data.Results.RelaxPeakFreq.Length > i && !double.IsNaN(data.Results.Uniformity[i]))
+                if (data.Results.Uniformity.Length > i && !double.IsNaN(data.Results.Uniformity[i]))
                 {
                     wItems.Add(data.IsDispAnls ? CGFunc.Quote(data.Results.Uniformity[i].ToString(FORMAT_SIGNIF_DIGITS_E)) : "");
                 }

@@ -216,7 +216,8 @@ namespace SlurryImpedMeasApp
                 {
                     Dump(fileName, settings, preRes, searchRes, freqLowIndex, freqHighIndex, freqLow, freqHigh, result, status, anls);
                 }
-                return true;
+                // result and status are set either way; false tells the caller the engine reported an error.
+                return CheckAnalysisError(fileName, anls);
             }
             catch (Exception ex)
             {
@@ -250,7 +251,7 @@ namespace SlurryImpedMeasApp
             // CheckImpedance requires, or this throws.
             for (int ix = 0; ix < src.F.Length; ix++)
             {
-                var impedance = new Impedance(src.F[ix], src.R[ix], src.X[ix]);
+                var impedance = new Impedance(src.R[ix], src.X[ix], src.F[ix]);
                 impData.Add(impedance);
             }
             return impData;

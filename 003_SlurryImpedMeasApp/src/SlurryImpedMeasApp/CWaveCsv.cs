@@ -283,7 +283,7 @@ namespace SlurryImpedMeasApp
       if (anlsData.Results != null) {
         if (anlsData.Results.FinalSimulatedImpedance != null) {
           var ana = anlsData.Results.FinalSimulatedImpedance;
-          if (ana != null && ana.F != null && ana.F.Length == 0) {
+          if (ana != null && ana.F != null && ana.F.Length != 0) {
             lenRFit = ana.F.Length;
           }
           else {
@@ -297,6 +297,12 @@ namespace SlurryImpedMeasApp
         lenRelax = 1;
         if (anlsData.Results.RelaxPeakFreq != null) {
           lenRRatio = anlsData.Results.RelaxPeakFreq.Length;
+        }
+        if (anlsData.Results.Rratios != null) {
+          lenRRatio = Math.Max(lenRRatio, anlsData.Results.Rratios.Length);
+        }
+        if (anlsData.Results.Uniformity != null) {
+          lenRRatio = Math.Max(lenRRatio, anlsData.Results.Uniformity.Length);
         }
       }
 
