@@ -1,0 +1,40 @@
+using System;
+using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
+
+namespace SlurryImpedMeasApp
+{
+    /// <summary>
+    /// Popup that tells the user the chart was copied: Disp() opens it and it closes itself after
+    /// DispTimeMs.
+    /// </summary>
+    public class CapturePopup : Popup
+    {
+        /// <summary>
+        /// 表示時間[ms]
+        /// </summary>
+        public int DispTimeMs { get; set; } = 2000;
+
+        private readonly DispatcherTimer m_timer = new DispatcherTimer();
+
+        public CapturePopup()
+        {
+            m_timer.Tick += (sender, e) =>
+            {
+                m_timer.Stop();
+                IsOpen = false;
+            };
+        }
+
+        /// <summary>
+        /// 表示 (a second call restarts the display time)
+        /// </summary>
+        public void Disp()
+        {
+            m_timer.Stop();
+            m_timer.Interval = TimeSpan.FromMilliseconds(DispTimeMs);
+            IsOpen = true;
+            m_timer.Start();
+        }
+    }
+}
