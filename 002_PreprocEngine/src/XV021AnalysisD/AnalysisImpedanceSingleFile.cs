@@ -1,9 +1,11 @@
+// Stand-in for the analysis engine (XV021Analysis): it takes the same calls and returns fixed
+// results instead of fitting an equivalent circuit.
 using System;
 using System.Threading;
 using System.Collections.Generic;
 using XV021Analysis;
 
-namespace XV021AnalysisD
+namespace XV021Analysis
 {
     /// <summary>
     /// Copies the input spectra on construction; AnalysisImpedance then fills AnalysisStatus_ and
@@ -101,6 +103,8 @@ namespace XV021AnalysisD
         public string CutoffFreqLowHz { get; set; }
         public string AnalysisDllVersion { get; set; }
         public string CutoffFreqHighHz { get; set; }
+        public int CircuitModelTypeHighFreqPart { get; set; }
+        public int CircuitModelTypeLowFreqPart { get; set; }
 
         public AnalysisResult(
             BulkRelaxProcResult[] bulkRelaxProcResults,
@@ -187,6 +191,22 @@ namespace XV021AnalysisD
         public int HighFreqCutoffIndex { get; set;}
         public double LowCutoffFreqHz { get; set;}
         public double HighCutoffFreqHz { get; set;}
+        public int InitialValueMode { get; set;}
+        public BulkCircuitParam[] InitialBulkCircuitParams { get; set;}
+        // The caller passes fixed values (0d, false, 1) for these; the stand-in does not use them.
+        public double Option1 { get; set;}
+        public bool Option2 { get; set;}
+        public int Option3 { get; set;}
+
+        public AnalysisConditions(string relaxationProc, BulkBoundaryLow bulkBoundaryLow_, Extrema extrema, int lowFreqCutoffIndex, int highFreqCutoffIndex, double lowCutoffFreqHz, double highCutoffFreqHz, int initialValueMode, BulkCircuitParam[] initialBulkCircuitParams, double option1, bool option2, int option3)
+            : this(relaxationProc, bulkBoundaryLow_, extrema, lowFreqCutoffIndex, highFreqCutoffIndex, lowCutoffFreqHz, highCutoffFreqHz)
+        {
+            InitialValueMode = initialValueMode;
+            InitialBulkCircuitParams = initialBulkCircuitParams;
+            Option1 = option1;
+            Option2 = option2;
+            Option3 = option3;
+        }
 
         public AnalysisConditions(string relaxationProc, BulkBoundaryLow bulkBoundaryLow_, Extrema extrema, int lowFreqCutoffIndex, int highFreqCutoffIndex, double lowCutoffFreqHz, double highCutoffFreqHz)
         {
@@ -206,6 +226,10 @@ namespace XV021AnalysisD
         public int SeparationFrequencyIndex {get; set;}
         public double SeparationFrequency {get; set;}
 
+        public BulkBoundaryLow()
+        {
+        }
+
         public BulkBoundaryLow(int errorCode, int separationFrequencyIndex, double separationFrequency, string searchMode)
         {
             SearchMode = searchMode;
@@ -220,11 +244,28 @@ namespace XV021AnalysisD
         public int ErrorCode { get; set;}
         public string Method { get; set;}
 
+        public Extrema()
+        {
+        }
+
         public Extrema(Extremum[] list, int errorCode, string method)
         {
             List = list;
             ErrorCode = errorCode;
             Method = method;
+        }
+    }
+    public class BulkCircuitParam
+    {
+        public double ResistanceOhm { get; set;}
+        public double CpeP { get; set;}
+        public double RelaxFreqHz { get; set;}
+
+        public BulkCircuitParam(double resistanceOhm, double cpeP, double relaxFreqHz)
+        {
+            ResistanceOhm = resistanceOhm;
+            CpeP = cpeP;
+            RelaxFreqHz = relaxFreqHz;
         }
     }
     /// <summary>
