@@ -187,9 +187,10 @@ namespace PreprocEngine
                 });
 
             Vector<double> Y = Vector<double>.Build.DenseOfArray(y);
-            // Least-squares fit by normal equations; the result holds the coefficients in order
-            // from constant to cubic.
-            var result = (Vector<double>)MultipleRegression.NormalEquations(X, Y);
+            // Least-squares fit by QR decomposition (normal equations in the absolute index fail
+            // from a few hundred points on); the result holds the coefficients in order from
+            // constant to cubic.
+            var result = (Vector<double>)MultipleRegression.QR(X, Y);
             coeff0 = result[0];
             coeff1 = result[1];
             coeff2 = result[2];
