@@ -29,10 +29,6 @@ namespace SlurryImpedMeasApp
         /// </summary>
         private const string MATERIAL_COMBINATION_FILE_NAME = "MaterialCombination.csv";
 
-        private const string SUCCESS_STATUS_FROM_ANLS_ENGINE = "Analyzed";
-
-        private const int DUMMY_RESULT_NUM = 5;
-
         /// <summary>
         /// Group colours (8-digit ARGB), given in turn to new groups.
         /// </summary>
@@ -41,8 +37,6 @@ namespace SlurryImpedMeasApp
             "#FFBF007F", "#FF0080FF", "#FF9F9F00", "#FF7E7E7E", "#FFA0D396",
             "#FF988360", "#FFF26C61", "#FFFEC615", "#FF79CCC2", "#FF73675C",
         };
-
-        private static readonly Random s_random = new Random();
         #endregion
 
         #region メンバ
@@ -196,14 +190,26 @@ namespace SlurryImpedMeasApp
         /// </summary>
         public void DeleteSelectedAnalysis()
         {
+            List<DataFileAnalysisProperty> items = GetSelectedAnalysis();
+            if (items.Count == 0)
+            {
+                return;
+            }
+            ViewerData.AnalysisFileListTableVM.DeleteItems(items);
+        }
+
+        /// <summary>
+        /// The checked rows of the analysis result list; none gives the no-selection message.
+        /// </summary>
+        private List<DataFileAnalysisProperty> GetSelectedAnalysis()
+        {
             List<DataFileAnalysisProperty> items = ViewerData.AnalysisFileListTableVM.AnalysisFiles.Items.Where(item => item.IsChecked == true).ToList();
             if (items.Count == 0)
             {
                 m_wlog.LogErr("Not selected analysis result.");
                 CMessageBox.ShowErrorMessage(CGMsgId.ERR_VIEWER_NO_SELECTED_DATA);
-                return;
             }
-            ViewerData.AnalysisFileListTableVM.DeleteItems(items);
+            return items;
         }
         #endregion
 
@@ -334,11 +340,9 @@ namespace SlurryImpedMeasApp
         /// </summary>
         public void AddGroupCard()
         {
-            List<DataFileAnalysisProperty> selected = ViewerData.AnalysisFileListTableVM.AnalysisFiles.Items.Where(item => item.IsChecked == true).ToList();
+            List<DataFileAnalysisProperty> selected = GetSelectedAnalysis();
             if (selected.Count == 0)
             {
-                m_wlog.LogErr("Not selected analysis result.");
-                CMessageBox.ShowErrorMessage(CGMsgId.ERR_VIEWER_NO_SELECTED_DATA);
                 return;
             }
             // The group keeps copies, so removing rows from the list leaves the group as it is.
@@ -346,11 +350,16 @@ namespace SlurryImpedMeasApp
         }
 
         /// <summary>
-        /// Debug: adds an empty group, or a group of generated results.
+        /// Debug: adds an empty group, or a group of the result list's dummy rows.
         /// </summary>
         public void AddGroup(bool isEmpty)
         {
-            AddGroupCore(isEmpty ? new List<DataFileAnalysisProperty>() : CreateDummyResults());
+            CAnalysisFileListTableViewModel dummy = new CAnalysisFileListTableViewModel();
+            if (!isEmpty)
+            {
+                dummy.AddDummyDatas();
+            }
+            AddGroupCore(dummy.AnalysisFiles.Items.ToList());
         }
 
         public void DeleteAllGroups()
@@ -482,31 +491,6 @@ namespace SlurryImpedMeasApp
             DataFileAnalysisProperty copy = new DataFileAnalysisProperty();
             copy.Copy(src);
             return copy;
-        }
-
-        private static List<DataFileAnalysisProperty> CreateDummyResults()
-        {
-            List<DataFileAnalysisProperty> results = new List<DataFileAnalysisProperty>();
-            for (int i = 0; i < DUMMY_RESULT_NUM; i++)
-            {
-                DataFileAnalysisProperty result = new DataFileAnalysisProperty
-                {
-                    Text = $"dummy_{i + 1}.csv",
-                    StatusCode = SUCCESS_STATUS_FROM_ANLS_ENGINE,
-                    Date = DateTime.Now,
-                };
-                int num = DataAnlsResult.ANA_DATA_MAX;
-                result.Results.RelaxationNum = num;
-                result.Results.DCR = 100.0 * (1.0 + s_random.NextDouble());
-                result.Results.RelaxPeakFreq = Enumerable.Range(0, num).Select(k => Math.Pow(10, 5 - k * 0.5)).ToArray();
-                result.Results.Rratios = Enumerable.Range(0, num).Select(k => s_random.NextDouble()).ToArray();
-                result.Results.Uniformity = Enumerable.Range(0, num).Select(k => 0.5 + s_random.NextDouble() / 2).ToArray();
-                result.Results.RelaxPeakFreq28 = result.Results.RelaxPeakFreq[1];
-                result.Results.SumRratio28 = result.Results.Rratios.Skip(1).Sum();
-                result.Results.Uniformity28 = result.Results.Uniformity[1];
-                results.Add(result);
-            }
-            return results;
         }
         #endregion
 

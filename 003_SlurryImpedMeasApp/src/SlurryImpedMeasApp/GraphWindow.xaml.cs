@@ -90,6 +90,14 @@ namespace SlurryImpedMeasApp
             this.Close();
         }
 
+        private void GridCharts_LayoutUpdated(object sender, EventArgs e)
+        {
+            // Fits the category labels of the error-bar charts to their drawn width.
+            m_vm.DCREBarPlotVM?.ReflectPlotArea();
+            m_vm.RratioEBarPlotVM?.ReflectPlotArea();
+            m_vm.UniformityEBarPlotVM?.ReflectPlotArea();
+        }
+
         private void Window_StateChanged(object sender, EventArgs e)
         {
             // ウィンドウの状態変化

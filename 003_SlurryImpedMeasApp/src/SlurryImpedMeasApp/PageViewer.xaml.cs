@@ -364,6 +364,14 @@ namespace SlurryImpedMeasApp
             }
         }
 
+        private void GridCharts_LayoutUpdated(object sender, EventArgs e)
+        {
+            // Fits the category labels of the error-bar charts to their drawn width.
+            m_vm.DCREBarPlotVM.ReflectPlotArea();
+            m_vm.RratioEBarPlotVM.ReflectPlotArea();
+            m_vm.UniformityEBarPlotVM.ReflectPlotArea();
+        }
+
         private void buttonGraphExpansion_Click(object sender, RoutedEventArgs e)
         {
             try
