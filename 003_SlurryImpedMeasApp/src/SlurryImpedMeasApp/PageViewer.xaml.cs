@@ -315,14 +315,14 @@ namespace SlurryImpedMeasApp
         {
             try
             {
-                m_wlog.LogOpe("Load [PageViewer]]");
+                m_wlog.LogOpe("Load [PageViewer]");
                 // Group cards are restored before the license is checked; on failure the page is
                 // cleared.
                 Init();
 
                 if (!CGFunc.CheckLicense(out E_LICENSE_ERR err))
                 {
-                    m_wlog.LogErr($"Failed activate license.(${err})");
+                    m_wlog.LogErr($"Failed activate license.({err})");
                     CMessageBox.ShowErrorMessage("ERR000-004");
                     App.TopWindow.ClearPage();
                     return;
