@@ -72,7 +72,7 @@ namespace SlurryImpedMeasApp
             DataInternal calcData = new DataInternal();
             // All later index outputs refer to positions in this frequency-ascending copy, not in
             // inData.
-            SortFreq(inData, calcData);
+            calcData.Inp = SortFreq(inData);
 
             indexHigh = 0;
             indexLow = 0;
@@ -248,19 +248,21 @@ namespace SlurryImpedMeasApp
         /// 周波数をソートする
         /// </summary>
         /// <param name="inDatas">データセット</param>
-        /// <param name="calcData">ソート済みデータセット</param>
+        /// <returns>ソート済みデータセット</returns>
         /// <remarks>ソート後も各項目の波形データの順番を同一にしておく(接続関係)</remarks>
-        private static void SortFreq(DataImpedance inDatas, DataInternal calcData)
+        internal static DataImpedance SortFreq(DataImpedance inDatas)
         {
             // OrderBy is a stable sort, so points with duplicate frequencies keep their input
             // order.
             var ret = Enumerable.Select(inDatas.F, (value, index) => new { value, index })
                     .OrderBy(item => item.value).ToArray();
-            calcData.Inp.F = ret.Select(item => item.value).ToArray();
+            var sorted = new DataImpedance();
+            sorted.F = ret.Select(item => item.value).ToArray();
             // R and X are picked by each point's original index, so every F/R/X triple stays
             // together after sorting. Both arrays must be at least as long as F.
-            calcData.Inp.R = ret.Select(item => inDatas.R[item.index]).ToArray();
-            calcData.Inp.X = ret.Select(item => inDatas.X[item.index]).ToArray();
+            sorted.R = ret.Select(item => inDatas.R[item.index]).ToArray();
+            sorted.X = ret.Select(item => inDatas.X[item.index]).ToArray();
+            return sorted;
         }
 
         /// <summary>

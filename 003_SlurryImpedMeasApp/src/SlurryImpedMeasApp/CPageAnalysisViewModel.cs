@@ -266,7 +266,6 @@ namespace SlurryImpedMeasApp
                 AnalysisData.AnlsProgress = 0;
                 AnalysisData.AnlsErrMsg = "";
                 var errFiles = new List<string>();
-                var loader = new CMeasCsvLoadManager();
 
                 for (int i = 0; i < targets.Count && !m_isExit; i++)
                 {
@@ -280,7 +279,7 @@ namespace SlurryImpedMeasApp
                     DataAnlsResult result = null;
                     string status = STATUS_OTHER_ERROR;
                     // The file is read here on the UI thread, the analysis on a worker.
-                    if (loader.Load(path, out DataImpedance impedance))
+                    if (LoadMeasFile(path, out DataImpedance impedance))
                     {
                         prop.Comment = impedance.Comment ?? "";
                         isSuccess = await Task.Run(() => AnalyzeFile(path, impedance, settings, out result, out status));
@@ -334,7 +333,7 @@ namespace SlurryImpedMeasApp
                 return false;
             }
             // CAnlsFreqRange gives indices into the frequency-sorted data, so every step works on it.
-            DataImpedance impedance = SortByFreq(measData);
+            DataImpedance impedance = CAnlsFreqRange.SortFreq(measData);
 
             DataPreprocOutput preRes = null;
             DataSearchinitOutput searchRes = null;
@@ -360,16 +359,6 @@ namespace SlurryImpedMeasApp
                 status = STATUS_OTHER_ERROR;
             }
             return ret;
-        }
-
-        private static DataImpedance SortByFreq(DataImpedance src)
-        {
-            int[] order = Enumerable.Range(0, src.F.Length).OrderBy(i => src.F[i]).ToArray();
-            var dst = new DataImpedance();
-            dst.F = order.Select(i => src.F[i]).ToArray();
-            dst.R = order.Select(i => src.R[i]).ToArray();
-            dst.X = order.Select(i => src.X[i]).ToArray();
-            return dst;
         }
 
         private void SetAnalyzing(bool isAnalyzing)

@@ -11,9 +11,9 @@ namespace SlurryImpedMeasApp
     public class CapturePopup : Popup
     {
         /// <summary>
-        /// 表示時間[ms]
+        /// 表示時間[ms] (the page sets it)
         /// </summary>
-        public int DispTimeMs { get; set; } = 2000;
+        public int DispTimeMs { get; set; }
 
         private readonly DispatcherTimer m_timer = new DispatcherTimer();
 

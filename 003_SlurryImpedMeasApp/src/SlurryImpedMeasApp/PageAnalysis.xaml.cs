@@ -52,7 +52,7 @@ namespace SlurryImpedMeasApp
             {
                 // Passing null is rejected here before anything else runs; a view model of another
                 // type fails at the cast below and reaches the catch.
-                throw new ArgumentNullException("CPageViewerViewModel (PageViewer view model) is NULL.");
+                throw new ArgumentNullException("CPageAnalysisViewModel (PageAnalysis view model) is NULL.");
             }
 
             LOG_MOD_NAME = GetType().Name;
@@ -66,6 +66,7 @@ namespace SlurryImpedMeasApp
                                               new E_LOG_ID[] {E_LOG_ID.APP,});
                 m_vm = (CPageAnalysisViewModel)vm;
                 DataContext = vm;
+                CapturePopup.DispTimeMs = IMAGE_CAPTURE_POPUP_DISP_TIME_MS;
 
                 // The subscription keeps the input boxes and cutoff frequency in step with the
                 // settings object whenever RelaxationNumMode, InitValue or CutoffMode change.
@@ -97,7 +98,7 @@ namespace SlurryImpedMeasApp
             E_LICENSE_ERR ret;
             if (!CGFunc.CheckLicense(out ret))
             {
-                m_wlog.LogErr($"Failed activate license.(${ret})");
+                m_wlog.LogErr($"Failed activate license.({ret})");
                 CMessageBox.ShowErrorMessage("ERR000-004");
                 App.TopWindow.ClearPage();
                 return;
