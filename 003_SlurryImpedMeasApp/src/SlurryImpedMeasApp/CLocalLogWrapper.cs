@@ -36,18 +36,12 @@ namespace SlurryImpedMeasApp
 
         public void LogErr(Exception ex, [CallerFilePath] string strFilePath = "", [CallerLineNumber] int iLineNumber = 0, [CallerMemberName] string strMemberName = "")
         {
-            foreach (var log in GetLogs())
-            {
-                log.Err(m_module, ex, strFilePath, iLineNumber, strMemberName);
-            }
+            Write(log => log.Err(m_module, ex, strFilePath, iLineNumber, strMemberName));
         }
 
         public void LogErr(string message, [CallerFilePath] string strFilePath = "", [CallerLineNumber] int iLineNumber = 0, [CallerMemberName] string strMemberName = "")
         {
-            foreach (var log in GetLogs())
-            {
-                log.Err(m_module, message, strFilePath, iLineNumber, strMemberName);
-            }
+            Write(log => log.Err(m_module, message, strFilePath, iLineNumber, strMemberName));
         }
 
         /// <summary>
@@ -60,18 +54,12 @@ namespace SlurryImpedMeasApp
 
         public void LogWrn(string message, [CallerFilePath] string strFilePath = "", [CallerLineNumber] int iLineNumber = 0, [CallerMemberName] string strMemberName = "")
         {
-            foreach (var log in GetLogs())
-            {
-                log.Warn(m_module, message, strFilePath, iLineNumber, strMemberName);
-            }
+            Write(log => log.Warn(m_module, message, strFilePath, iLineNumber, strMemberName));
         }
 
         public void LogInf(string message, [CallerFilePath] string strFilePath = "", [CallerLineNumber] int iLineNumber = 0, [CallerMemberName] string strMemberName = "")
         {
-            foreach (var log in GetLogs())
-            {
-                log.Info(m_module, message, strFilePath, iLineNumber, strMemberName);
-            }
+            Write(log => log.Info(m_module, message, strFilePath, iLineNumber, strMemberName));
         }
 
         /// <summary>
@@ -79,10 +67,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         public void LogOpe(string message, [CallerFilePath] string strFilePath = "", [CallerLineNumber] int iLineNumber = 0, [CallerMemberName] string strMemberName = "")
         {
-            foreach (var log in GetLogs())
-            {
-                log.Info(m_module, "[OPE] " + message, strFilePath, iLineNumber, strMemberName);
-            }
+            Write(log => log.Info(m_module, "[OPE] " + message, strFilePath, iLineNumber, strMemberName));
         }
 
         /// <summary>
@@ -90,29 +75,31 @@ namespace SlurryImpedMeasApp
         /// </summary>
         public void LogAct(string message, [CallerFilePath] string strFilePath = "", [CallerLineNumber] int iLineNumber = 0, [CallerMemberName] string strMemberName = "")
         {
-            foreach (var log in GetLogs())
-            {
-                log.Info(m_module, "[ACT] " + message, strFilePath, iLineNumber, strMemberName);
-            }
+            Write(log => log.Info(m_module, "[ACT] " + message, strFilePath, iLineNumber, strMemberName));
         }
 
         public void LogDbg(string message, [CallerFilePath] string strFilePath = "", [CallerLineNumber] int iLineNumber = 0, [CallerMemberName] string strMemberName = "")
         {
-            foreach (var log in GetLogs())
-            {
-                log.Debug(m_module, message, strFilePath, iLineNumber, strMemberName);
-            }
+            Write(log => log.Debug(m_module, message, strFilePath, iLineNumber, strMemberName));
         }
 
         public void LogTrc(string message, [CallerFilePath] string strFilePath = "", [CallerLineNumber] int iLineNumber = 0, [CallerMemberName] string strMemberName = "")
         {
-            foreach (var log in GetLogs())
-            {
-                log.Trace(m_module, message, strFilePath, iLineNumber, strMemberName);
-            }
+            Write(log => log.Trace(m_module, message, strFilePath, iLineNumber, strMemberName));
         }
 
         #endregion
+
+        /// <summary>
+        /// 指定IDの各ログに出力する
+        /// </summary>
+        private void Write(Action<ILocalLog> write)
+        {
+            foreach (var log in GetLogs())
+            {
+                write(log);
+            }
+        }
 
         /// <summary>
         /// 指定IDのログ (LogManager がまだ無ければ空)
