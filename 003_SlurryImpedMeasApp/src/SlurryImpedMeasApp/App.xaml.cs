@@ -86,6 +86,11 @@ namespace SlurryImpedMeasApp
 
         private readonly string LOG_MOD_NAME = typeof(App).Name;
 
+        /// <summary>
+        /// 既定のLCRタイプのファイル (Spec フォルダ)
+        /// </summary>
+        private const string LCR_TYPE_DEFAULT_FILE_NAME = "LcrTypeDefault.xml";
+
         #region 起動・終了
 
         protected override void OnStartup(StartupEventArgs e)
@@ -262,10 +267,12 @@ namespace SlurryImpedMeasApp
 
         /// <summary>
         /// LCRタイプを MeterTypes フォルダの XML ファイルから読み込む
+        /// (既定のLCRタイプは Spec フォルダのファイル: どのタイプの SearchKey にも当たらない機器、ダミー機器が使う)
         /// </summary>
         private static void LoadLcrTypes()
         {
             LcrTypeDefault = new DataLcrType();
+            LcrTypeDefault.ReadXml(Path.Combine(CGDefine.AppBinDirectory, CGDefine.SPEC_DIRECTORY_NAME, LCR_TYPE_DEFAULT_FILE_NAME));
             LcrTypeInfos = new ObservableCollection<DataLcrType>();
 
             string dir = Path.Combine(CGDefine.AppBinDirectory, CGDefine.METER_TYPE_FILE_DIR);
