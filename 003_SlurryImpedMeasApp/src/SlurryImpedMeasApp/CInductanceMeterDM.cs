@@ -234,6 +234,15 @@ namespace SlurryImpedMeasApp
         }
 
         /// <summary>
+        /// LCRメータと通信できるかを確認する。(LAN接続の監視: ダミーは通信しない)
+        /// </summary>
+        /// <returns>通信できたかどうか</returns>
+        public override bool CheckConnect2()
+        {
+            return m_isDummy || base.CheckConnect2();
+        }
+
+        /// <summary>
         /// 初期化を行う。初期化とは、現在の設定条件が不明の場合、
         /// LCRメータの設定を判定可能な状態にし、必要に応じて
         /// 元データの保存を行う処理を示す。
