@@ -173,7 +173,7 @@ namespace SlurryImpedMeasApp
 		public CDelegateCommand ClearCommand {
 			get {
 				return _clearCommand ?? (_clearCommand = new CDelegateCommand(async delegate(object obj) {
-					m_wlog.LogOpe("Click [ExecCommand].");
+					m_wlog.LogOpe("Click [ClearCommand].");
 					// Asks for confirmation before the stored result of the current step is
 					// erased.
 					if (CMessageBox.ShowOkCancelMessage("MSG020-004") != MessageBoxResult.OK) {

@@ -28,8 +28,7 @@ namespace SlurryImpedMeasApp
         /// <summary>測定するのに接続必須なデバイスが未接続か判別フラグ プロパティ</summary>
         public bool IsNotConnectedNeedMeasDevice
         {
-            // True for every state other than CONNECTED, so the initial NC state counts as not
-            // connected.
+            // True for every state other than CONNECTED.
             get { return (this.StatLCR != E_CONN_DEVICE.CONNECTED) ? true : false; }
         }
 
@@ -39,7 +38,7 @@ namespace SlurryImpedMeasApp
         public bool EnableMeasStart(E_MEAS_MODE mode)
         {
             // The mode argument is not consulted; only the LCR meter being CONNECTED allows the
-            // start button, so any other state, including NC, disables it.
+            // start button, so any other state disables it.
             if (this.m_statLCRM == E_CONN_DEVICE.CONNECTED)
             { 
                 return true;    // LCRメータが接続されていること

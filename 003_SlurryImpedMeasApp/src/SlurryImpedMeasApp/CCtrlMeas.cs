@@ -597,9 +597,7 @@ namespace SlurryImpedMeasApp
         /// <returns></returns>
         private IDevCmd CreateReqCmd(IDevBase dev, Action<IDataDevOutput> actMeas)
         {
-            // The log name is "Measure", the same as the measure command, so log lines cannot tell
-            // the two apart.
-            var cmd = new CDevCmdReq(m_log, dev, "Measure " + dev.Name);
+            var cmd = new CDevCmdReq(m_log, dev, "Request " + dev.Name);
             cmd.Init(
                 null,
                 new CDevCommandInfo()

@@ -219,7 +219,7 @@ namespace SlurryImpedMeasApp
             }
             // A dash is logged when no error number is available so the message is never blank.
             var dummy = (string.IsNullOrEmpty(errNo)) ? "---" : errNo;
-            m_wlog.LogWrn(string.Format("Retry find device. (${0}, err:{1})", Name, dummy));
+            m_wlog.LogWrn(string.Format("Retry find device. ({0}, err:{1})", Name, dummy));
 
             return null;
         }

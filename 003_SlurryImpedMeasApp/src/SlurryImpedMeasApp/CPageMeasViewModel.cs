@@ -239,8 +239,7 @@ namespace SlurryImpedMeasApp
                 return;
             }
             m_ctrlMeas.SetMonConnectErrMsgDelegate(DispConnectErr);
-            AddMonConnectLcr();
-            m_ctrlMeas.SetReConnect();
+            RestartMonConnectLcr();
             m_isInit = true;
         }
 
@@ -271,9 +270,7 @@ namespace SlurryImpedMeasApp
                 return;
             }
             m_wlog.LogInf("Switch LCR meter connection. (" + comm.CommunicationType + ")");
-            m_ctrlMeas.DelMonConnect(E_DEVTYP_NO.DNO_LCR_MET);
-            AddMonConnectLcr();
-            m_ctrlMeas.SetReConnect();
+            RestartMonConnectLcr();
         }
 
         /// <summary>
@@ -298,12 +295,14 @@ namespace SlurryImpedMeasApp
         }
 
         /// <summary>
-        /// LCRメータを接続監視に登録する (通信設定は App の通信設定)
+        /// LCRメータを接続監視に登録しなおして接続を始める (通信設定は App の通信設定)
         /// </summary>
-        private void AddMonConnectLcr()
+        private void RestartMonConnectLcr()
         {
             var comm = App.CommunicationSettingsData.Lcr;
+            m_ctrlMeas.DelMonConnect(E_DEVTYP_NO.DNO_LCR_MET);
             m_ctrlMeas.AddMonConnect(E_DEVTYP_NO.DNO_LCR_MET, UpdateDevStatLCR, comm.CommunicationType, comm.Lan, InputData.DevInfoIM);
+            m_ctrlMeas.SetReConnect();
         }
 
         /// <summary>
@@ -326,9 +325,7 @@ namespace SlurryImpedMeasApp
         private CConnScreenInfo RetryConnectLcr()
         {
             m_wlog.LogInf("Retry connect LCR meter.");
-            m_ctrlMeas.DelMonConnect(E_DEVTYP_NO.DNO_LCR_MET);
-            AddMonConnectLcr();
-            m_ctrlMeas.SetReConnect();
+            RestartMonConnectLcr();
 
             Stopwatch sw = Stopwatch.StartNew();
             while (m_ctrlMeas.CheckConnecting() && sw.ElapsedMilliseconds < WAIT_RECONNECT_TIMEOUT_MS)
@@ -547,20 +544,18 @@ namespace SlurryImpedMeasApp
                 EnableStartMeas = false;
                 m_wlog.LogInf("Start measurement. (" + m_measCsvName + ")");
 
-                if (!m_ctrlMeas.StartMeasMode(this, new DataMeasCondition()))
+                if (m_ctrlMeas.StartMeasMode(this, new DataMeasCondition()))
                 {
-                    IsMeasing = false;
-                    EnableStartMeas = DeviceStatInfo.EnableMeasStart(InputData.ModeInfo.MeasMode);
-                    CMessageBox.ShowErrorMessage(CGMsgId.ERR_MEAS_START, m_wlog);
+                    return;
                 }
             }
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                IsMeasing = false;
-                EnableStartMeas = DeviceStatInfo.EnableMeasStart(InputData.ModeInfo.MeasMode);
-                CMessageBox.ShowErrorMessage(CGMsgId.ERR_MEAS_START, m_wlog);
             }
+            IsMeasing = false;
+            EnableStartMeas = DeviceStatInfo.EnableMeasStart(InputData.ModeInfo.MeasMode);
+            CMessageBox.ShowErrorMessage(CGMsgId.ERR_MEAS_START, m_wlog);
         }
 
         /// <summary>

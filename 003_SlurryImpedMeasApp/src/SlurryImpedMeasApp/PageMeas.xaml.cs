@@ -664,7 +664,7 @@ namespace SlurryImpedMeasApp
             // ライセンスチェック
             if (!CGFunc.CheckLicense(out E_LICENSE_ERR errCode))
             {
-                m_wlog.LogErr($"Failed activate license.(${errCode})");
+                m_wlog.LogErr($"Failed activate license.({errCode})");
                 return false;
             }
             return true;
