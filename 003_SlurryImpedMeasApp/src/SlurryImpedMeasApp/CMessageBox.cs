@@ -21,15 +21,9 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// エラーメッセージ
         /// </summary>
-        public static MessageBoxResult ShowErrorMessage(string code)
-        {
-            return Show(GetText(code), Caption(CAPTION_ERROR, code), MessageBoxButton.OK, MessageBoxImage.Error);
-        }
-
-        /// <summary>
-        /// エラーメッセージ (表示する文言をログにも出力する)
-        /// </summary>
-        public static MessageBoxResult ShowErrorMessage(string code, CLocalLogWrapper wlog)
+        /// <param name="code">メッセージID</param>
+        /// <param name="wlog">文言を出力するログ (null:出力しない)</param>
+        public static MessageBoxResult ShowErrorMessage(string code, CLocalLogWrapper wlog = null)
         {
             string text = GetText(code);
             wlog?.LogErr("[" + code + "] " + text);
