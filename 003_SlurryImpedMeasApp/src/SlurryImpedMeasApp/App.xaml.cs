@@ -273,7 +273,6 @@ namespace SlurryImpedMeasApp
         {
             LcrTypeDefault = new DataLcrType();
             LcrTypeDefault.ReadXml(Path.Combine(CGDefine.AppBinDirectory, CGDefine.SPEC_DIRECTORY_NAME, LCR_TYPE_DEFAULT_FILE_NAME));
-            LcrTypeInfos = new ObservableCollection<DataLcrType>();
 
             string dir = Path.Combine(CGDefine.AppBinDirectory, CGDefine.METER_TYPE_FILE_DIR);
             if (!Directory.Exists(dir))
