@@ -30,6 +30,8 @@ namespace SlurryImpedMeasApp
             try
             {
                 m_wlog.LogOpe("Click [OK].");
+                // An empty Port field binds null: keep the stored port, as for text that is not a number
+                m_data.Lcr.Lan.PortNo = m_data.Lcr.Lan.PortNo ?? App.CommunicationSettingsData.Lcr.Lan.PortNo;
                 App.CommunicationSettingsData.Copy(m_data);
                 string path = CGFunc.GetSettingXmlFilePath(E_SCREEN_TYPE.COMM_SETTING);
                 if (!App.CommunicationSettingsData.WriteXml(path))
