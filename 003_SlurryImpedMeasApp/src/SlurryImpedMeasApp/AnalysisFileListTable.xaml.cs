@@ -22,6 +22,15 @@ namespace SlurryImpedMeasApp
             set { columnExport.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
         }
 
+        /// <summary>
+        /// Shows or hides the chart button column (shown at first; only the Analysis page handles it).
+        /// </summary>
+        public bool IsVisibleChartButton
+        {
+            get { return columnChart.Visibility == Visibility.Visible; }
+            set { columnChart.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
+        }
+
         public AnalysisFileListTable()
         {
             InitializeComponent();
