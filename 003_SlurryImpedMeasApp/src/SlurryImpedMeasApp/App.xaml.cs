@@ -267,7 +267,7 @@ namespace SlurryImpedMeasApp
 
         /// <summary>
         /// LCRタイプを MeterTypes フォルダの XML ファイルから読み込む
-        /// (既定のLCRタイプは Spec フォルダのファイル: どのタイプの SearchKey にも当たらない機器、ダミー機器が使う)
+        /// (既定のLCRタイプは Spec フォルダのファイル: どのタイプの SearchKey にも当たらない機器が使う)
         /// </summary>
         private static void LoadLcrTypes()
         {
