@@ -93,4 +93,28 @@ public class PreprocTests
             Assert.Equal(-r(i) / 2, calcData.XSets.SGPoints[i], 1e-6);
         }
     }
+
+    [Fact]
+    public void SmoothingFarAlongAFewThousandPointSweepKeepsTheFivePointWeights()
+    {
+        // The windows at large sample indices smooth noisy data like those at the start:
+        // (-3, 12, 17, 12, -3) / 35, the weights of a cubic fitted to five points.
+        int n = 4000;
+        var noise = new Random(2);
+        var input = new DataInput
+        {
+            F = Enumerable.Range(0, n).Select(i => Math.Pow(10, i / 500.0)).ToArray(),
+            R = Enumerable.Range(0, n).Select(i => 500 + 10 * noise.NextDouble()).ToArray(),
+            X = Enumerable.Range(0, n).Select(i => -100 - 10 * noise.NextDouble()).ToArray(),
+        };
+
+        Preproc.PreExecute(input, out _, out var calcData);
+
+        var r = input.R;
+        for (int i = 2; i < n - 2; i++)
+        {
+            double weighted = (-3 * r[i - 2] + 12 * r[i - 1] + 17 * r[i] + 12 * r[i + 1] - 3 * r[i + 2]) / 35;
+            Assert.Equal(weighted, calcData.RSets.SGPoints[i], 1e-9);
+        }
+    }
 }

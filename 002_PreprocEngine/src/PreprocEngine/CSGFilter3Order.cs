@@ -76,8 +76,9 @@ namespace PreprocEngine
         /// <returns>平滑化処理結果</returns>
         private static double[] ProcessCore(int sidePointCount, double[] srcPoints, out double[] coeff0s, out double[] coeff1s, out double[] coeff2s, out double[] coeff3s)
         {
-            // Uses absolute sample indices 0..n-1 as x, so each window's cubic is evaluated at
-            // absolute positions, not at positions relative to the window.
+            // Uses sample indices 0..n-1 as x. Each window is fitted in the offset from its centre
+            // (powers of large absolute indices make the fit ill-conditioned); the coefficients it
+            // hands out are the same cubic in the absolute index.
             var x = Enumerable.Range(0, srcPoints.Length).Select(i => (double)i).ToArray();
             coeff0s = new double[srcPoints.Length];
             coeff1s = new double[srcPoints.Length];
@@ -92,6 +93,9 @@ namespace PreprocEngine
             var _2y = 0.0;
             var _2z = 0.0;
             var _2q = 0.0;
+            // The first and last windows' cubics in the offset from their centres.
+            var first = new double[4];
+            var last = new double[4];
             // Only points with a full window of 2*sidePointCount+1 samples are fitted, e.g.
             // sidePointCount 2 gives 5-point windows. If Length is 2*sidePointCount or less, no
             // window is fitted here.
@@ -105,20 +109,20 @@ namespace PreprocEngine
                 var y2 = new double[count];
                 Array.Copy(x,start,x2,0,count);
                 Array.Copy(srcPoints,start,y2,0,count);
+                for (int k = 0; k < count; k++) x2[k] -= x[i];
 
                 var b0 = 0.0;
                 var b1 = 0.0;
                 var b2 = 0.0;
                 var b3 = 0.0;
                 CalculateCoefficients(x2, y2, out b0, out b1, out b2, out b3);
-                // Horner form of b0 + b1·x + b2·x² + b3·x³, evaluated at the window centre.
-                var dstPoint = 
-                    b0 + 
-                    x[i] * (b1 + x[i] * (b2 + x[i] * b3));
+                // The centred cubic at the window centre is its constant term.
+                var dstPoint = b0;
 
-                coeff0s[i] = b0;
-                coeff1s[i] = b1;
-                coeff2s[i] = b2;
+                // b0 + b1·t + b2·t² + b3·t³ with t = x - x[i], expanded in powers of x.
+                coeff0s[i] = b0 - x[i] * (b1 - x[i] * (b2 - x[i] * b3));
+                coeff1s[i] = b1 - x[i] * (2 * b2 - 3 * x[i] * b3);
+                coeff2s[i] = b2 - 3 * x[i] * b3;
                 coeff3s[i] = b3;
                 dstPoints[i] = dstPoint;
 
@@ -129,6 +133,7 @@ namespace PreprocEngine
                     _y = coeff1s[i];
                     _z = coeff2s[i];
                     _q = coeff3s[i];
+                    first = new[] { b0, b1, b2, b3 };
                 }
                 // Keeps the last window's coefficients for the trailing edge.
                 if (i==srcPoints.Length - sidePointCount - 1){
@@ -136,6 +141,7 @@ namespace PreprocEngine
                     _2y = coeff1s[i];
                     _2z = coeff2s[i];
                     _2q = coeff3s[i];
+                    last = new[] { b0, b1, b2, b3 };
                 }
             }
             // Points with no full window reuse the first fitted cubic; with sidePointCount 2,
@@ -143,7 +149,8 @@ namespace PreprocEngine
             // zero, and if Length < sidePointCount, x[i] is out of range and the call ends as
             // ERR_OTHER.
             for (int i = 0; i < sidePointCount; i++){
-                var dstPoint = _x + x[i] * (_y + x[i] * (_z+ x[i] * _q));
+                var t = x[i] - sidePointCount;
+                var dstPoint = first[0] + t * (first[1] + t * (first[2] + t * first[3]));
                 coeff0s[i] = _x;
                 coeff1s[i] = _y;
                 coeff2s[i] = _z;
@@ -152,7 +159,8 @@ namespace PreprocEngine
             }
             // The trailing points reuse the last fitted cubic in the same way.
             for (int i = srcPoints.Length - sidePointCount; i <  srcPoints.Length; i++){
-                var dstPoint = _2x + x[i] * (_2y + x[i] * (_2z + x[i] * _2q));;
+                var t = x[i] - (srcPoints.Length - sidePointCount - 1);
+                var dstPoint = last[0] + t * (last[1] + t * (last[2] + t * last[3]));
                 coeff0s[i] = _2x;
                 coeff1s[i] = _2y;
                 coeff2s[i] = _2z;
@@ -187,9 +195,8 @@ namespace PreprocEngine
                 });
 
             Vector<double> Y = Vector<double>.Build.DenseOfArray(y);
-            // Least-squares fit by QR decomposition (normal equations in the absolute index fail
-            // from a few hundred points on); the result holds the coefficients in order from
-            // constant to cubic.
+            // Least-squares fit by QR decomposition; the result holds the coefficients in order
+            // from constant to cubic.
             var result = (Vector<double>)MultipleRegression.QR(X, Y);
             coeff0 = result[0];
             coeff1 = result[1];
