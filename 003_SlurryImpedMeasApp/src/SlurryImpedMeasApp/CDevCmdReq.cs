@@ -36,9 +36,10 @@ namespace SlurryImpedMeasApp
                 //Setting information acquisition process
                 bool isSuccess = RequestSettings();
 
-                // When lcr.RequestSettings returns null, m_reqDevInfo becomes null and this line
-                // throws a NullReferenceException.
-                m_reqDevInfo.IsSuccess = isSuccess;
+                if (m_reqDevInfo != null)
+                {
+                    m_reqDevInfo.IsSuccess = isSuccess;
+                }
                 //Output post-processing
                 if (m_commandInfo != null)
                 {
