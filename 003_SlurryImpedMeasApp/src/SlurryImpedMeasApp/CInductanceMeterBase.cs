@@ -264,9 +264,8 @@ namespace SlurryImpedMeasApp
                 else
                 {
                     LogErrOnlyNew(string.Format("Found device response failed. ({0}, res:{1})", Name, port.QueryReuslt));
+                    return false;
                 }
-                // Any non-empty *IDN? reply counts as a match even without the key string; the
-                // mismatch is only logged, so callers see true for any responding port.
                 return true;
             }
             catch (Exception e)
