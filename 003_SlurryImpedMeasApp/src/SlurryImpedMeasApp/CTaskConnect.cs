@@ -301,6 +301,10 @@ namespace SlurryImpedMeasApp
                 // This call takes m_lock again on the same thread. That is allowed because the
                 // lock is reentrant.
                 curMode = GetConnOpeMode();
+                if (curMode == E_TASKCONN_MODE.IDLE)
+                {
+                    return;
+                }
                 if (IsTryConnectMode(curMode))
                 {
                     // 機器接続
