@@ -1741,12 +1741,13 @@ namespace SlurryImpedMeasApp
         /// <returns>成否</returns>
         private DataLcrMoni.E_CVLIMITER_ERR CheckCVLimiter(double v)
         {
-            // The check uses ManualVoltage even when the level was set to AUTO, and is skipped
-            // only for constant-current mode or before SetParam has stored a level.
-            if(m_curMeasLevel != null && m_curMeasLevel.ManualSignalMode != E_LCR_SIGNAL_MODE.CC)
+            // The check uses the voltage and mode of the level set (AUTO or MANUAL), and is
+            // skipped only for constant-current mode or before SetParam has stored a level.
+            var isAuto = m_curMeasLevel != null && m_curMeasLevel.MeasLevel == E_MEAS_LEVEL.AUTO;
+            if(m_curMeasLevel != null && (isAuto ? m_curMeasLevel.AutoSignalMode : m_curMeasLevel.ManualSignalMode) != E_LCR_SIGNAL_MODE.CC)
             {
                 // 設定値閾値
-                var threshV = m_curMeasLevel.ManualVoltage * CV_LIMITTER_THRESH_RATE / 100.0;
+                var threshV = (isAuto ? m_curMeasLevel.AutoVoltage : m_curMeasLevel.ManualVoltage) * CV_LIMITTER_THRESH_RATE / 100.0;
                 if (v < threshV)
                 {
                     return DataLcrMoni.E_CVLIMITER_ERR.ERROR;
