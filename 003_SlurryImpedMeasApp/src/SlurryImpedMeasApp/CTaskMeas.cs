@@ -889,6 +889,8 @@ namespace SlurryImpedMeasApp
             catch (Exception e)
             {
                 m_wlog.LogErr(e);
+                m_meas_errcode = E_MEAS_ERR.INTERNAL;
+                IsInternalStop = true;
                 return false;
             }
         }
