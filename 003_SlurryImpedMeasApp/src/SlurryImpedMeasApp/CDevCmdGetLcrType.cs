@@ -75,8 +75,9 @@ namespace SlurryImpedMeasApp
                 //Initialize the execution command data storage instance
                 m_cmdData.IsSuccess = false;
                 // Clearing the previous result first ensures a failed run never hands the last
-                // successful Lcr_Type to PostProc or Output.
+                // successful Lcr_Type or connection info to PostProc or Output.
                 m_cmdData.LcrType = null;
+                m_cmdData.ConnInfo = null;
 
                 // Get Lcr_Type
                 DataLcrType dataLcrType = Request();
@@ -85,8 +86,6 @@ namespace SlurryImpedMeasApp
                 {
                     m_cmdData.IsSuccess = true;
                     m_cmdData.LcrType = dataLcrType;
-                    // ConnInfo is only replaced on success, so after a failure it still holds the
-                    // value from the last successful run.
                     m_cmdData.ConnInfo = new CConnScreenInfo()
                     {
                         IsConect = dataLcrType != null,
