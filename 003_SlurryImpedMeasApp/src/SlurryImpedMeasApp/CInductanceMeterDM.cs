@@ -398,10 +398,10 @@ namespace SlurryImpedMeasApp
 
             TimeSpan deltaTime = DateTime.Now - m_calibStartTime;
 
-            // 3秒待ったら成功
+            // 3秒待ったら成功(中止後は失敗)
             if (CALIB_TIME_MS <= deltaTime.TotalMilliseconds)
             {
-                m_isCalibSuccess = true;
+                m_isCalibSuccess = !this.IsCancelCalibration;
                 return true;
             }
             return false;
