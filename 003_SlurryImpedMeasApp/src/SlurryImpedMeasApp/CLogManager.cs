@@ -187,7 +187,7 @@ namespace SlurryImpedMeasApp
             m_listLogWriterClient.Add(writer);
         }
 
-        private async void ProcTask()
+        private void ProcTask()
         {
             // The flag is set inside the task itself, so Terminate has an effect only after the
             // task has started running.
@@ -203,7 +203,7 @@ namespace SlurryImpedMeasApp
                     // hour act.
                     DeleteLog();
 
-                    await Task.Delay(m_logSaveInterval);
+                    System.Threading.Thread.Sleep(m_logSaveInterval);
 
                 }
                 catch (Exception ex)
