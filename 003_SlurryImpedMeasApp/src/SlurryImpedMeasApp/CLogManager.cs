@@ -132,6 +132,7 @@ namespace SlurryImpedMeasApp
                     return false;
                 }
                 // The task is created unstarted, so it runs only once setup has succeeded.
+                m_flagTaskLive = true;
                 m_taskLogSave.Start();
             }
             catch (Exception ex)
@@ -189,10 +190,6 @@ namespace SlurryImpedMeasApp
 
         private void ProcTask()
         {
-            // The flag is set inside the task itself, so Terminate has an effect only after the
-            // task has started running.
-            m_flagTaskLive = true;
-
             while (m_flagTaskLive)
             {
                 try
