@@ -406,6 +406,7 @@ namespace SlurryImpedMeasApp
                 m_isInitMeas = false;
                 m_meas_errcode = E_MEAS_ERR.SUCCESS;
                 m_measRepeatCount = 0;
+                m_outputLcr = null;
 
                 // Copied on every start, so a SetMeas between runs takes effect on the next start.
                 m_measRepetitionWaitMs = m_measParam.RepetitionWaitMs;
