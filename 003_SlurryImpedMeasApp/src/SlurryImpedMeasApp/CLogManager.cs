@@ -132,6 +132,7 @@ namespace SlurryImpedMeasApp
                     return false;
                 }
                 // The task is created unstarted, so it runs only once setup has succeeded.
+                m_flagTaskLive = true;
                 m_taskLogSave.Start();
             }
             catch (Exception ex)
@@ -187,12 +188,8 @@ namespace SlurryImpedMeasApp
             m_listLogWriterClient.Add(writer);
         }
 
-        private async void ProcTask()
+        private void ProcTask()
         {
-            // The flag is set inside the task itself, so Terminate has an effect only after the
-            // task has started running.
-            m_flagTaskLive = true;
-
             while (m_flagTaskLive)
             {
                 try
@@ -203,7 +200,7 @@ namespace SlurryImpedMeasApp
                     // hour act.
                     DeleteLog();
 
-                    await Task.Delay(m_logSaveInterval);
+                    System.Threading.Thread.Sleep(m_logSaveInterval);
 
                 }
                 catch (Exception ex)

@@ -406,6 +406,7 @@ namespace SlurryImpedMeasApp
                 m_isInitMeas = false;
                 m_meas_errcode = E_MEAS_ERR.SUCCESS;
                 m_measRepeatCount = 0;
+                m_outputLcr = null;
 
                 // Copied on every start, so a SetMeas between runs takes effect on the next start.
                 m_measRepetitionWaitMs = m_measParam.RepetitionWaitMs;
@@ -889,6 +890,8 @@ namespace SlurryImpedMeasApp
             catch (Exception e)
             {
                 m_wlog.LogErr(e);
+                m_meas_errcode = E_MEAS_ERR.INTERNAL;
+                IsInternalStop = true;
                 return false;
             }
         }
