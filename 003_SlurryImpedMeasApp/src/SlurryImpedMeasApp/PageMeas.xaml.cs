@@ -149,28 +149,37 @@ namespace SlurryImpedMeasApp
                 // dialogs inside this task goes through Dispatcher.Invoke.
                 Task.Run(() =>
                 {
-                    // LCR 接続機種チェック（ON時）
-                    if (!m_viewModel.CheckConnectLcrFreqRange(out bool isRetryConnectLcrFail))
+                    try
                     {
-                        if (!isRetryConnectLcrFail)
+                        // LCR 接続機種チェック（ON時）
+                        if (!m_viewModel.CheckConnectLcrFreqRange(out bool isRetryConnectLcrFail))
                         {
-                            Application.Current.Dispatcher.Invoke(() => m_viewModel.EnableStartMeas = true);
-                        }
-                        return;
-                    }
-
-                    // 測定結果ファイルパスの取得
-                    Application.Current.Dispatcher.Invoke(() =>
-                    {
-                        // 測定結果ファイルが選択されていない場合には測定開始させない
-                        if (!SetMeasResultCsv(out m_measCsvPath))
-                        {
-                            m_viewModel.EnableStartMeas = true;
+                            if (!isRetryConnectLcrFail)
+                            {
+                                Application.Current.Dispatcher.Invoke(() => m_viewModel.EnableStartMeas = true);
+                            }
                             return;
                         }
-                        // ビューモデル 数値測定処理
-                        m_viewModel.StartMeas();
-                    });
+
+                        // 測定結果ファイルパスの取得
+                        Application.Current.Dispatcher.Invoke(() =>
+                        {
+                            // 測定結果ファイルが選択されていない場合には測定開始させない
+                            if (!SetMeasResultCsv(out m_measCsvPath))
+                            {
+                                m_viewModel.EnableStartMeas = true;
+                                return;
+                            }
+                            // ビューモデル 数値測定処理
+                            m_viewModel.StartMeas();
+                        });
+                    }
+                    catch (Exception ex)
+                    {
+                        m_wlog.LogErr(ex);
+                        CMessageBox.ShowErrorMessageLowLevel(ex.Message);
+                        Application.Current.Dispatcher.Invoke(() => m_viewModel.EnableStartMeas = true);
+                    }
                 });
             }
             catch (Exception ex)
