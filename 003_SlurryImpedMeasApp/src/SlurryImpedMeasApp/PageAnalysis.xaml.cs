@@ -204,7 +204,7 @@ namespace SlurryImpedMeasApp
                 m_vm.LoadingMeasFile = true;
 
                 // Files are added on a worker thread; an exception stops the loop, so files after
-                // the failing one are not added, and the error is only logged.
+                // the failing one are not added, and the error is logged and shown.
                 Task.Run(() =>
                 {
                     try
@@ -218,6 +218,7 @@ namespace SlurryImpedMeasApp
                     catch (Exception ex)
                     {
                         m_wlog.LogErr(ex);
+                        CMessageBox.ShowErrorMessage("ERR000-001");
                     }
                     finally
                     {
@@ -300,8 +301,8 @@ namespace SlurryImpedMeasApp
                     //追加中はファイル選択不可にする
                     m_vm.LoadingMeasFile = true;
 
-                    // Same background add as the file dialog: only logging on failure, and the
-                    // flag is reset on the UI thread.
+                    // Same background add as the file dialog: logging and a message on failure,
+                    // and the flag is reset on the UI thread.
                     Task.Run(() =>
                     {
                         try
@@ -314,6 +315,7 @@ namespace SlurryImpedMeasApp
                         catch (Exception ex)
                         {
                             m_wlog.LogErr(ex);
+                            CMessageBox.ShowErrorMessageAsync("ERR000-001");
                         }
                         finally
                         {
