@@ -893,6 +893,7 @@ namespace SlurryImpedMeasApp
 			{
 				model.Axes[1].Minimum = double.NaN;
 				model.Axes[1].Maximum = double.NaN;
+				model.Axes[1].Reset();
 			}
 			if (rangeY != null)
 			{
@@ -909,6 +910,7 @@ namespace SlurryImpedMeasApp
 					{
 						model.Axes[0].Minimum = double.NaN;
 						model.Axes[0].Maximum = double.NaN;
+						model.Axes[0].Reset();
 					}
 				}
 				else
@@ -922,6 +924,7 @@ namespace SlurryImpedMeasApp
 			{
 				model.Axes[0].Minimum = double.NaN;
 				model.Axes[0].Maximum = double.NaN;
+				model.Axes[0].Reset();
 			}
 			// Replaces any formatter already on the axis. Passing false leaves the existing
 			// formatter as it is.
