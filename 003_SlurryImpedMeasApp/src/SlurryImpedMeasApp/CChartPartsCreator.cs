@@ -540,9 +540,7 @@ namespace SlurryImpedMeasApp
 				{
 					Title = title,
 					MarkerType = MarkerType.Circle,
-					ErrorBarStopWidth = barStopWidth,
-					MarkerFill = OxyColor.Parse(fillColor),
-					ErrorBarColor = OxyColor.Parse(fillColor)
+					ErrorBarStopWidth = barStopWidth
 				};
 				if (0 <= fillColorNo && fillColorNo < DEF_SERI_MARKER_COLOR_LIST.Count)
 				{
