@@ -799,13 +799,20 @@ namespace SlurryImpedMeasApp
 		}
 
 		/// <summary>
-		/// Every series is cast to ScatterSeries, so an error series in the model throws here.
+		/// Clears the points of every scatter and error series in the model.
 		/// </summary>
 		public void ClearPlots()
 		{
 			foreach (Series series in TargetModel.Series)
 			{
-				((ScatterSeries)series).Points.Clear();
+				if (series is ScatterErrorSeries scatterErrorSeries)
+				{
+					scatterErrorSeries.Points.Clear();
+				}
+				else
+				{
+					((ScatterSeries)series).Points.Clear();
+				}
 			}
 		}
 
