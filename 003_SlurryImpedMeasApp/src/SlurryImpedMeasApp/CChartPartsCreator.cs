@@ -992,8 +992,8 @@ namespace SlurryImpedMeasApp
 		}
 
 		/// <summary>
-		/// False for a null model or an out-of-range index. The cast throws InvalidCastException
-		/// when the slot holds a series that is not a ScatterSeries, such as a ScatterErrorSeries.
+		/// False for a null model, an out-of-range index, or a slot that holds a series that is not
+		/// a ScatterSeries, such as a ScatterErrorSeries.
 		/// </summary>
 		private bool TryGetSeries(int seriIdx, out ScatterSeries seri)
 		{
@@ -1006,8 +1006,8 @@ namespace SlurryImpedMeasApp
 			{
 				return false;
 			}
-			seri = (ScatterSeries)TargetModel.Series[seriIdx];
-			return true;
+			seri = TargetModel.Series[seriIdx] as ScatterSeries;
+			return seri != null;
 		}
 	}
 }
