@@ -837,10 +837,10 @@ namespace SlurryImpedMeasApp
 			{
 				return;
 			}
-			// The ratio is taken from TargetModel's plot area, not from the model argument.
+			// The ratio is taken from the plot area of the model being fitted.
 			// Example: a 400x200 area gives 2.0; X 0..10 against Y 0..10 gives a data ratio of
 			// 1.0, so the else branch widens X.
-			OxyRect plotArea = TargetModel.PlotArea;
+			OxyRect plotArea = model.PlotArea;
 			double num = plotArea.Height;
 			double num2 = plotArea.Width / num;
 			double num3 = rangeX.Max - rangeX.Min;
