@@ -38,11 +38,16 @@ namespace SlurryImpedMeasApp
             rtb.Render(dv);
             // Frozen before being passed to the clipboard.
             rtb.Freeze();
-            Clipboard.Clear();
-            Clipboard.SetImage(rtb);
-            
-            captureTarget.LayoutTransform = trans;
-            captureTarget.UpdateLayout();
+            try
+            {
+                Clipboard.Clear();
+                Clipboard.SetImage(rtb);
+            }
+            finally
+            {
+                captureTarget.LayoutTransform = trans;
+                captureTarget.UpdateLayout();
+            }
         }
 
 
