@@ -40,6 +40,7 @@ namespace SlurryImpedMeasApp
         private WindowState m_stateBeforeMinimized;
 
         private bool m_isTaskExit = false;
+        private bool m_isTaskExiting = false;
 
 
         public MainWindow()
@@ -266,6 +267,13 @@ namespace SlurryImpedMeasApp
                 //  final time             : 自身にキャンセル受付/破棄
                 if (m_isTaskExit == false)
                 {
+                    // A close requested while the tasks are still being stopped is dropped.
+                    if (m_isTaskExiting)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+
                     // 終了確認
                     if (m_vm.CheckExit() == false)
                     {
@@ -281,6 +289,7 @@ namespace SlurryImpedMeasApp
                     // Closing runs twice. This first pass cancels, stops the tasks on a worker
                     // thread and closes again later. The final pass (m_isTaskExit true) releases
                     // pages and saves settings.
+                    m_isTaskExiting = true;
                     Task.Run(() => EndTasksAndCloseWindow());
                     return;
                 }
