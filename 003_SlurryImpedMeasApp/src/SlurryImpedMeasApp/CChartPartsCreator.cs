@@ -540,9 +540,7 @@ namespace SlurryImpedMeasApp
 				{
 					Title = title,
 					MarkerType = MarkerType.Circle,
-					ErrorBarStopWidth = barStopWidth,
-					MarkerFill = OxyColor.Parse(fillColor),
-					ErrorBarColor = OxyColor.Parse(fillColor)
+					ErrorBarStopWidth = barStopWidth
 				};
 				if (0 <= fillColorNo && fillColorNo < DEF_SERI_MARKER_COLOR_LIST.Count)
 				{
@@ -801,13 +799,20 @@ namespace SlurryImpedMeasApp
 		}
 
 		/// <summary>
-		/// Every series is cast to ScatterSeries, so an error series in the model throws here.
+		/// Clears the points of every scatter and error series in the model.
 		/// </summary>
 		public void ClearPlots()
 		{
 			foreach (Series series in TargetModel.Series)
 			{
-				((ScatterSeries)series).Points.Clear();
+				if (series is ScatterErrorSeries scatterErrorSeries)
+				{
+					scatterErrorSeries.Points.Clear();
+				}
+				else
+				{
+					((ScatterSeries)series).Points.Clear();
+				}
 			}
 		}
 
@@ -832,10 +837,10 @@ namespace SlurryImpedMeasApp
 			{
 				return;
 			}
-			// The ratio is taken from TargetModel's plot area, not from the model argument.
+			// The ratio is taken from the plot area of the model being fitted.
 			// Example: a 400x200 area gives 2.0; X 0..10 against Y 0..10 gives a data ratio of
 			// 1.0, so the else branch widens X.
-			OxyRect plotArea = TargetModel.PlotArea;
+			OxyRect plotArea = model.PlotArea;
 			double num = plotArea.Height;
 			double num2 = plotArea.Width / num;
 			double num3 = rangeX.Max - rangeX.Min;
@@ -893,6 +898,7 @@ namespace SlurryImpedMeasApp
 			{
 				model.Axes[1].Minimum = double.NaN;
 				model.Axes[1].Maximum = double.NaN;
+				model.Axes[1].Reset();
 			}
 			if (rangeY != null)
 			{
@@ -909,6 +915,7 @@ namespace SlurryImpedMeasApp
 					{
 						model.Axes[0].Minimum = double.NaN;
 						model.Axes[0].Maximum = double.NaN;
+						model.Axes[0].Reset();
 					}
 				}
 				else
@@ -922,6 +929,7 @@ namespace SlurryImpedMeasApp
 			{
 				model.Axes[0].Minimum = double.NaN;
 				model.Axes[0].Maximum = double.NaN;
+				model.Axes[0].Reset();
 			}
 			// Replaces any formatter already on the axis. Passing false leaves the existing
 			// formatter as it is.
@@ -984,8 +992,8 @@ namespace SlurryImpedMeasApp
 		}
 
 		/// <summary>
-		/// False for a null model or an out-of-range index. The cast throws InvalidCastException
-		/// when the slot holds a series that is not a ScatterSeries, such as a ScatterErrorSeries.
+		/// False for a null model, an out-of-range index, or a slot that holds a series that is not
+		/// a ScatterSeries, such as a ScatterErrorSeries.
 		/// </summary>
 		private bool TryGetSeries(int seriIdx, out ScatterSeries seri)
 		{
@@ -998,8 +1006,8 @@ namespace SlurryImpedMeasApp
 			{
 				return false;
 			}
-			seri = (ScatterSeries)TargetModel.Series[seriIdx];
-			return true;
+			seri = TargetModel.Series[seriIdx] as ScatterSeries;
+			return seri != null;
 		}
 	}
 }
