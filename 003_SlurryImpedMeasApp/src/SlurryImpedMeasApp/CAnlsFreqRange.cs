@@ -181,9 +181,7 @@ namespace SlurryImpedMeasApp
                 //リアクタンスが最大値となる点を取得する。
                 var ret = Enumerable.Where(Enumerable.Select(filtedMedianX, (xs, index) => new { xs = Math.Abs(xs), index })
                     , item => inData.F[item.index] >= fs && Math.Abs(item.xs) == maxOfX).First();
-                // The doubling uses the unfiltered reactance at the peak index, while the search
-                // below compares against filtered values.
-                var offsetFreq = Math.Abs(inData.X[ret.index]) * 2; // ハーフパワーを想定し2倍する
+                var offsetFreq = Math.Abs(filtedMedianX[ret.index]) * 2; // ハーフパワーを想定し2倍する
 
                 double diff = Double.MaxValue;
                 int index = 0;
