@@ -27,14 +27,15 @@ namespace SlurryImpedMeasApp
                 var orgStart = sett.SweepSettings.StartFrequency.Value;
                 var orgStop = sett.SweepSettings.StopFrequency.Value;
                 // The limits are set before the values so each new value lands inside the target
-                // model's range. Both start and stop take the full target span, and any earlier
-                // sweep narrowing is dropped.
+                // model's range. A start or stop at the source model's limit, or one that lies
+                // wholly beyond the target span, takes the target's limit; a narrowed value is
+                // kept, clipped into the target range.
                 sett.SweepSettings.StartFrequency.MinValue = dstInfo.FreqMin.Value;
                 sett.SweepSettings.StopFrequency.MinValue = dstInfo.FreqMin.Value;
                 sett.SweepSettings.StartFrequency.MaxValue = dstInfo.FreqMax.Value;
                 sett.SweepSettings.StopFrequency.MaxValue = dstInfo.FreqMax.Value;
-                sett.SweepSettings.StartFrequency.Value = dstInfo.FreqMin.Value;
-                sett.SweepSettings.StopFrequency.Value = dstInfo.FreqMax.Value;
+                sett.SweepSettings.StartFrequency.Value = (orgStart == srcInfo.FreqMin.Value || dstInfo.FreqMax.Value <= orgStart) ? dstInfo.FreqMin.Value : orgStart;
+                sett.SweepSettings.StopFrequency.Value = (orgStop == srcInfo.FreqMax.Value || orgStop <= dstInfo.FreqMin.Value) ? dstInfo.FreqMax.Value : orgStop;
                 isConv |= (orgStart != sett.SweepSettings.StartFrequency.Value) ? true : false;
                 isConv |= (orgStop != sett.SweepSettings.StopFrequency.Value) ? true : false;
                 if (isConv)
