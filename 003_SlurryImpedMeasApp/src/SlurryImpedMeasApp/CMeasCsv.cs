@@ -524,8 +524,8 @@ namespace SlurryImpedMeasApp
             {
                 List<string[]> lines = new List<string[]>();
 
-                // Without a header nothing is written here, yet LoadHeader still expects a key row
-                // first; such files need the key row added by other means to load back.
+                // Without a header nothing is written here; the file starts with the record header
+                // row, as LoadHeader and CMeasCsvLoadManager read it.
                 if (withHeader == E_WITH_MEAS_CSV_HEADER.WITH_HEADER)
                 {
                     //ファイルキー、機器情報
@@ -757,17 +757,15 @@ namespace SlurryImpedMeasApp
             header = null;
             try
             {
-                // The file-key line, which is read even without the header, plus the 20 header
-                // lines read below, make 21 rows; this check runs for both header modes, so a
-                // headerless file also needs at least 21 rows or it is rejected here.
-                if (m_allRecords.Length < m_lineIdx + 21)
+                // The file-key line plus the 20 header lines read below make 21 rows. A
+                // headerless file starts with the record header row, so it is not checked here.
+                if (withHeader == E_WITH_MEAS_CSV_HEADER.WITH_HEADER && m_allRecords.Length < m_lineIdx + 21)
                 {
                     m_wlog.LogErr($"Too few lines on header of measurement csv. (line num:{m_allRecords.Length})", "LoadHeader");
                     return E_ERR_CD.ERR_LOAD_HEADER;
                 }
-                // The first row is always taken as the file-key row, even when withHeader is not
-                // WITH_HEADER, so every loadable file must start with the "#" key line.
-                string[] item = GetCsvLine();
+                // Only a file with the header starts with the "#" key line (see WriteHeader).
+                string[] item = (withHeader == E_WITH_MEAS_CSV_HEADER.WITH_HEADER) ? GetCsvLine() : null;
                 //ヘッダあり
                 string[] modelLine = null;
                 string[] snLine = null;
@@ -812,15 +810,18 @@ namespace SlurryImpedMeasApp
                 try
                 {
                     DataMeasCsvHeader newHeader = new DataMeasCsvHeader();
-                    string key = ParseStr(item, 0);
-                    // The key is written quoted with a leading "#"; the quotes are removed by
-                    // ParseStr and the "#" and surrounding spaces here, so "#SLURRY ..." compares
-                    // equal to FILE_KEY.
-                    key = key.Trim('#').Trim();
-                    if (key != FILE_KEY)
+                    if (withHeader == E_WITH_MEAS_CSV_HEADER.WITH_HEADER)
                     {
-                        m_wlog.LogErr("Not support file.(key: " + key + ")", "LoadHeader");
-                        return E_ERR_CD.ERR_LOAD_HEADER;
+                        string key = ParseStr(item, 0);
+                        // The key is written quoted with a leading "#"; the quotes are removed by
+                        // ParseStr and the "#" and surrounding spaces here, so "#SLURRY ..." compares
+                        // equal to FILE_KEY.
+                        key = key.Trim('#').Trim();
+                        if (key != FILE_KEY)
+                        {
+                            m_wlog.LogErr("Not support file.(key: " + key + ")", "LoadHeader");
+                            return E_ERR_CD.ERR_LOAD_HEADER;
+                        }
                     }
                     if (withHeader == E_WITH_MEAS_CSV_HEADER.WITH_HEADER)
                     {
