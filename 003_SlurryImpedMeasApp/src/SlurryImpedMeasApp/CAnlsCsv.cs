@@ -227,12 +227,11 @@ namespace SlurryImpedMeasApp
         /// <param name="fileName">ファイルパス</param>
         private void SetAndCreateSavePath(string fileName)
         {
-            // For a bare file name this returns an empty string. Directory.CreateDirectory then
-            // throws, and Save reports the exception as ERR_OTHER.
+            // For a bare file name this returns an empty string, and no folder is created.
             string saveFolderPath = Path.GetDirectoryName(fileName);
 
             // ファイル保存フォルダが無かったら新規に作成する
-            if (!Directory.Exists(saveFolderPath))
+            if (!string.IsNullOrEmpty(saveFolderPath) && !Directory.Exists(saveFolderPath))
             {
                 Directory.CreateDirectory(saveFolderPath);
             }

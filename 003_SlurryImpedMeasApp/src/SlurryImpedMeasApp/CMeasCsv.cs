@@ -509,7 +509,7 @@ namespace SlurryImpedMeasApp
             string dirName = Path.GetDirectoryName(fileName);
 
             //フォルダが存在しなかったら作る
-            if (!Directory.Exists(dirName))
+            if (!string.IsNullOrEmpty(dirName) && !Directory.Exists(dirName))
             {
                 Directory.CreateDirectory(dirName);
             }

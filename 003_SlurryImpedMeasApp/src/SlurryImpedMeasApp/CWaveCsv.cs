@@ -197,7 +197,7 @@ namespace SlurryImpedMeasApp
         /// <param name="fileName">保存先ファイルパス。</param>
         private void SetAndCreateSavePath(string fileName) {
       string savedir = Path.GetDirectoryName(fileName);
-      if (!Directory.Exists(savedir)) {
+      if (!string.IsNullOrEmpty(savedir) && !Directory.Exists(savedir)) {
         Directory.CreateDirectory(savedir);
       }
 
