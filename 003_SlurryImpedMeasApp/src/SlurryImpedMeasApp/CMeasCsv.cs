@@ -1000,9 +1000,8 @@ namespace SlurryImpedMeasApp
         /// <returns></returns>
         private string Quote(string str)
         {
-            // Embedded double quotes in str are not doubled, so a comment containing '"' is
-            // written as-is inside the quotes.
-            return "\"" + str + "\"";
+            // Embedded double quotes are doubled, which the csv reader turns back into one '"'.
+            return "\"" + str?.Replace("\"", "\"\"") + "\"";
         }
 
         /// <summary>
