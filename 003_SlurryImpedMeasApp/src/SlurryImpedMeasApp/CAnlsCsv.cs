@@ -506,7 +506,7 @@ namespace SlurryImpedMeasApp
                 if (!File.Exists(filePath))
                 {
                     m_wlog.LogErr("Not exist csv file. (" + filePath + ")");
-                    return E_ERR_CD.ERR_DATA_TYPE;
+                    return E_ERR_CD.ERR_LOAD_FILE;
                 }
 
                 // These are reset so that error messages refer to rows of this file only.
