@@ -590,7 +590,7 @@ namespace SlurryImpedMeasApp
                 string[] fields = GetCsvLine();
 
                 // ヘッダーとファイルのデータの項目数比較
-                if (fields.Count() != DATA_COLUM_NUM)
+                if (fields != null && fields.Count() != DATA_COLUM_NUM)
                 {
                     // 異なっていればエラー
                     m_wlog.LogErr("CSV file column number error.");
