@@ -98,10 +98,12 @@ namespace SlurryImpedMeasApp
                 var loaded = new DataImpedance();
 
                 // A repeat call with the same path, delimiter and separator reuses m_table without
-                // reading the file again, so changes made on disk in between are not seen.
-                if (IsNeedReload(fileName, settings.DelimiterType, settings.SeparatorType))
+                // reading the file again, so changes made on disk in between are not seen. A read
+                // that failed leaves no table, so the next call reads the file again.
+                if (IsNeedReload(fileName, settings.DelimiterType, settings.SeparatorType) || m_table == null)
                 {
                     m_filePath = fileName;
+                    m_table = null;
 
                     using (var csv = new CSwitchingCsv(fileName, "r", settings.DelimiterType, settings.SeparatorType))
                     {
