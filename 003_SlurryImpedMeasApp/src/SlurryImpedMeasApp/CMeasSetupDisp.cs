@@ -55,9 +55,18 @@ namespace SlurryImpedMeasApp
             string strLcr = "";
             string strLevel = "";
             {
-                // Every mode gets the sweep text here, whatever measMode was passed; the
-                // continuous and DC builders are not called from this method.
-                strMode = CreateStringSweep(setupData);
+                switch (measMode)
+                {
+                    case E_MEAS_MODE.AC_CONT:
+                        strMode = CreateStringCount(setupData);
+                        break;
+                    case E_MEAS_MODE.DC:
+                        strMode = CreateStringDC(setupData);
+                        break;
+                    default:
+                        strMode = CreateStringSweep(setupData);
+                        break;
+                }
                 strLcr = CreateStringLCR(setupData.LcrSettings, lcrTypeInfo);
                 strLevel = CreateStringLevel(setupData.MeasLevel);
             }
