@@ -166,12 +166,8 @@ namespace SlurryImpedMeasApp
         {
             this.MeasFiles.Copy(src.MeasFiles);
             this.AnlsSettings.Copy(src.AnlsSettings);
-            // Uses OR rather than assignment, so a run already flagged here stays flagged even
-            // when the source reports no analysis in progress.
-            IsAnalyzing |= src.IsAnalyzing;
-            // Same OR merge: pending re-analysis on either side keeps the flag set, and copying
-            // never clears it.
-            this.HasAnalysisRestData |= src.HasAnalysisRestData;
+            this.IsAnalyzing = src.IsAnalyzing;
+            this.HasAnalysisRestData = src.HasAnalysisRestData;
             this.AnalysisFileListTableViewModel.Copy(src.AnalysisFileListTableViewModel);
         }
 
