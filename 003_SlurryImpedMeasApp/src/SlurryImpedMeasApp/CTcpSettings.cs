@@ -72,9 +72,7 @@ namespace SlurryImpedMeasApp
         /// <returns>一致しない場合は、false</returns>
         public bool Compare(CTcpSettings target)
         {
-            // IPAddress does not overload ==, so this compares references: two separately parsed
-            // equal addresses compare unequal here unless they are the same object.
-            if ((IpAddress == target.IpAddress)
+            if (Equals(IpAddress, target.IpAddress)
              && (Port == target.Port) 
              && (ConnectTimeoutMs == target.ConnectTimeoutMs)
              && (SendTimeoutMs == target.SendTimeoutMs)
