@@ -416,7 +416,7 @@ namespace SlurryImpedMeasApp
                 return defaultCable;
             }
 
-            return cable;
+            return cable.Trim();
         }
     }
 }
