@@ -390,6 +390,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         public override void Initialize()
         {
+            this.CalibrationHistoryInit = "";
             this.CalibrationHistoryOpen = "";
             this.CalibrationHistoryShort = "";
             this.CalibrationHistoryLoadCell = "";
@@ -418,6 +419,7 @@ namespace SlurryImpedMeasApp
             //*** 目次の後ろから処理する(上書きされないようにするため) ****
 
             // 補正情報
+            this.CalibrationHistoryInit = src.CalibrationHistoryInit;
             this.CalibrationHistoryOpen = src.CalibrationHistoryOpen;
             this.CalibrationHistoryShort = src.CalibrationHistoryShort;
             this.CalibrationHistoryLoadCell = src.CalibrationHistoryLoadCell;
