@@ -227,12 +227,11 @@ namespace SlurryImpedMeasApp
         /// <param name="fileName">ファイルパス</param>
         private void SetAndCreateSavePath(string fileName)
         {
-            // For a bare file name this returns an empty string. Directory.CreateDirectory then
-            // throws, and Save reports the exception as ERR_OTHER.
+            // For a bare file name this returns an empty string, and no folder is created.
             string saveFolderPath = Path.GetDirectoryName(fileName);
 
             // ファイル保存フォルダが無かったら新規に作成する
-            if (!Directory.Exists(saveFolderPath))
+            if (!string.IsNullOrEmpty(saveFolderPath) && !Directory.Exists(saveFolderPath))
             {
                 Directory.CreateDirectory(saveFolderPath);
             }
@@ -462,7 +461,7 @@ namespace SlurryImpedMeasApp
             }
 
             // 備考
-            wItems.Add(string.IsNullOrEmpty(data.Comment) ? "" : CGFunc.Quote(data.Comment));   // コメントが空のときは空欄で記録する
+            wItems.Add(string.IsNullOrEmpty(data.Comment) ? "" : CGFunc.Quote(data.Comment.Replace("\"", "\"\"")));   // コメントが空のときは空欄で記録する
 
             // 書き込みを行う
             // リストに記録したアイテムをヘッダーの順番通りにファイルに記録する
@@ -507,7 +506,7 @@ namespace SlurryImpedMeasApp
                 if (!File.Exists(filePath))
                 {
                     m_wlog.LogErr("Not exist csv file. (" + filePath + ")");
-                    return E_ERR_CD.ERR_DATA_TYPE;
+                    return E_ERR_CD.ERR_LOAD_FILE;
                 }
 
                 // These are reset so that error messages refer to rows of this file only.
@@ -591,7 +590,7 @@ namespace SlurryImpedMeasApp
                 string[] fields = GetCsvLine();
 
                 // ヘッダーとファイルのデータの項目数比較
-                if (fields.Count() != DATA_COLUM_NUM)
+                if (fields != null && fields.Count() != DATA_COLUM_NUM)
                 {
                     // 異なっていればエラー
                     m_wlog.LogErr("CSV file column number error.");
