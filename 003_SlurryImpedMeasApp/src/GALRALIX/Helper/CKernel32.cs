@@ -37,7 +37,7 @@ namespace GALRALIX.Helper
             public uint dwPageSize;
             public IntPtr lpMinimumApplicationAddress;
             public IntPtr lpMaximumApplicationAddress;
-            public uint dwActiveProcessorMask;
+            public UIntPtr dwActiveProcessorMask;
             public uint dwNumberOfProcessors;
             public uint dwProcessorType;
             public uint dwAllocationGranularity;
