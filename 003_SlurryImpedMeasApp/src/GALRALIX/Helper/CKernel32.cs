@@ -57,8 +57,8 @@ namespace GALRALIX.Helper
         [DllImport("KERNEL32.DLL")]
         public static extern int GetProcessAffinityMask(
             IntPtr process,
-            ref uint prcaff_mask,
-            ref uint sysacc_mask);
+            ref UIntPtr prcaff_mask,
+            ref UIntPtr sysacc_mask);
 
         /// <summary>
         /// Win32-APIのSetProcessAffinityMask関数をDllImportする
@@ -132,15 +132,15 @@ namespace GALRALIX.Helper
             if (0 < nCPU)
             {
                 SYSTEM_INFO si = new SYSTEM_INFO();
-                uint prcaff_mask = 0;
-                uint sysaff_mask = 0;
+                UIntPtr prcaff_mask = UIntPtr.Zero;
+                UIntPtr sysaff_mask = UIntPtr.Zero;
 
                 GetSystemInfo(ref si);
                 GetProcessAffinityMask(Process.GetCurrentProcess().Handle, ref prcaff_mask, ref sysaff_mask);
 
                 // The CPU must exist and be allowed in the process affinity mask, because a thread
                 // mask must be a subset of the process mask.
-                if ((nCPU <= si.dwNumberOfProcessors) && (0 != (prcaff_mask & (1 << (nCPU - 1)))))
+                if ((nCPU <= si.dwNumberOfProcessors) && (0 != ((ulong)prcaff_mask & (1u << (nCPU - 1)))))
                 {
                     uint id = GetCurrentThreadId();
                     // OpenThread returns a real handle that has to be closed with CloseHandle.
