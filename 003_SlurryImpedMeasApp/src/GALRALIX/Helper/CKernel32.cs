@@ -161,7 +161,7 @@ namespace GALRALIX.Helper
                         {
                             // Failure is reported as 0xFFFFFFFF, which is (DWORD)-1. If this
                             // fails, the affinity set above is left in place.
-                            result = SetThreadIdealProcessor(handle, (uint)nCPU);
+                            result = SetThreadIdealProcessor(handle, (uint)(nCPU - 1));
                             if (0xFFFFFFFF == result)
                             {
                                 CloseHandle(handle);
