@@ -165,7 +165,7 @@ namespace GALRALIX.Helper
                     // Hz gives 500 ms.
                     double ts = (double)m_swTimeList[i].ElapsedTicks / (double)Stopwatch.Frequency * 1000;
 
-                    double avgMs = ts / m_restartCnt[i];
+                    double avgMs = (0 < m_restartCnt[i]) ? ts / m_restartCnt[i] : 0.0;
                     wrt.WriteLine(string.Format("{0},{1},{2},{3},{4},{5}",
                         i, m_restartCnt[i], m_swTimeList[i].ElapsedTicks, avg, ts, avgMs));
                 }
