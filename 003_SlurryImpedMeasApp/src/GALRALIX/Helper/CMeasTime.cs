@@ -156,10 +156,9 @@ namespace GALRALIX.Helper
                 {
                     double avg = 0.0;
 
-                    // Dividing a long by an int truncates before the conversion to double: 1000
-                    // ticks over 3 runs gives 333.
+                    // The division is done in double: 1000 ticks over 3 runs gives 333.33...
                     if(0 < m_restartCnt[i])
-                        avg = m_swTimeList[i].ElapsedTicks / m_restartCnt[i];
+                        avg = (double)m_swTimeList[i].ElapsedTicks / m_restartCnt[i];
 
                     // Converts ticks to milliseconds: 5,000,000 ticks at a frequency of 10,000,000
                     // Hz gives 500 ms.
