@@ -49,7 +49,7 @@ namespace SlurryImpedMeasApp
         {
             // The catch only rethrows, so a failure in CCommSerialPort construction reaches the
             // caller unchanged; this constructor leaves the logger null, which the ?. calls below
-            // tolerate but the plain m_wlog calls in Send and Receive do not.
+            // tolerate.
             try
             {
                 m_commLib = new CCommSerialPort();
@@ -323,7 +323,7 @@ namespace SlurryImpedMeasApp
             }
             catch (Exception e)
             {
-                m_wlog.LogErr(e);
+                m_wlog?.LogErr(e);
                 this.SetLastErrCode(E_ERR_COMM.PROG_ERR);
                 return false;
             }
@@ -362,13 +362,13 @@ namespace SlurryImpedMeasApp
 
                 if (commObj == null)
                 {
-                    m_wlog.LogErr("Query receive comm object is NULL.");
+                    m_wlog?.LogErr("Query receive comm object is NULL.");
                     this.SetLastErrCode(E_ERR_COMM.PROG_ERR);
                     return false;
                 }
                 else if (!commObj.Send(data))
                 {
-                    m_wlog.LogErr("Send failed. (" + data + ")");
+                    m_wlog?.LogErr("Send failed. (" + data + ")");
                     this.SetLastErrCode(E_ERR_COMM.SEND_FAILED);
                     return false;
                 }
@@ -376,14 +376,14 @@ namespace SlurryImpedMeasApp
             }
             catch (TimeoutException te) // シリアルポートの場合
             {
-                m_wlog.LogErr(
+                m_wlog?.LogErr(
                     "Send command timeout. (" + data + ", " + te.Message + ")");
                 this.SetLastErrCode(E_ERR_COMM.SEND_TIMEOUT);
                 return false;
             }
             catch (InvalidOperationException ioe) // シリアルポートの場合
             {
-                m_wlog.LogErr(
+                m_wlog?.LogErr(
                     "Send command port close. (" + data + ", " + ioe.Message + ")");
                 this.SetLastErrCode(E_ERR_COMM.SEND_FAILED);
                 return false;
@@ -425,7 +425,7 @@ namespace SlurryImpedMeasApp
 
                 if (commObj == null)
                 {
-                    m_wlog.LogErr("Query receive comm object is NULL.");
+                    m_wlog?.LogErr("Query receive comm object is NULL.");
                     this.SetLastErrCode(E_ERR_COMM.PROG_ERR);
                     return false;
                 }
@@ -435,13 +435,13 @@ namespace SlurryImpedMeasApp
                     return true;
                 }
 
-                m_wlog.LogErr("Query receive failed. (" + data + ")");
+                m_wlog?.LogErr("Query receive failed. (" + data + ")");
                 this.SetLastErrCode(E_ERR_COMM.RECV_FAILED);
                 return false;
             }
             catch (TimeoutException te) // シリアルポートの場合
             {
-                m_wlog.LogErr(
+                m_wlog?.LogErr(
                     "Query receive command timeout. (" + data + ", " + te.Message + ")");
                 // RECV_TIMEOUT is the one code SendAndReceiveCore keeps polling on; every other
                 // code here ends the exchange.
@@ -450,7 +450,7 @@ namespace SlurryImpedMeasApp
             }
             catch (InvalidOperationException ioe) // シリアルポートの場合
             {
-                m_wlog.LogErr(
+                m_wlog?.LogErr(
                     "Query receive command port close. (" + data + ", " + ioe.Message + ")");
                 this.SetLastErrCode(E_ERR_COMM.RECV_FAILED);
                 return false;
