@@ -164,7 +164,7 @@ namespace SlurryImpedMeasApp
             }
             catch (Exception e)
             {
-                m_wlog.LogErr(e);
+                m_wlog?.LogErr(e);
                 this.SetLastErrCode(E_ERR_COMM.PROG_ERR);
             }
             // Reached when the socket is missing or not connected, and after an exception.
@@ -191,19 +191,19 @@ namespace SlurryImpedMeasApp
             }
             catch (IOException e)
             {
-                m_wlog.LogErr("Send failed. (Host disconnected. (" + e.Message + "))");
+                m_wlog?.LogErr("Send failed. (Host disconnected. (" + e.Message + "))");
                 this.SetLastErrCode(E_ERR_COMM.SEND_FAILED);
                 return false;
             }
             catch (ObjectDisposedException e)
             {
-                m_wlog.LogErr("Send failed. (NetworkStream closed or read error. (" + e.Message + "))");
+                m_wlog?.LogErr("Send failed. (NetworkStream closed or read error. (" + e.Message + "))");
                 this.SetLastErrCode(E_ERR_COMM.SEND_FAILED);
                 return false;
             }
             catch (Exception e)
             {
-                m_wlog.LogErr(e);
+                m_wlog?.LogErr(e);
                 this.SetLastErrCode(E_ERR_COMM.SEND_FAILED);
                 return false;
             }
@@ -224,7 +224,7 @@ namespace SlurryImpedMeasApp
             bool isRet = Receive(out data, m_settings.ReceiveTimeoutMs, out timeout);
             if (timeout)
             {
-                m_wlog.LogErr(string.Format("Receive timeou.({0}ms)", m_settings.ReceiveTimeoutMs));
+                m_wlog?.LogErr(string.Format("Receive timeou.({0}ms)", m_settings.ReceiveTimeoutMs));
                 this.SetLastErrCode(E_ERR_COMM.RECV_TIMEOUT);
             }
             return isRet;
@@ -260,7 +260,7 @@ namespace SlurryImpedMeasApp
                     // Host側からの切断を確認
                     if (!IsPortOpen())
                     {
-                        m_wlog.LogErr("Receive failed. (Host not connected.)");
+                        m_wlog?.LogErr("Receive failed. (Host not connected.)");
                         this.SetLastErrCode(E_ERR_COMM.RECV_FAILED);
                         recvStr = "";
                         timeout = false;
@@ -273,7 +273,7 @@ namespace SlurryImpedMeasApp
                         // 1byte Read(Host側切断時、戻り値が0になる)
                         if (m_stream.Read(buf, 0, 1) == 0)
                         {
-                            m_wlog.LogErr("Host disconnect");
+                            m_wlog?.LogErr("Host disconnect");
                             this.SetLastErrCode(E_ERR_COMM.RECV_FAILED);
                             return false;
                         }
@@ -316,19 +316,19 @@ namespace SlurryImpedMeasApp
             }
             catch (IOException e)
             {
-                m_wlog.LogErr("Receive failed. (Host disconnected. (" + e.Message + "))");
+                m_wlog?.LogErr("Receive failed. (Host disconnected. (" + e.Message + "))");
                 this.SetLastErrCode(E_ERR_COMM.RECV_FAILED);
                 return false;
             }
             catch (ObjectDisposedException e)
             {
-                m_wlog.LogErr("Receive failed. (NetworkStream closed or read error. (" + e.Message + "))");
+                m_wlog?.LogErr("Receive failed. (NetworkStream closed or read error. (" + e.Message + "))");
                 this.SetLastErrCode(E_ERR_COMM.RECV_FAILED);
                 return false;
             }
             catch (Exception e)
             {
-                m_wlog.LogErr(e);
+                m_wlog?.LogErr(e);
                 this.SetLastErrCode(E_ERR_COMM.RECV_FAILED);
                 return false;
             }
@@ -512,7 +512,7 @@ namespace SlurryImpedMeasApp
             }
             catch (SocketException)
             {
-                m_wlog.LogErr("Connection timeout (Host not found)");
+                m_wlog?.LogErr("Connection timeout (Host not found)");
                 this.SetLastErrCode(E_ERR_COMM.CONNECT_FAILED);
                 return false;
             }
@@ -524,14 +524,14 @@ namespace SlurryImpedMeasApp
                 {
                     errMes = e.InnerException.Message;
                 }
-                m_wlog.LogErr("Connection failed (" + errMes + ")");
+                m_wlog?.LogErr("Connection failed (" + errMes + ")");
                 this.SetLastErrCode(E_ERR_COMM.CONNECT_FAILED);
                 return false;
             }
             catch (Exception e)
             {
-                m_wlog.LogDbg("Connection failed (" + e.Message + ")");
-                m_wlog.LogErr("Connection failed");
+                m_wlog?.LogDbg("Connection failed (" + e.Message + ")");
+                m_wlog?.LogErr("Connection failed");
                 this.SetLastErrCode(E_ERR_COMM.CONNECT_FAILED);
                 return false;
             }
@@ -569,7 +569,7 @@ namespace SlurryImpedMeasApp
             }
             catch (Exception e)
             {
-                m_wlog.LogErr(e);
+                m_wlog?.LogErr(e);
                 this.SetLastErrCode(E_ERR_COMM.PROG_ERR);
                 return false;
             }
