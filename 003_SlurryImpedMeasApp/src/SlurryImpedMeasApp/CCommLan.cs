@@ -477,8 +477,9 @@ namespace SlurryImpedMeasApp
             // TCPの状態確認
             try
             {
-                // A new client is created on every connect; callers should close first, since a
-                // previous m_sock is not released here.
+                // A new client is created on every connect; a previous m_sock and its stream are
+                // released first.
+                TcpDisconnect();
                 m_sock = new TcpClient();
 
                 // Nagle off
