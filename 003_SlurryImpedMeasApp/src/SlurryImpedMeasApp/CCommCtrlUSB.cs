@@ -20,7 +20,7 @@ namespace SlurryImpedMeasApp
         private CSerialSettings m_serialSettings;
 
         // 受信ストップ情報.
-        private bool m_isStopReceive = false;
+        private volatile bool m_isStopReceive = false;
 
         /// <summary>確立したシリアルポートの情報.</summary>
         /// <remarks>
@@ -525,9 +525,10 @@ namespace SlurryImpedMeasApp
         public void StopReceive(bool isStop = true, string stopSendCmd = "")
         {
             // Only sets flags; the polling loop in SendAndReceiveCore reads and clears them, so
-            // this may be called from another thread while a call is in progress.
-            m_isStopReceive = isStop;
+            // this may be called from another thread while a call is in progress. The command is
+            // set before the volatile flag, so a loop that sees the flag also sees the command.
             m_stopSendCmd = stopSendCmd;
+            m_isStopReceive = isStop;
         }
 
         /// <summary>

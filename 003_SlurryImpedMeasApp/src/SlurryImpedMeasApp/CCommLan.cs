@@ -32,7 +32,7 @@ namespace SlurryImpedMeasApp
         private NetworkStream m_stream;
 
         // 受信ストップ情報.
-        private bool m_isStopReceive = false;
+        private volatile bool m_isStopReceive = false;
 
         /// <summary>確立した接続先の情報.</summary>
         /// <remarks>
@@ -461,8 +461,10 @@ namespace SlurryImpedMeasApp
         /// </remarks>
         public void StopReceive(bool isStop = true, string stopSendCmd = "")
         {
-            m_isStopReceive = isStop;
+            // The command is set before the volatile flag, so a loop that sees the flag also sees
+            // the command.
             m_stopSendCmd = stopSendCmd;
+            m_isStopReceive = isStop;
         }
 
         /// <summary>
