@@ -172,15 +172,18 @@ namespace SlurryImpedMeasApp
             bool isContinue = true;
             // A failed device does not stop the loop, so every unconnected device is tried on each
             // call; the result is false if any attempt failed.
-            foreach (var item in m_connTbl)
+            lock (m_lock)
             {
-                var dev = item.Key;
-                var info = item.Value;
-                if (!info.IsConnect)
+                foreach (var item in m_connTbl)
                 {
-                    if (!ConnectOne(dev, info))
+                    var dev = item.Key;
+                    var info = item.Value;
+                    if (!info.IsConnect)
                     {
-                        isContinue = false;
+                        if (!ConnectOne(dev, info))
+                        {
+                            isContinue = false;
+                        }
                     }
                 }
             }
