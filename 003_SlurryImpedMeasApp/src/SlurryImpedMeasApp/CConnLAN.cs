@@ -278,16 +278,19 @@ namespace SlurryImpedMeasApp
         /// <returns>true:成功 / false失敗</returns>
         public bool UpdateDisconnect()
         {
-            foreach (var item in m_connTbl)
+            lock (m_lock)
             {
-                var info = item.Value;
-                var dev = item.Key;
-
-                if (info.IsConnect)
+                foreach (var item in m_connTbl)
                 {
-                    // Only devices marked connected are checked; the bool result is ignored and
-                    // this method always returns true.
-                    this.UpdateDisconnectOne(dev, info);
+                    var info = item.Value;
+                    var dev = item.Key;
+
+                    if (info.IsConnect)
+                    {
+                        // Only devices marked connected are checked; the bool result is ignored and
+                        // this method always returns true.
+                        this.UpdateDisconnectOne(dev, info);
+                    }
                 }
             }
             return true;
