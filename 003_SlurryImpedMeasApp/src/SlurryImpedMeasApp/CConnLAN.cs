@@ -161,7 +161,13 @@ namespace SlurryImpedMeasApp
         /// 今の接続状態では、更新対象デバイスすべてが通信可能かどうかを判定する。
         /// </summary>
         /// <returns>true:すべて接続中 / false: １つ以上が通信不能</returns>
-        public bool CheckConnect() => m_connTbl.Where(item => !item.Value.IsConnect).Any() == false;
+        public bool CheckConnect()
+        {
+            lock (m_lock)
+            {
+                return m_connTbl.Where(item => !item.Value.IsConnect).Any() == false;
+            }
+        }
 
         /// <summary>
         /// 更新対象デバイスすべてについて、接続ができていなければ、接続する。
@@ -373,7 +379,10 @@ namespace SlurryImpedMeasApp
         /// <returns>デバイス番号とエラーコードのリスト</returns>
         public List<(E_DEVTYP_NO type, E_ERR_CONN_CODE code)> GetErrors()
         {
-            return m_connTbl.Select(item => (item.Key.DevNo, item.Value.ErrCode)).ToList();
+            lock (m_lock)
+            {
+                return m_connTbl.Select(item => (item.Key.DevNo, item.Value.ErrCode)).ToList();
+            }
         }
 
         #region 個別機能
