@@ -46,8 +46,8 @@ namespace SlurryImpedMeasApp {
         /// <summary>COMエラーの強制チェックを行うかのフラグ</summary>
         private bool m_forceCheckComError = true;
         /// <summary>
-        /// Guards the device table in Add, Delete, Release and Count; UpdateConnect and
-        /// UpdateDisconnect do not take it.
+        /// Guards the device and port tables in Add, Delete, Release, Count, UpdateConnect,
+        /// UpdateDisconnect and the background disconnect check.
         /// </summary>
         private object m_lock = new object();
         #endregion
@@ -163,34 +163,36 @@ namespace SlurryImpedMeasApp {
         /// </summary>
         /// <returns>true(on), false(off)</returns>
         public bool UpdateConnect() {
-            // Ports not in use are reset to unknown on every call, so each call re-identifies them
-            // and retries the connection.
-            ResetComSearcch();
-            bool ret = true;
-            bool isChange;
-            var unknownComInfos = SearchCom(out isChange);
-            if (0 < unknownComInfos.Count) {
-                Identify(unknownComInfos);
-                foreach (var kv in m_connTbl) {
-                    var dev = kv.Key;
-                    var connInfo = kv.Value;
-                    if (!connInfo.IsConnect) {
-                        // Only ports identified as this device's type are candidates; ports of
-                        // other types are ignored.
-                        var devTargetComs = unknownComInfos.Where(com => com.DevNo == dev.DevNo).ToList();
-                        if (0 < devTargetComs.Count) {
-                            // A failure of any device makes the whole call return false, but the
-                            // remaining devices are still tried.
-                            if (!ConnectOne(dev, connInfo, devTargetComs)) {
-                                ret = false;
+            lock (m_lock) {
+                // Ports not in use are reset to unknown on every call, so each call re-identifies them
+                // and retries the connection.
+                ResetComSearcch();
+                bool ret = true;
+                bool isChange;
+                var unknownComInfos = SearchCom(out isChange);
+                if (0 < unknownComInfos.Count) {
+                    Identify(unknownComInfos);
+                    foreach (var kv in m_connTbl) {
+                        var dev = kv.Key;
+                        var connInfo = kv.Value;
+                        if (!connInfo.IsConnect) {
+                            // Only ports identified as this device's type are candidates; ports of
+                            // other types are ignored.
+                            var devTargetComs = unknownComInfos.Where(com => com.DevNo == dev.DevNo).ToList();
+                            if (0 < devTargetComs.Count) {
+                                // A failure of any device makes the whole call return false, but the
+                                // remaining devices are still tried.
+                                if (!ConnectOne(dev, connInfo, devTargetComs)) {
+                                    ret = false;
+                                }
                             }
                         }
                     }
                 }
+                // Runs even when no unknown port was found, so a port that vanished is still logged.
+                CheckComError();
+                return ret;
             }
-            // Runs even when no unknown port was found, so a port that vanished is still logged.
-            CheckComError();
-            return ret;
         }
         /// <summary>
         /// <para>機器を1台接続し、接続結果を通知する。</para>
@@ -321,24 +323,26 @@ namespace SlurryImpedMeasApp {
         {
             // Runs on the caller's thread and only starts checks; it always returns true, and
             // results are delivered through the screen callbacks.
-            foreach (var pair in m_connTbl) {
-                var info = pair.Value;
-                var dev = pair.Key;
-                // A finished task is removed so a new check can be started for the device in the
-                // same pass.
-                if (m_disconnTasks.ContainsKey(dev) && m_disconnTasks[dev].IsCompleted) {
-                    m_disconnTasks.Remove(dev);
-                }
-                if (info.IsConnect) {
-                    if (!m_disconnTasks.ContainsKey(dev)) {
-                        // The check runs on a thread-pool task so a blocking device query does not
-                        // stall the caller; the screen callback is therefore invoked off the
-                        // caller's thread.
-                        m_disconnTasks.Add(dev, new Task<bool>(() =>
-                        {
-                            return UpdateDisconnect(dev, info);
-                        }));
-                        m_disconnTasks[dev].Start();
+            lock (m_lock) {
+                foreach (var pair in m_connTbl) {
+                    var info = pair.Value;
+                    var dev = pair.Key;
+                    // A finished task is removed so a new check can be started for the device in the
+                    // same pass.
+                    if (m_disconnTasks.ContainsKey(dev) && m_disconnTasks[dev].IsCompleted) {
+                        m_disconnTasks.Remove(dev);
+                    }
+                    if (info.IsConnect) {
+                        if (!m_disconnTasks.ContainsKey(dev)) {
+                            // The check runs on a thread-pool task so a blocking device query does not
+                            // stall the caller; the screen callback is therefore invoked off the
+                            // caller's thread.
+                            m_disconnTasks.Add(dev, new Task<bool>(() =>
+                            {
+                                return UpdateDisconnect(dev, info);
+                            }));
+                            m_disconnTasks[dev].Start();
+                        }
                     }
                 }
             }
@@ -399,8 +403,11 @@ namespace SlurryImpedMeasApp {
                     m_wlog.LogErr($"Failed disconnect device {dev.Name}. ({dev.LastErrCode})");
                 }
             }
-            // Runs outside the device lock because it only touches the port tables.
-            DisconnectDevCommTbl(dev);
+            // Runs outside the device lock because it only touches the port tables, which m_lock
+            // guards.
+            lock (m_lock) {
+                DisconnectDevCommTbl(dev);
+            }
         }
         /// <summary>
         /// <para>エラーを返す。</para>
