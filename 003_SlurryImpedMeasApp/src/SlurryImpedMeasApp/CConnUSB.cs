@@ -46,8 +46,8 @@ namespace SlurryImpedMeasApp {
         /// <summary>COMエラーの強制チェックを行うかのフラグ</summary>
         private bool m_forceCheckComError = true;
         /// <summary>
-        /// Guards the device and port tables in Add, Delete, Release, Count, UpdateConnect,
-        /// UpdateDisconnect and the background disconnect check.
+        /// Guards the device and port tables in every public method and in the background
+        /// disconnect check.
         /// </summary>
         private object m_lock = new object();
         #endregion
@@ -462,11 +462,13 @@ namespace SlurryImpedMeasApp {
         /// <returns>true(on), false(off)</returns>
         public bool CheckConnect()
         {
-            // Unlocked; an empty device table counts as all connected and gives true.
-            if (m_connTbl.Where(item => item.Value.IsConnect == false).Any()) {
-                return false;
+            // An empty device table counts as all connected and gives true.
+            lock (m_lock) {
+                if (m_connTbl.Where(item => item.Value.IsConnect == false).Any()) {
+                    return false;
+                }
+                return true;
             }
-            return true;
         }
         /// <summary>
         /// <para>現在発生しているエラーを返す。</para>
@@ -477,7 +479,9 @@ namespace SlurryImpedMeasApp {
             List<(E_DEVTYP_NO, E_ERR_CONN_CODE)> ret = new List<(E_DEVTYP_NO, E_ERR_CONN_CODE)>();
             // One entry per registered device, giving its type and last connection error,
             // including NONE.
-            ret = m_connTbl.Select(item => (item.Key.DevNo, item.Value.ErrCode)).ToList();
+            lock (m_lock) {
+                ret = m_connTbl.Select(item => (item.Key.DevNo, item.Value.ErrCode)).ToList();
+            }
             return ret;
         }
         #endregion
