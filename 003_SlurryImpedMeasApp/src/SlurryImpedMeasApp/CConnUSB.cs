@@ -152,8 +152,10 @@ namespace SlurryImpedMeasApp {
                             m_wlog.LogErr("Failed disconnect device " + dev.Name + ".");
                         }
                     }
+                    // Frees the device's port as Delete does, so it can be identified again.
+                    RemoveDevCommTbl(dev);
                 }
-                // Only the device table is cleared; port and task tables keep their entries.
+                // The task table keeps its entries.
                 m_connTbl.Clear();
             }
         }
