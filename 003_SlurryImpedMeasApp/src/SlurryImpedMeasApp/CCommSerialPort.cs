@@ -102,10 +102,10 @@ namespace SlurryImpedMeasApp
             if (IsOpen())
             {
                 m_wlog?.LogWrn("Already open this port.(" + connectInfo.PortName + ")");
+                Close();
             }
 
-            // A new SerialPort is created even when one is already open; the earlier instance is
-            // not closed here, so callers should Close first.
+            // A new SerialPort is created on every open; an earlier open one is closed above.
             m_port = new SerialPort();
             try
             {
