@@ -28,6 +28,8 @@ namespace SlurryImpedMeasApp
 
         private string [] m_currPorts = new string[0];
 
+        private (bool includeSerialPort, Func<ManagementBaseObject, bool> filter) m_currCondition;
+
 
         public CCommSerialPort()
         {
@@ -238,9 +240,10 @@ namespace SlurryImpedMeasApp
         {
             string[] portList = AddFrameworkSerialPorts();
             // The WMI scan is skipped when the framework's port name list is unchanged in content
-            // and order, reusing the table from the previous search. Close resets the cached list,
-            // so the next search after closing always rescans.
-            if (m_currPorts.SequenceEqual(portList) == true) // 両配列が同じ場合に同じと判断する。
+            // and order and the condition is the same, reusing the table from the previous search.
+            // Close resets the cached list, so the next search after closing always rescans.
+            if (m_currPorts.SequenceEqual(portList) == true // 両配列が同じ場合に同じと判断する。
+                && m_currCondition == (condition.IncludeSerialPort, condition.Filter))
             {
                 return tbl.Count;
             }
@@ -256,6 +259,7 @@ namespace SlurryImpedMeasApp
                 }
                 AddComAndLptPorts(tbl, condition.Filter);
                 m_currPorts = portList;
+                m_currCondition = (condition.IncludeSerialPort, condition.Filter);
             }
 
             return tbl.Count;
