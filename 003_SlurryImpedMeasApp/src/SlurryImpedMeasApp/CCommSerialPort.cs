@@ -268,9 +268,10 @@ namespace SlurryImpedMeasApp
         //HiokiUsbCdcには、SerialPortのインスタンスはない。よって、今回は、PnPEntityの方でドライバ情報を見て、対応しているHiokiのデバイスかどうか峻別する。
         private static void AddSerialPorts(Dictionary<string, string> tbl)
         {
-            ManagementClass manageObj = new ManagementClass("Win32_SerialPort");
-
-            foreach (ManagementObject pnpEntity in manageObj.GetInstances())
+            using (ManagementClass manageObj = new ManagementClass("Win32_SerialPort"))
+            using (ManagementObjectCollection instances = manageObj.GetInstances())
+            foreach (ManagementObject pnpEntity in instances)
+            using (pnpEntity)
             {
                 string idVal = (string)pnpEntity.GetPropertyValue("DeviceID");
                 string namVal = (string)pnpEntity.GetPropertyValue("Caption");
@@ -288,9 +289,10 @@ namespace SlurryImpedMeasApp
             // in "(COM5)" yields the key COM5. Matching is case-insensitive.
             Regex r = new Regex(@"(?i)COM\d+");
 
-            ManagementClass manageObj = new ManagementClass("Win32_PNPEntity");
-
-            foreach (ManagementObject pnpEntity in manageObj.GetInstances())
+            using (ManagementClass manageObj = new ManagementClass("Win32_PNPEntity"))
+            using (ManagementObjectCollection instances = manageObj.GetInstances())
+            foreach (ManagementObject pnpEntity in instances)
+            using (pnpEntity)
             {
                 // The class filter runs before the caller's filter so the device filter only ever
                 // sees port-class entities.
