@@ -270,10 +270,10 @@ namespace SlurryImpedMeasApp
         {
             var comRegex = new Regex(@"COM\d+", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
-            var collection = new ManagementClass("Win32_PNPEntity");
-            var devices = collection.GetInstances();
-
+            using (var collection = new ManagementClass("Win32_PNPEntity"))
+            using (var devices = collection.GetInstances())
             foreach (ManagementObject device in devices)
+            using (device)
             {
                 // Comフィルタ
                 if (FilterComAndLpt(device) == false) { continue; }
