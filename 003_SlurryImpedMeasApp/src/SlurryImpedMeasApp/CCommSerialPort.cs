@@ -28,6 +28,8 @@ namespace SlurryImpedMeasApp
 
         private string [] m_currPorts = new string[0];
 
+        private (bool includeSerialPort, Func<ManagementBaseObject, bool> filter) m_currCondition;
+
 
         public CCommSerialPort()
         {
@@ -102,10 +104,10 @@ namespace SlurryImpedMeasApp
             if (IsOpen())
             {
                 m_wlog?.LogWrn("Already open this port.(" + connectInfo.PortName + ")");
+                Close();
             }
 
-            // A new SerialPort is created even when one is already open; the earlier instance is
-            // not closed here, so callers should Close first.
+            // A new SerialPort is created on every open; an earlier open one is closed above.
             m_port = new SerialPort();
             try
             {
@@ -238,9 +240,10 @@ namespace SlurryImpedMeasApp
         {
             string[] portList = AddFrameworkSerialPorts();
             // The WMI scan is skipped when the framework's port name list is unchanged in content
-            // and order, reusing the table from the previous search. Close resets the cached list,
-            // so the next search after closing always rescans.
-            if (m_currPorts.SequenceEqual(portList) == true) // 両配列が同じ場合に同じと判断する。
+            // and order and the condition is the same, reusing the table from the previous search.
+            // Close resets the cached list, so the next search after closing always rescans.
+            if (m_currPorts.SequenceEqual(portList) == true // 両配列が同じ場合に同じと判断する。
+                && m_currCondition == (condition.IncludeSerialPort, condition.Filter))
             {
                 return tbl.Count;
             }
@@ -256,6 +259,7 @@ namespace SlurryImpedMeasApp
                 }
                 AddComAndLptPorts(tbl, condition.Filter);
                 m_currPorts = portList;
+                m_currCondition = (condition.IncludeSerialPort, condition.Filter);
             }
 
             return tbl.Count;
@@ -264,9 +268,10 @@ namespace SlurryImpedMeasApp
         //HiokiUsbCdcには、SerialPortのインスタンスはない。よって、今回は、PnPEntityの方でドライバ情報を見て、対応しているHiokiのデバイスかどうか峻別する。
         private static void AddSerialPorts(Dictionary<string, string> tbl)
         {
-            ManagementClass manageObj = new ManagementClass("Win32_SerialPort");
-
-            foreach (ManagementObject pnpEntity in manageObj.GetInstances())
+            using (ManagementClass manageObj = new ManagementClass("Win32_SerialPort"))
+            using (ManagementObjectCollection instances = manageObj.GetInstances())
+            foreach (ManagementObject pnpEntity in instances)
+            using (pnpEntity)
             {
                 string idVal = (string)pnpEntity.GetPropertyValue("DeviceID");
                 string namVal = (string)pnpEntity.GetPropertyValue("Caption");
@@ -284,9 +289,10 @@ namespace SlurryImpedMeasApp
             // in "(COM5)" yields the key COM5. Matching is case-insensitive.
             Regex r = new Regex(@"(?i)COM\d+");
 
-            ManagementClass manageObj = new ManagementClass("Win32_PNPEntity");
-
-            foreach (ManagementObject pnpEntity in manageObj.GetInstances())
+            using (ManagementClass manageObj = new ManagementClass("Win32_PNPEntity"))
+            using (ManagementObjectCollection instances = manageObj.GetInstances())
+            foreach (ManagementObject pnpEntity in instances)
+            using (pnpEntity)
             {
                 // The class filter runs before the caller's filter so the device filter only ever
                 // sees port-class entities.

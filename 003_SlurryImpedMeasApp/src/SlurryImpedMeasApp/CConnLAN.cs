@@ -161,7 +161,13 @@ namespace SlurryImpedMeasApp
         /// 今の接続状態では、更新対象デバイスすべてが通信可能かどうかを判定する。
         /// </summary>
         /// <returns>true:すべて接続中 / false: １つ以上が通信不能</returns>
-        public bool CheckConnect() => m_connTbl.Where(item => !item.Value.IsConnect).Any() == false;
+        public bool CheckConnect()
+        {
+            lock (m_lock)
+            {
+                return m_connTbl.Where(item => !item.Value.IsConnect).Any() == false;
+            }
+        }
 
         /// <summary>
         /// 更新対象デバイスすべてについて、接続ができていなければ、接続する。
@@ -172,15 +178,18 @@ namespace SlurryImpedMeasApp
             bool isContinue = true;
             // A failed device does not stop the loop, so every unconnected device is tried on each
             // call; the result is false if any attempt failed.
-            foreach (var item in m_connTbl)
+            lock (m_lock)
             {
-                var dev = item.Key;
-                var info = item.Value;
-                if (!info.IsConnect)
+                foreach (var item in m_connTbl)
                 {
-                    if (!ConnectOne(dev, info))
+                    var dev = item.Key;
+                    var info = item.Value;
+                    if (!info.IsConnect)
                     {
-                        isContinue = false;
+                        if (!ConnectOne(dev, info))
+                        {
+                            isContinue = false;
+                        }
                     }
                 }
             }
@@ -275,16 +284,19 @@ namespace SlurryImpedMeasApp
         /// <returns>true:成功 / false失敗</returns>
         public bool UpdateDisconnect()
         {
-            foreach (var item in m_connTbl)
+            lock (m_lock)
             {
-                var info = item.Value;
-                var dev = item.Key;
-
-                if (info.IsConnect)
+                foreach (var item in m_connTbl)
                 {
-                    // Only devices marked connected are checked; the bool result is ignored and
-                    // this method always returns true.
-                    this.UpdateDisconnectOne(dev, info);
+                    var info = item.Value;
+                    var dev = item.Key;
+
+                    if (info.IsConnect)
+                    {
+                        // Only devices marked connected are checked; the bool result is ignored and
+                        // this method always returns true.
+                        this.UpdateDisconnectOne(dev, info);
+                    }
                 }
             }
             return true;
@@ -367,7 +379,10 @@ namespace SlurryImpedMeasApp
         /// <returns>デバイス番号とエラーコードのリスト</returns>
         public List<(E_DEVTYP_NO type, E_ERR_CONN_CODE code)> GetErrors()
         {
-            return m_connTbl.Select(item => (item.Key.DevNo, item.Value.ErrCode)).ToList();
+            lock (m_lock)
+            {
+                return m_connTbl.Select(item => (item.Key.DevNo, item.Value.ErrCode)).ToList();
+            }
         }
 
         #region 個別機能

@@ -156,16 +156,15 @@ namespace GALRALIX.Helper
                 {
                     double avg = 0.0;
 
-                    // Dividing a long by an int truncates before the conversion to double: 1000
-                    // ticks over 3 runs gives 333.
+                    // The division is done in double: 1000 ticks over 3 runs gives 333.33...
                     if(0 < m_restartCnt[i])
-                        avg = m_swTimeList[i].ElapsedTicks / m_restartCnt[i];
+                        avg = (double)m_swTimeList[i].ElapsedTicks / m_restartCnt[i];
 
                     // Converts ticks to milliseconds: 5,000,000 ticks at a frequency of 10,000,000
                     // Hz gives 500 ms.
                     double ts = (double)m_swTimeList[i].ElapsedTicks / (double)Stopwatch.Frequency * 1000;
 
-                    double avgMs = ts / m_restartCnt[i];
+                    double avgMs = (0 < m_restartCnt[i]) ? ts / m_restartCnt[i] : 0.0;
                     wrt.WriteLine(string.Format("{0},{1},{2},{3},{4},{5}",
                         i, m_restartCnt[i], m_swTimeList[i].ElapsedTicks, avg, ts, avgMs));
                 }
