@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;
@@ -19,6 +20,20 @@ public class ChartPartsCreatorTests
         return chart;
     }
 
+    // An error-bar series in slot 0, followed by the scatter series in slot 1.
+    private static CChartPartsCreator ErrorAndScatterChart()
+    {
+        var chart = new CChartPartsCreator();
+        chart.CreateModelBase();
+        var err = chart.CreateScatterErrorSeries(5, "e");
+        err.Points.Add(new ScatterErrorPoint(1, 1, 0.1, 0.1));
+        chart.AddErrorSeris(err);
+        var seri = chart.CreateSeriesScatter("s", 1);
+        seri.Points.Add(new ScatterPoint(1, 1));
+        chart.AddSeris(seri);
+        return chart;
+    }
+
     [Fact]
     public void FittingWithoutRangesAfterAFixedRangeAutoScalesTheAxesAgain()
     {
@@ -30,5 +45,35 @@ public class ChartPartsCreatorTests
 
         Assert.InRange(chart.TargetModel.Axes[1].ActualMaximum, 2, 3);
         Assert.InRange(chart.TargetModel.Axes[0].ActualMaximum, 2, 3);
+    }
+
+    [Fact]
+    public void ErrorSeriesTakesThePaletteColourWhenNoColourTextIsGiven()
+    {
+        var seri = new CChartPartsCreator().CreateScatterErrorSeries(5, "t", 1, "");
+
+        Assert.Equal(OxyColor.Parse("#0080FF"), seri.MarkerFill);
+        Assert.Equal(OxyColor.Parse("#0080FF"), seri.ErrorBarColor);
+    }
+
+    [Fact]
+    public void ClearPlotsEmptiesErrorAndScatterSeries()
+    {
+        var chart = ErrorAndScatterChart();
+
+        chart.ClearPlots();
+
+        Assert.Empty(((ScatterErrorSeries)chart.TargetModel.Series[0]).Points);
+        Assert.Empty(((ScatterSeries)chart.TargetModel.Series[1]).Points);
+    }
+
+    [Fact]
+    public void AddingScatterPointsToAnErrorSeriesSlotIsRefused()
+    {
+        var chart = ErrorAndScatterChart();
+
+        Assert.False(chart.AddPlot(0, new ScatterPoint(2, 2)));
+        Assert.False(chart.RegistPlots(0, new List<ScatterPoint> { new ScatterPoint(2, 2) }));
+        Assert.Single(((ScatterErrorSeries)chart.TargetModel.Series[0]).Points);
     }
 }
