@@ -1,5 +1,8 @@
 using System.Collections.ObjectModel;
 
+// The tests set App's static members, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SlurryImpedMeasApp
 {
     // The static members of the WPF Application class (App.xaml.cs) that the linked files read; tests set them.
