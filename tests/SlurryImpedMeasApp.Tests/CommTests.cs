@@ -25,4 +25,13 @@ public class CommCtrlUSBTests
         Assert.False(usb.Receive(new TimingOutPort(), out _));
         Assert.Equal(E_ERR_COMM.RECV_TIMEOUT, usb.LastErrCode);
     }
+
+    [Fact]
+    public void WriteTimeoutGivesFalseWithTheSendTimeoutCode()
+    {
+        var usb = new CCommCtrlUSB();
+
+        Assert.False(usb.Send(new TimingOutPort(), "*IDN?"));
+        Assert.Equal(E_ERR_COMM.SEND_TIMEOUT, usb.LastErrCode);
+    }
 }
