@@ -35,3 +35,15 @@ public class CommCtrlUSBTests
         Assert.Equal(E_ERR_COMM.SEND_TIMEOUT, usb.LastErrCode);
     }
 }
+
+public class CommLanTests
+{
+    [Fact]
+    public void SendWithoutConnectionGivesFalseWithSendFailed()
+    {
+        var lan = new CCommLan();
+
+        Assert.False(lan.Send("*IDN?"));
+        Assert.Equal(E_ERR_COMM.SEND_FAILED, lan.LastErrCode);
+    }
+}
