@@ -64,4 +64,18 @@ public class ConnLANTests
         Assert.True(conn.UpdateConnect());
         Assert.True(dev.IsConnect);
     }
+
+    // Likewise while the disconnect pass checks the connected devices.
+    [Fact]
+    public void DisconnectPassCopesWithADeviceAddedMeanwhile()
+    {
+        var conn = NewConn();
+        var dev = new FakeLanDev();
+        conn.Add(dev, null);
+        conn.UpdateConnect();
+        dev.OnCheck = () => AddFromOtherThread(conn);
+
+        Assert.True(conn.UpdateDisconnect());
+        Assert.True(dev.IsConnect);
+    }
 }
