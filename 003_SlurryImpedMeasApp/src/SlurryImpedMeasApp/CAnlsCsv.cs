@@ -461,7 +461,7 @@ namespace SlurryImpedMeasApp
             }
 
             // 備考
-            wItems.Add(string.IsNullOrEmpty(data.Comment) ? "" : CGFunc.Quote(data.Comment.Replace("\"", "\"\"")));   // コメントが空のときは空欄で記録する
+            wItems.Add(string.IsNullOrEmpty(data.Comment) ? "" : CGFunc.Quote(data.Comment));   // コメントが空のときは空欄で記録する
 
             // 書き込みを行う
             // リストに記録したアイテムをヘッダーの順番通りにファイルに記録する

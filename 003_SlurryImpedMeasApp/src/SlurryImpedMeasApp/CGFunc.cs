@@ -97,11 +97,12 @@ namespace SlurryImpedMeasApp
         #endregion
 
         /// <summary>
-        /// Wraps in double quotes without escaping quotes already inside the string.
+        /// Wraps in double quotes; quotes inside the string are doubled, which the csv reader turns
+        /// back into one.
         /// </summary>
         public static string Quote( string str )
         {
-            return "\"" + str + "\"";
+            return "\"" + str?.Replace("\"", "\"\"") + "\"";
         }
 
         #region 測定条件初期化

@@ -822,9 +822,6 @@ namespace SlurryImpedMeasApp
                             m_wlog.LogErr("Not support file.(key: " + key + ")", "LoadHeader");
                             return E_ERR_CD.ERR_LOAD_HEADER;
                         }
-                    }
-                    if (withHeader == E_WITH_MEAS_CSV_HEADER.WITH_HEADER)
-                    {
                         newHeader.MeasDevice.IDs.Model = ParseStr(modelLine, 1);
                         newHeader.MeasDevice.IDs.SerialNo = ParseStr(snLine, 1);
                         newHeader.MeasDevice.IDs.Version = ParseStr(versionLine, 1);
@@ -1000,8 +997,7 @@ namespace SlurryImpedMeasApp
         /// <returns></returns>
         private string Quote(string str)
         {
-            // Embedded double quotes are doubled, which the csv reader turns back into one '"'.
-            return "\"" + str?.Replace("\"", "\"\"") + "\"";
+            return CGFunc.Quote(str);
         }
 
         /// <summary>
