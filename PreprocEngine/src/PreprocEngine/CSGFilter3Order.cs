@@ -85,14 +85,14 @@ namespace PreprocEngine
             coeff2s = new double[srcPoints.Length];
             coeff3s = new double[srcPoints.Length];
             var dstPoints = new double[srcPoints.Length];
-            var _x = 0.0;
-            var _y = 0.0;
-            var _z = 0.0;
-            var _q = 0.0;
-            var _2x = 0.0;
-            var _2y = 0.0;
-            var _2z = 0.0;
-            var _2q = 0.0;
+            var firstCoeff0 = 0.0;
+            var firstCoeff1 = 0.0;
+            var firstCoeff2 = 0.0;
+            var firstCoeff3 = 0.0;
+            var lastCoeff0 = 0.0;
+            var lastCoeff1 = 0.0;
+            var lastCoeff2 = 0.0;
+            var lastCoeff3 = 0.0;
             // The first and last windows' cubics in the offset from their centres.
             var first = new double[4];
             var last = new double[4];
@@ -111,36 +111,31 @@ namespace PreprocEngine
                 Array.Copy(srcPoints,start,y2,0,count);
                 for (int k = 0; k < count; k++) x2[k] -= x[i];
 
-                var b0 = 0.0;
-                var b1 = 0.0;
-                var b2 = 0.0;
-                var b3 = 0.0;
-                CalculateCoefficients(x2, y2, out b0, out b1, out b2, out b3);
-                // The centred cubic at the window centre is its constant term.
-                var dstPoint = b0;
+                CalculateCoefficients(x2, y2, out var b0, out var b1, out var b2, out var b3);
 
                 // b0 + b1·t + b2·t² + b3·t³ with t = x - x[i], expanded in powers of x.
                 coeff0s[i] = b0 - x[i] * (b1 - x[i] * (b2 - x[i] * b3));
                 coeff1s[i] = b1 - x[i] * (2 * b2 - 3 * x[i] * b3);
                 coeff2s[i] = b2 - 3 * x[i] * b3;
                 coeff3s[i] = b3;
-                dstPoints[i] = dstPoint;
+                // The centred cubic at the window centre is its constant term.
+                dstPoints[i] = b0;
 
                 // Keeps the first window's coefficients so the leading edge can be extrapolated
                 // from them.
                 if (i==sidePointCount){
-                    _x = coeff0s[i];
-                    _y = coeff1s[i];
-                    _z = coeff2s[i];
-                    _q = coeff3s[i];
+                    firstCoeff0 = coeff0s[i];
+                    firstCoeff1 = coeff1s[i];
+                    firstCoeff2 = coeff2s[i];
+                    firstCoeff3 = coeff3s[i];
                     first = new[] { b0, b1, b2, b3 };
                 }
                 // Keeps the last window's coefficients for the trailing edge.
                 if (i==srcPoints.Length - sidePointCount - 1){
-                    _2x = coeff0s[i];
-                    _2y = coeff1s[i];
-                    _2z = coeff2s[i];
-                    _2q = coeff3s[i];
+                    lastCoeff0 = coeff0s[i];
+                    lastCoeff1 = coeff1s[i];
+                    lastCoeff2 = coeff2s[i];
+                    lastCoeff3 = coeff3s[i];
                     last = new[] { b0, b1, b2, b3 };
                 }
             }
@@ -151,20 +146,20 @@ namespace PreprocEngine
             for (int i = 0; i < sidePointCount; i++){
                 var t = x[i] - sidePointCount;
                 var dstPoint = first[0] + t * (first[1] + t * (first[2] + t * first[3]));
-                coeff0s[i] = _x;
-                coeff1s[i] = _y;
-                coeff2s[i] = _z;
-                coeff3s[i] = _q;
+                coeff0s[i] = firstCoeff0;
+                coeff1s[i] = firstCoeff1;
+                coeff2s[i] = firstCoeff2;
+                coeff3s[i] = firstCoeff3;
                 dstPoints[i] = dstPoint;
             }
             // The trailing points reuse the last fitted cubic in the same way.
             for (int i = srcPoints.Length - sidePointCount; i <  srcPoints.Length; i++){
                 var t = x[i] - (srcPoints.Length - sidePointCount - 1);
                 var dstPoint = last[0] + t * (last[1] + t * (last[2] + t * last[3]));
-                coeff0s[i] = _2x;
-                coeff1s[i] = _2y;
-                coeff2s[i] = _2z;
-                coeff3s[i] = _2q;
+                coeff0s[i] = lastCoeff0;
+                coeff1s[i] = lastCoeff1;
+                coeff2s[i] = lastCoeff2;
+                coeff3s[i] = lastCoeff3;
                 dstPoints[i] = dstPoint;
             }
 
@@ -197,12 +192,11 @@ namespace PreprocEngine
             Vector<double> Y = Vector<double>.Build.DenseOfArray(y);
             // Least-squares fit by QR decomposition; the result holds the coefficients in order
             // from constant to cubic.
-            var result = (Vector<double>)MultipleRegression.QR(X, Y);
+            var result = MultipleRegression.QR(X, Y);
             coeff0 = result[0];
             coeff1 = result[1];
             coeff2 = result[2];
             coeff3 = result[3];
-            return;
         }
     }
 }
