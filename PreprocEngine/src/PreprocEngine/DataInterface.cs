@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace PreprocEngine
 {
@@ -97,11 +98,11 @@ namespace PreprocEngine
                 // Each entry is prefixed with its position in the list, which can differ from its
                 // Index field, e.g. "[0]:(Index=7, Value=..., Type=1, Freq=...)". Entries are
                 // joined by commas with no line breaks.
-                var strList = System.Linq.Enumerable.Select(List, (item, idx) => ($"[{idx}]:({"Index"}={item.Index}, {"Value"}={item.Value}, {"Type"}={item.Type}, {"Freq"}={item.Freq})"));
+                var strList = List.Select((item, idx) => $"[{idx}]:(Index={item.Index}, Value={item.Value}, Type={item.Type}, Freq={item.Freq})");
                 retStr.Append(string.Join(",", strList));
             }
             // Appended even when the list is empty, giving "List:(none),ErrorCode=0".
-            retStr.Append($",{"ErrorCode"}={ErrorCode}");
+            retStr.Append($",ErrorCode={ErrorCode}");
 
             return retStr.ToString();
         }
@@ -155,7 +156,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(SrcPoints, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = SrcPoints.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -168,7 +169,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(SGPoints, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = SGPoints.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -233,7 +234,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(dSGPoints, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = dSGPoints.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -297,7 +298,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(Freqs, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = Freqs.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -305,8 +306,8 @@ namespace PreprocEngine
 
             // Embeds the full multi-line dumps of RSets and XSets. Both start non-null, so these
             // sections always appear unless a caller assigns null.
-            retStr.Append($"{"RSets"}:{RSets}\n");
-            retStr.Append($"{"XSets"}:{XSets}\n");
+            retStr.Append($"RSets:{RSets}\n");
+            retStr.Append($"XSets:{XSets}\n");
 
             retStr.Append("dXdR:\n");
             if (dXdR == null || dXdR.Length == 0)
@@ -315,7 +316,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(dXdR, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = dXdR.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -328,7 +329,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(d2XdR2, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = d2XdR2.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -341,7 +342,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(C, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = C.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -354,7 +355,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(absC, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = absC.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -403,7 +404,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(ArgmaxI, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = ArgmaxI.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -416,7 +417,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(FilteredCIndex, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = FilteredCIndex.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -429,13 +430,13 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(Pole_dXdR, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = Pole_dXdR.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
             retStr.Append("\n");
             // NChange is printed as a single "NChange=n" line with no section header.
-            retStr.Append($"{"NChange"}={NChange}\n");
+            retStr.Append($"NChange={NChange}\n");
 
             return retStr.ToString();
         }
@@ -493,7 +494,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(ArgmaxI, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = ArgmaxI.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -506,7 +507,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(ArgminI, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = ArgminI.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -519,7 +520,7 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(ArgI, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = ArgI.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -533,9 +534,9 @@ namespace PreprocEngine
             else
             {
                 // Tuple items print in order as index, f, value and type, e.g.
-                // "[0]:{index:4,f:100,value:0.5,type:max}". The tripled braces emit literal braces
+                // "[0]:{index:4,f:100,value:0.5,type:max}". The doubled braces emit literal braces
                 // around the fields.
-                var strList = System.Linq.Enumerable.Select(FilteredCIndex, (item, idx) => ($"[{idx}]:{{{"index"}:{item.Item1},{"f"}:{item.Item2},{"value"}:{item.Item3},{"type"}:{item.Item4}}}"));
+                var strList = FilteredCIndex.Select((item, idx) => $"[{idx}]:{{index:{item.Item1},f:{item.Item2},value:{item.Item3},type:{item.Item4}}}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
@@ -548,12 +549,12 @@ namespace PreprocEngine
             }
             else
             {
-                var strList = System.Linq.Enumerable.Select(Pole_dXdR, (item, idx) => ($"[{idx}]:{item}"));
+                var strList = Pole_dXdR.Select((item, idx) => $"[{idx}]:{item}");
                 retStr.Append(string.Join("\n", strList));
                 retStr.Append("\n");
             }
             retStr.Append("\n");
-            retStr.Append($"{"NChange"}={NChange}\n");
+            retStr.Append($"NChange={NChange}\n");
 
             return retStr.ToString();
         }
