@@ -3,7 +3,6 @@
 using System;
 using System.Threading;
 using System.Collections.Generic;
-using XV021Analysis;
 
 namespace XV021Analysis
 {
@@ -52,9 +51,9 @@ namespace XV021Analysis
         /// <summary>
         /// Unlike the other constructor, this one keeps the caller's list by reference.
         /// </summary>
-        public AnalysisImpedanceSingleFile(double dCR, int numberOfRelaxationProcess, List<Impedance> finalSimulatedImpedance, AnalysisStatus analysisStatus, AnalysisResult analysisResult)
+        public AnalysisImpedanceSingleFile(double dcr, int numberOfRelaxationProcess, List<Impedance> finalSimulatedImpedance, AnalysisStatus analysisStatus, AnalysisResult analysisResult)
         {
-            DCR = dCR;
+            DCR = dcr;
             NumberOfRelaxationProcess = numberOfRelaxationProcess;
             FinalSimulatedImpedance = finalSimulatedImpedance;
             AnalysisStatus_ = analysisStatus;
@@ -69,11 +68,11 @@ namespace XV021Analysis
             AnalysisStatus_ = new AnalysisStatus("Analyzed"); // success
 
             // Always eight entries, each with the same five values.
-            BulkRelaxProcResult[] tmpBulkProcResult = new BulkRelaxProcResult[8];
-            for (int i = 0; i < tmpBulkProcResult.Length; i++) {
-                tmpBulkProcResult[i] = new BulkRelaxProcResult(1.0, 2.0, 3.0, 4.0, 5.0);
+            BulkRelaxProcResult[] bulkProcResults = new BulkRelaxProcResult[8];
+            for (int i = 0; i < bulkProcResults.Length; i++) {
+                bulkProcResults[i] = new BulkRelaxProcResult(1.0, 2.0, 3.0, 4.0, 5.0);
             }
-            AnalysisResult_ = new AnalysisResult(tmpBulkProcResult, 6.0, false, "100", "1", "300"); // any
+            AnalysisResult_ = new AnalysisResult(bulkProcResults, 6.0, false, "100", "1", "300"); // any
 
             // Blocks the calling thread for two seconds, so a caller on a UI thread will stop
             // responding for that time.
@@ -198,8 +197,8 @@ namespace XV021Analysis
         public bool Option2 { get; set;}
         public int Option3 { get; set;}
 
-        public AnalysisConditions(string relaxationProc, BulkBoundaryLow bulkBoundaryLow_, Extrema extrema, int lowFreqCutoffIndex, int highFreqCutoffIndex, double lowCutoffFreqHz, double highCutoffFreqHz, int initialValueMode, BulkCircuitParam[] initialBulkCircuitParams, double option1, bool option2, int option3)
-            : this(relaxationProc, bulkBoundaryLow_, extrema, lowFreqCutoffIndex, highFreqCutoffIndex, lowCutoffFreqHz, highCutoffFreqHz)
+        public AnalysisConditions(string relaxationProc, BulkBoundaryLow bulkBoundaryLow, Extrema extrema, int lowFreqCutoffIndex, int highFreqCutoffIndex, double lowCutoffFreqHz, double highCutoffFreqHz, int initialValueMode, BulkCircuitParam[] initialBulkCircuitParams, double option1, bool option2, int option3)
+            : this(relaxationProc, bulkBoundaryLow, extrema, lowFreqCutoffIndex, highFreqCutoffIndex, lowCutoffFreqHz, highCutoffFreqHz)
         {
             InitialValueMode = initialValueMode;
             InitialBulkCircuitParams = initialBulkCircuitParams;
@@ -208,10 +207,10 @@ namespace XV021Analysis
             Option3 = option3;
         }
 
-        public AnalysisConditions(string relaxationProc, BulkBoundaryLow bulkBoundaryLow_, Extrema extrema, int lowFreqCutoffIndex, int highFreqCutoffIndex, double lowCutoffFreqHz, double highCutoffFreqHz)
+        public AnalysisConditions(string relaxationProc, BulkBoundaryLow bulkBoundaryLow, Extrema extrema, int lowFreqCutoffIndex, int highFreqCutoffIndex, double lowCutoffFreqHz, double highCutoffFreqHz)
         {
             RelaxationProc = relaxationProc;
-            BulkBoundaryLow = bulkBoundaryLow_;
+            BulkBoundaryLow = bulkBoundaryLow;
             Extrema = extrema;
             LowFreqCutoffIndex = lowFreqCutoffIndex;
             HighFreqCutoffIndex = highFreqCutoffIndex;
