@@ -88,8 +88,8 @@ namespace SlurryImpedMeasApp
           ColumnFrequency = { Value = 1 },
           ColumnRe = { Value = 3 },
           ColumnIm = { Value = 4 },
-          DelimiterType = (E_CSV_DELIMITERS) (AppSettingsData?.Csv.Delimiters ?? E_CSV_DELIMITERS.COMMA),
-          SeparatorType = (E_CSV_DECIMAL_SEPARATOR) (AppSettingsData?.Csv.DecimalSeparator ?? E_CSV_DECIMAL_SEPARATOR.PERIOD),
+          DelimiterType = AppSettingsData?.Csv.Delimiters ?? E_CSV_DELIMITERS.COMMA,
+          SeparatorType = AppSettingsData?.Csv.DecimalSeparator ?? E_CSV_DECIMAL_SEPARATOR.PERIOD,
           ColumnStatus = 2,
           FirstColumnHeaderItem = FIRST_COLUMN_HEADER_ITEM,
           CommentRow = 20,
@@ -104,8 +104,8 @@ namespace SlurryImpedMeasApp
           ColumnFrequency = { Value = 1 },
           ColumnRe = { Value = 3 },
           ColumnIm = { Value = 4 },
-          DelimiterType = (E_CSV_DELIMITERS) (AppSettingsData?.Csv.Delimiters ?? E_CSV_DELIMITERS.COMMA),
-          SeparatorType = (E_CSV_DECIMAL_SEPARATOR) (AppSettingsData?.Csv.DecimalSeparator ?? E_CSV_DECIMAL_SEPARATOR.PERIOD),
+          DelimiterType = AppSettingsData?.Csv.Delimiters ?? E_CSV_DELIMITERS.COMMA,
+          SeparatorType = AppSettingsData?.Csv.DecimalSeparator ?? E_CSV_DECIMAL_SEPARATOR.PERIOD,
           ColumnStatus = 2,
           FirstColumnHeaderItem = FIRST_COLUMN_HEADER_ITEM,
           CommentRow = -1,
@@ -115,12 +115,12 @@ namespace SlurryImpedMeasApp
         //原本フォーマットを保持
         if (PresetListSettingsData?.Presets != null && (PresetListSettingsData?.Presets.Count ?? 0) > 0) {
           //デフォルトプリセットを探す
-          var defPrsets = PresetListSettingsData.Presets.Where((item) => {
+          var defaultPresets = PresetListSettingsData.Presets.Where((item) => {
             return item.IsDefault;
           });
           // If several presets are marked default, the first one is used. With none,
           // ORIGINAL_FORMAT stays null and that format is skipped.
-          ORIGINAL_FORMAT = defPrsets.Any() ? defPrsets.First() : null;
+          ORIGINAL_FORMAT = defaultPresets.Any() ? defaultPresets.First() : null;
         } else {
           ORIGINAL_FORMAT = null;
         }
