@@ -206,14 +206,14 @@ namespace SlurryImpedMeasApp
             // RowStart-2 as a 0-based index is the row just above the first data row. For example,
             // RowStart 5 checks index 3. RowStart 1 gives -1, which is treated as a mismatch.
             int rowHeader = settings.RowStart.Value -2;     //見出し行は指定した開始行-2の行とする
-            int colcHeader = 0;
-            if (rowHeader < 0 || m_table[rowHeader].Length <= colcHeader)
+            int colHeader = 0;
+            if (rowHeader < 0 || m_table[rowHeader].Length <= colHeader)
             {
                 m_wlog.LogWrn("Unable to get header item of first column.");
                 return false;
             }
 
-            if (DelQuote(m_table[rowHeader][colcHeader]) != settings.FirstColumnHeaderItem)
+            if (DelQuote(m_table[rowHeader][colHeader]) != settings.FirstColumnHeaderItem)
             {
                 m_wlog.LogWrn("Header items in first column do not match.");
                 return false;
