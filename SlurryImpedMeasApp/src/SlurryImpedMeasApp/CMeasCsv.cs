@@ -223,7 +223,7 @@ namespace SlurryImpedMeasApp
             return rtn;
         }
 
-        private DataMeasCsvHeader GetCsvHeader(DateTime creattionDate, DataDevInfo devInfo, DataReqLcrSettings reqDevInfo, DataSaveIn saveInfo, DataMeasRefSetup setupInfo)
+        private DataMeasCsvHeader GetCsvHeader(DateTime creationDate, DataDevInfo devInfo, DataReqLcrSettings reqDevInfo, DataSaveIn saveInfo, DataMeasRefSetup setupInfo)
         {
             if (reqDevInfo == null)
             {
@@ -231,7 +231,7 @@ namespace SlurryImpedMeasApp
             }
             DataMeasCsvHeader rtn = new DataMeasCsvHeader();
 
-            rtn.CreateDate = creattionDate;
+            rtn.CreateDate = creationDate;
             rtn.MeasDevice = GetCsvHeaderInfoLcr(devInfo, reqDevInfo);
             rtn.Sample = GetCsvHeaderSample(saveInfo);
             rtn.MeasCondtions = GetCsvHeaderCondition(setupInfo);
