@@ -136,17 +136,17 @@ namespace SlurryImpedMeasApp
         {
             get
             {
-                return m_connnectLcrType;
+                return m_connectLcrType;
             }
             set
             {
-                SetProperty(ref m_connnectLcrType, value);
+                SetProperty(ref m_connectLcrType, value);
             }
         }
         /// <summary>
         /// LCR接続タイプ
         /// </summary>
-        private DataLcrType m_connnectLcrType = App.LcrTypeDefault;
+        private DataLcrType m_connectLcrType = App.LcrTypeDefault;
         // - Notifyなし
 
         /// <summary>
