@@ -22,7 +22,7 @@ namespace SlurryImpedMeasApp
 
 			if(values.Length == 5)
 			{
-				if(values[0] is E_MEAS_LEVEL e_meas_level)
+				if(values[0] is E_MEAS_LEVEL measLevel)
 				{
 					if(values[1] is E_LCR_SIGNAL_MODE signalMode)
 					{
@@ -30,10 +30,10 @@ namespace SlurryImpedMeasApp
 						{
 							if(values[3] is double sigVal)
 							{
-								if(values[4] is double settlings)
+								if(values[4] is double current)
 								{
 									string signalUnit ="";
-									switch (e_meas_level)
+									switch (measLevel)
 									{
 										case E_MEAS_LEVEL.AUTO:	//	算出結果を表示
 											// Auto shows the signalMode binding, not lcrMode, so
@@ -49,7 +49,7 @@ namespace SlurryImpedMeasApp
 												case E_LCR_SIGNAL_MODE.CC:
 													// Constant current shows values[4] in amperes;
 													// sigVal is ignored here.
-													return string.Format("{0} {1} A", CGDefine.LcrSignalModeEnum[lcrMode], settlings);
+													return string.Format("{0} {1} A", CGDefine.LcrSignalModeEnum[lcrMode], current);
 												default:
 													signalUnit = "V";
 													break;
