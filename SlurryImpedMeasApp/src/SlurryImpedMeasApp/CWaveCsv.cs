@@ -175,7 +175,7 @@ namespace SlurryImpedMeasApp
 
         //データ行
         ret = SaveRecord(measData, anlsData);
-        if (ret != 0) {
+        if (ret != E_ERR_CD.SUCCESS) {
           m_wlog.LogErr($"Failed save record of analysis csv.({fileName})");
           return ret;
         }
@@ -369,13 +369,13 @@ namespace SlurryImpedMeasApp
           .Where(pair => pair.val == targetF).Select(pair => pair.idx);
 
         if (sameChecks.Any()) {
-          int index_CleFitting = sameChecks.First();
+          int fitIndex = sameChecks.First();
 
           //Fは既に出力済みのため、Rs、Xを出力
           // 模擬R
-          record.Add(CGFunc.Quote($"{anlsData.Results.FinalSimulatedImpedance.R[index_CleFitting].ToString(FORMAT_SIGNIF_DIGITS_E)}"));
+          record.Add(CGFunc.Quote($"{anlsData.Results.FinalSimulatedImpedance.R[fitIndex].ToString(FORMAT_SIGNIF_DIGITS_E)}"));
           // 模擬X
-          record.Add(CGFunc.Quote($"{anlsData.Results.FinalSimulatedImpedance.X[index_CleFitting].ToString(FORMAT_SIGNIF_DIGITS_E)}"));
+          record.Add(CGFunc.Quote($"{anlsData.Results.FinalSimulatedImpedance.X[fitIndex].ToString(FORMAT_SIGNIF_DIGITS_E)}"));
         }
         else {
         //一致するものが見つからなかったので空欄
