@@ -58,7 +58,7 @@ namespace SlurryImpedMeasApp
                 switch (measMode)
                 {
                     case E_MEAS_MODE.AC_CONT:
-                        strMode = CreateStringCount(setupData);
+                        strMode = CreateStringContinuous(setupData);
                         break;
                     case E_MEAS_MODE.DC:
                         strMode = CreateStringDC(setupData);
@@ -94,7 +94,7 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// 連続モードの設定文字列を生成する
         /// </summary>
-        public string CreateStringCount(DataMeasSetup setupData)
+        public string CreateStringContinuous(DataMeasSetup setupData)
         {
             return MeasModeToStr[E_MEAS_MODE.AC_CONT]
                 + "\n -freq: " + GetExtDoubleString(setupData.ContinuousSettings.Frequency) + " Hz"
