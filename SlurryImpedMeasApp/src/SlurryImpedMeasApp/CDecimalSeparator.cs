@@ -15,10 +15,10 @@ namespace SlurryImpedMeasApp
         public static void SetApp()
         {
             // 画面で設定された文字列をセット
-            E_CSV_DECIMAL_SEPARATOR dm = App.AppSettingsData.Csv.DecimalSeparator;
+            E_CSV_DECIMAL_SEPARATOR separator = App.AppSettingsData.Csv.DecimalSeparator;
 
             // DecimalSeparator取得
-            string strDSpr = GetSepStr(dm);
+            string strDSpr = GetSepStr(separator);
 
             // 現在のスレッドのCultureを一時的に変更
             System.Globalization.CultureInfo ciUser =
@@ -29,7 +29,7 @@ namespace SlurryImpedMeasApp
             ciUser.NumberFormat.NumberDecimalSeparator = strDSpr;
             // Only the calling thread is affected; other threads keep their own culture.
             Thread.CurrentThread.CurrentCulture = ciUser;
-            CurrentSeparator = dm;
+            CurrentSeparator = separator;
         }
 
         public static  E_CSV_DECIMAL_SEPARATOR CurrentSeparator { get; private set; }
