@@ -608,14 +608,14 @@ namespace SlurryImpedMeasApp
             csvPath = "";
             try
             {
-                string filterMeasMimeType = App.AppMessage.GetMessage("MSG011-002");
+                string dialogTitle = App.AppMessage.GetMessage("MSG011-002");
 
                 // Stand-By Data csv 保存ファイル指定
                 SaveFileDialog dlg = new SaveFileDialog
                 {
                     FileName = m_viewModel.GetDefaultMeasCsvName(),
                     Filter = "csv file (*.csv)|*.csv",
-                    Title = filterMeasMimeType,
+                    Title = dialogTitle,
                     DefaultExt = ".csv",                //  拡張子
                     RestoreDirectory = true,            //  ダイアログが閉じる前にカレントディレクトリを復元するかどうか
                     OverwritePrompt = true,             //  既存ファイル名指定時の警告ダイアログ表示の有無
