@@ -246,10 +246,10 @@ namespace SlurryImpedMeasApp
       {
         // The row count is the largest of the source lengths. Any column shorter than that gets
         // blank cells in the extra rows.
-        int num = CalcRecordCount(measData, anlsData);
+        int recordCount = CalcRecordCount(measData, anlsData);
         using (CAppCsv csv = new CAppCsv(m_saveFilePath, "a"))
         {
-          for (int i = 0; i < num; i++)
+          for (int i = 0; i < recordCount; i++)
           {
             if (!WriteRecord(csv, i, measData, anlsData))
             {
