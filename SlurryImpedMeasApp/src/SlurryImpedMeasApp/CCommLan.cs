@@ -43,8 +43,8 @@ namespace SlurryImpedMeasApp
         /// <summary>受信ストップ時に送信するコマンド.</summary>
         private string m_stopSendCmd = "";
 
-        // SendAndRecive時の単一受信(LFを検出するまで受信し続ける)タイムアウト時間(ms)
-        private int INTERNAL_RECEVIE_TIMEOUT_MS = 2000;
+        // SendAndReceive時の単一受信(LFを検出するまで受信し続ける)タイムアウト時間(ms)
+        private int INTERNAL_RECEIVE_TIMEOUT_MS = 2000;
 
         /// <summary>
         /// コンストラクタ
@@ -148,9 +148,9 @@ namespace SlurryImpedMeasApp
                 {
                     // Waits up to 1000 microseconds (1 ms); readable with zero bytes available
                     // means the peer sent FIN, so the connection counts as closed.
-                    bool blockingState = m_sock.Client.Poll(1000, SelectMode.SelectRead);
-                    bool available = (m_sock.Client.Available == 0);
-                    if (blockingState && available)
+                    bool readable = m_sock.Client.Poll(1000, SelectMode.SelectRead);
+                    bool noDataAvailable = (m_sock.Client.Available == 0);
+                    if (readable && noDataAvailable)
                     {
                         // The connection has been closed
                         return false;
@@ -279,8 +279,8 @@ namespace SlurryImpedMeasApp
                         }
                         // Each byte is taken as one character, so multibyte text would not
                         // survive; the reply is expected to be single-byte.
-                        char data1 = Convert.ToChar(buf[0]);
-                        switch (data1)
+                        char receivedChar = Convert.ToChar(buf[0]);
+                        switch (receivedChar)
                         {
                             // CR is dropped so both LF and CR+LF endings give the same string.
                             case '\r':
@@ -292,7 +292,7 @@ namespace SlurryImpedMeasApp
                                 break;
 
                             default:
-                                recvStr += data1.ToString();
+                                recvStr += receivedChar.ToString();
                                 break;
                         }
                     }
@@ -350,7 +350,7 @@ namespace SlurryImpedMeasApp
             ClearStop();
 
             // -1 means use the configured receive timeout; this is the overall wait, while each
-            // read below is limited to INTERNAL_RECEVIE_TIMEOUT_MS.
+            // read below is limited to INTERNAL_RECEIVE_TIMEOUT_MS.
             timeoutMs = timeoutMs != -1 ? timeoutMs : m_settings.ReceiveTimeoutMs;
 
             try
@@ -381,7 +381,7 @@ namespace SlurryImpedMeasApp
                 {
                     bool timeout = false;
                     // ASCIIリクエスト命令部様 分割受信＆データ受信済み確認. 
-                    if (Receive(out tempData, INTERNAL_RECEVIE_TIMEOUT_MS, out timeout))
+                    if (Receive(out tempData, INTERNAL_RECEIVE_TIMEOUT_MS, out timeout))
                     {
                         // An empty line (a bare LF) is skipped and the loop keeps waiting for a
                         // non-empty reply.
@@ -489,7 +489,7 @@ namespace SlurryImpedMeasApp
 
                 //BeginConnect / EndConnect で接続処理が固まって接続できなかった時に解決できない。
                 //そのため、　ConnectAsncに変更して　接続timeout(ConnectTimeout)を設けることにする。
-                var result = m_sock.ConnectAsync(ip, port);
+                var connectTask = m_sock.ConnectAsync(ip, port);
 
                 // Settings are required for the connect timeout; the exception is caught below and
                 // reported as CONNECT_FAILED.
@@ -497,7 +497,7 @@ namespace SlurryImpedMeasApp
 
                 // Wait throws AggregateException when the connect task fails, such as a refused
                 // connection, handled in its own catch.
-                bool isSuccess = result.Wait(m_settings.ConnectTimeoutMs);      //接続タイムアウト時間待っても接続されなければタイムアウトを発生させる。
+                bool isSuccess = connectTask.Wait(m_settings.ConnectTimeoutMs);      //接続タイムアウト時間待っても接続されなければタイムアウトを発生させる。
                 if (!isSuccess)
                 {
                     // A timeout is routed to the SocketException handler so it is logged as not
