@@ -132,8 +132,8 @@ namespace SlurryImpedMeasApp
 
                 string tempData = "";
                 // Measures total time across all partial reads, not time since the last byte.
-                Stopwatch didReceiveData = new Stopwatch();
-                didReceiveData.Start();
+                Stopwatch receiveStopwatch = new Stopwatch();
+                receiveStopwatch.Start();
                 do
                 {
                     // Receive clears LastErrCode on entry, so the check below only sees the result
@@ -196,7 +196,7 @@ namespace SlurryImpedMeasApp
                         return isRet;
                     }
 
-                } while (timeoutMs <= 0 || didReceiveData.ElapsedMilliseconds <= timeoutMs);
+                } while (timeoutMs <= 0 || receiveStopwatch.ElapsedMilliseconds <= timeoutMs);
 
                 m_wlog?.LogErr(
                     String.Format("Failed receive timeout.(port:{0}, timeout time:{1}[ms])",
