@@ -78,7 +78,7 @@ namespace SlurryImpedMeasApp
                         Filter = FilterHiokiDevice,
                     };
                 }
-                int iPortNum = EnumComPorts(m_portsTbl, commcondition);
+                EnumComPorts(m_portsTbl, commcondition);
 
                 List<string> results = new List<string>();
                 foreach (string key in m_portsTbl.Keys)
@@ -238,7 +238,7 @@ namespace SlurryImpedMeasApp
         /// <param name="tbl">キーにポート名(COMn)、bodyに補足情報。</param>
         private int EnumComPorts(Dictionary<string, string> tbl, CCommSerialPortSearchCondition condition)
         {
-            string[] portList = AddFrameworkSerialPorts();
+            string[] portList = GetFrameworkSerialPorts();
             // The WMI scan is skipped when the framework's port name list is unchanged in content
             // and order and the condition is the same, reusing the table from the previous search.
             // Close resets the cached list, so the next search after closing always rescans.
@@ -270,14 +270,14 @@ namespace SlurryImpedMeasApp
         {
             using (ManagementClass manageObj = new ManagementClass("Win32_SerialPort"))
             using (ManagementObjectCollection instances = manageObj.GetInstances())
-            foreach (ManagementObject pnpEntity in instances)
-            using (pnpEntity)
+            foreach (ManagementObject serialPort in instances)
+            using (serialPort)
             {
-                string idVal = (string)pnpEntity.GetPropertyValue("DeviceID");
-                string namVal = (string)pnpEntity.GetPropertyValue("Caption");
-                if (tbl.ContainsKey(idVal) == false)
+                string deviceId = (string)serialPort.GetPropertyValue("DeviceID");
+                string caption = (string)serialPort.GetPropertyValue("Caption");
+                if (tbl.ContainsKey(deviceId) == false)
                 {
-                    tbl.Add(idVal, namVal);
+                    tbl.Add(deviceId, caption);
                 }
             }
         }
@@ -332,7 +332,7 @@ namespace SlurryImpedMeasApp
             }
         }
 
-        private static string [] AddFrameworkSerialPorts()
+        private static string [] GetFrameworkSerialPorts()
         {
             return SerialPort.GetPortNames();
         }
