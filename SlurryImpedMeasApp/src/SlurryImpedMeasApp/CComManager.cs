@@ -257,7 +257,7 @@ namespace SlurryImpedMeasApp
                 // The event only sets the rescan flag. The next Search call does the rescan, so
                 // the watcher thread never touches m_comList itself.
                 m_bExecSearchComs = true;
-                var names = SerialPort.GetPortNames();
+                SerialPort.GetPortNames();
             });
 
             m_watcher.Start();
@@ -380,8 +380,8 @@ namespace SlurryImpedMeasApp
             }
         }
 
-        // AddFrameworkSerialPorts
-        private static string[] AddFrameworkSerialPorts()
+        // GetFrameworkSerialPorts
+        private static string[] GetFrameworkSerialPorts()
         {
             return SerialPort.GetPortNames();
         }
@@ -390,9 +390,9 @@ namespace SlurryImpedMeasApp
         {
             // PortClassGuid
             // {4D36E978-E325-11CE-BFC1-08002BE10318}
-            string ClassGuid = (string)pnpEntity.GetPropertyValue("ClassGuid");
+            string classGuid = (string)pnpEntity.GetPropertyValue("ClassGuid");
             // The comparison ignores case, so the GUID matches in either letter case.
-            if (string.Compare(ClassGuid, "{4D36E978-E325-11CE-BFC1-08002BE10318}", true) == 0)
+            if (string.Compare(classGuid, "{4D36E978-E325-11CE-BFC1-08002BE10318}", true) == 0)
             {
                 return true;
             }
