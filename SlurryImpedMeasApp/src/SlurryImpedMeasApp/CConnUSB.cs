@@ -168,7 +168,7 @@ namespace SlurryImpedMeasApp {
             lock (m_lock) {
                 // Ports not in use are reset to unknown on every call, so each call re-identifies them
                 // and retries the connection.
-                ResetComSearcch();
+                ResetComSearch();
                 bool ret = true;
                 bool isChange;
                 var unknownComInfos = SearchCom(out isChange);
@@ -513,7 +513,7 @@ namespace SlurryImpedMeasApp {
                 m_devComInfos.Remove(comInfo);
             }
             foreach (var comInfo in comList) {
-                if (!ContentComInfos(comInfo)) {
+                if (!ContainsComInfo(comInfo)) {
                     AppendComInfos(comInfo);
                     isChange = true;
                 }
@@ -568,12 +568,12 @@ namespace SlurryImpedMeasApp {
             // Logs a missing meter only when one is registered and either this is a forced check
             // or the meter's port was present in the previous snapshot, so a meter that was never
             // plugged in is reported only on a forced check.
-            var lcrCount = m_connTbl.Keys.Where(item => item.DevNo == E_DEVTYP_NO.DNO_LCR_MET);
-            var lcrBcCount = m_devComInfoBks.Where(item => item.DevNo == E_DEVTYP_NO.DNO_LCR_MET);
+            var lcrDevs = m_connTbl.Keys.Where(item => item.DevNo == E_DEVTYP_NO.DNO_LCR_MET);
+            var lcrBkInfos = m_devComInfoBks.Where(item => item.DevNo == E_DEVTYP_NO.DNO_LCR_MET);
             var lcrInfos = m_devComInfos.Where(item => item.DevNo == E_DEVTYP_NO.DNO_LCR_MET);
-            if (lcrCount.Any()) {
+            if (lcrDevs.Any()) {
                 // 機器が存在していて、
-                if (isForce || lcrBcCount.Any()) {
+                if (isForce || lcrBkInfos.Any()) {
                     // 最初のアクセスまたは機器のCom情報が存在している時で、
                     if (!lcrInfos.Any()) {
                         // 機器情報がない場合,エラー出力
@@ -594,7 +594,7 @@ namespace SlurryImpedMeasApp {
         /// </summary>
         /// <param name="comInfo"></param>
         /// <returns>true(登録済み), false(未登録)</returns>
-        private bool ContentComInfos(CComManager.CComInfo comInfo)
+        private bool ContainsComInfo(CComManager.CComInfo comInfo)
         {
             if (m_devComInfos.Where(item => item.ComInfo.IsSameEntry(comInfo)).Any()) {
                 return true;
@@ -699,7 +699,7 @@ namespace SlurryImpedMeasApp {
         /// <summary>
         /// <para>COM検索の内容をリセットする。</para>
         /// </summary>
-        private void ResetComSearcch()
+        private void ResetComSearch()
         {
             m_comMgr.Reset();
             ReIdentifyConnectNoUsePort();
@@ -757,18 +757,18 @@ namespace SlurryImpedMeasApp {
             // Matches ports by detail name first, and by port name only when several ports share
             // the detail name; for example, two meters with the same detail name on two ports give
             // the one on the remembered port.
-            var devCom = comList.Where(inf => inf.DataDevInfo.DtlName == prevConn.DtlName);
-            if (!devCom.Any()) {
+            var sameNameComs = comList.Where(inf => inf.DataDevInfo.DtlName == prevConn.DtlName);
+            if (!sameNameComs.Any()) {
                 return null;
             }
-            if (devCom.Count() == 1) {
-                return devCom.First();
+            if (sameNameComs.Count() == 1) {
+                return sameNameComs.First();
             }
-            var portSort = devCom.Where(inf => inf.DataDevInfo.Port == prevConn.Port);
-            if (portSort.Any()) {
-                return portSort.First();
+            var samePortComs = sameNameComs.Where(inf => inf.DataDevInfo.Port == prevConn.Port);
+            if (samePortComs.Any()) {
+                return samePortComs.First();
             }
-            return devCom.First();
+            return sameNameComs.First();
         }
         #endregion
     }
