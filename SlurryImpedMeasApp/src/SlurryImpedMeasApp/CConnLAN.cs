@@ -175,7 +175,7 @@ namespace SlurryImpedMeasApp
         /// <returns>true:成功 / false失敗</returns>
         public bool UpdateConnect()
         {
-            bool isContinue = true;
+            bool allConnected = true;
             // A failed device does not stop the loop, so every unconnected device is tried on each
             // call; the result is false if any attempt failed.
             lock (m_lock)
@@ -188,12 +188,12 @@ namespace SlurryImpedMeasApp
                     {
                         if (!ConnectOne(dev, info))
                         {
-                            isContinue = false;
+                            allConnected = false;
                         }
                     }
                 }
             }
-            return isContinue;
+            return allConnected;
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace SlurryImpedMeasApp
         /// <returns>接続できた場合は、true</returns>
         private bool ConnectOne(IDevBase dev, CConnectUpdateInfo info)
         {
-            bool isContinue = false; // 接続可能な状態かどうかを返り値で表す
+            bool isConnected = false; // 接続可能な状態かどうかを返り値で表す
 
             try
             {
@@ -220,21 +220,21 @@ namespace SlurryImpedMeasApp
                     // Once a connection succeeds the stored previous-connection data is cleared.
                     info.PrevConnect = null;
 
-                    isContinue = true;
+                    isConnected = true;
                 }
                 else
                 {
                     info.Screen?.Invoke(new CConnScreenInfo() { IsConect = false });
                     info.IsConnect = false;
 
-                    isContinue = false;
+                    isConnected = false;
                 }
 
                 // The new code is stored after the display update, so the next attempt compares
                 // against this result.
                 info.ErrCode = err;
 
-                return isContinue;
+                return isConnected;
             }
             catch (Exception ex)
             {
