@@ -184,15 +184,15 @@ namespace SlurryImpedMeasApp
         /// </summary>
         private static readonly Dictionary<E_MEAS_ERR, string> m_measErrToMsgTbl = new Dictionary<E_MEAS_ERR, string>()
         {
-            { E_MEAS_ERR.SUCCESS, "MSG011-004" },
-            { E_MEAS_ERR.UNKNOWN, "ERR011-999" },
-            { E_MEAS_ERR.NOT_CONNECT, "ERR011-005" },
-            { E_MEAS_ERR.FAILED_COMMUNICATION, "ERR011-007" },
-            { E_MEAS_ERR.FAILED_MEASURE, "ERR011-006" },
-            { E_MEAS_ERR.FAILED_GET_SETTINGS, "ERR011-009" },
-            { E_MEAS_ERR.FAILED_SAVE_CSV, "ERR011-004" },
-            { E_MEAS_ERR.FAILED_INIT_SET, "ERR011-002" },
-            { E_MEAS_ERR.INTERNAL, "ERR000-001" },
+            { E_MEAS_ERR.SUCCESS, CGMsgId.MSG_MEAS_SUCCESS },
+            { E_MEAS_ERR.UNKNOWN, CGMsgId.ERR_MEAS_UNKNOWN },
+            { E_MEAS_ERR.NOT_CONNECT, CGMsgId.ERR_MEAS_NOT_CONNECT },
+            { E_MEAS_ERR.FAILED_COMMUNICATION, CGMsgId.ERR_MEAS_COMM_FAILED },
+            { E_MEAS_ERR.FAILED_MEASURE, CGMsgId.ERR_MEAS_FAILED_GET_VALUE },
+            { E_MEAS_ERR.FAILED_GET_SETTINGS, CGMsgId.ERR_MEAS_GET_SETTING_FAILED },
+            { E_MEAS_ERR.FAILED_SAVE_CSV, CGMsgId.ERR_MEAS_FAILED_FILE },
+            { E_MEAS_ERR.FAILED_INIT_SET, CGMsgId.ERR_MEAS_INIT_DEVICE },
+            { E_MEAS_ERR.INTERNAL, CGMsgId.ERR_COMMON_INTERNAL_ERR },
         };
         #endregion
 
@@ -545,7 +545,7 @@ namespace SlurryImpedMeasApp
         public static string GetErrDialogMessage(E_MEAS_ERR errCode)
         {
             // Codes with no entry in the table fall back to ERR011-999.
-            string stCode = "ERR011-999";
+            string stCode = CGMsgId.ERR_MEAS_UNKNOWN;
             if (m_measErrToMsgTbl.ContainsKey(errCode))
             {
                 stCode = m_measErrToMsgTbl[errCode];
@@ -556,7 +556,7 @@ namespace SlurryImpedMeasApp
             // is used instead.
             if (String.IsNullOrEmpty(stMsg))
             {
-                stMsg = App.AppMessage.GetMessage("ERR011-999");
+                stMsg = App.AppMessage.GetMessage(CGMsgId.ERR_MEAS_UNKNOWN);
             }
 
             return stMsg;
