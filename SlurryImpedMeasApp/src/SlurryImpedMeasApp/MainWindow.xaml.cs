@@ -576,14 +576,14 @@ namespace SlurryImpedMeasApp
                     DataMeasCondition measCondition = new DataMeasCondition();
                     if (measCondition.WriteXml(dlg.FileName) == false)
                     {
-                        ShowErrorMessage("ERR011-014");
+                        ShowErrorMessage(CGMsgId.ERR_MEAS_CONDITIONS_SAVE);
                     }
                 }
             }
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -608,7 +608,7 @@ namespace SlurryImpedMeasApp
                     DataMeasCondition measCondition = new DataMeasCondition();
                     if (measCondition.ReadXml(dlg.FileName) == false)
                     {
-                        ShowErrorMessage("ERR011-015");
+                        ShowErrorMessage(CGMsgId.ERR_MEAS_CONDITIONS_LOAD);
                     }
                     else
                     {
@@ -617,7 +617,7 @@ namespace SlurryImpedMeasApp
                         // loaded without an instrument attached.
                         if ((ret == false) && (err != E_DEV_CMD_ERR.ERR_NOT_CONN))
                         {
-                            CMessageBox.ShowErrorMessage("ERR050-004", m_wlog);
+                            CMessageBox.ShowErrorMessage(CGMsgId.ERR_UPDATE_SETUP, m_wlog);
                         }
 
                         // The loaded setups are written to the settings file whatever the device
@@ -632,7 +632,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -670,7 +670,7 @@ namespace SlurryImpedMeasApp
                 return;
             }
 
-            CMessageBox.ShowInfoMessage("MSG051-001");
+            CMessageBox.ShowInfoMessage(CGMsgId.MSG_CHANGE_DECIMAL_SEPARATOR);
 
             App.RestartApplication();
         }
