@@ -766,29 +766,29 @@ namespace SlurryImpedMeasApp
         private void InitalizeWindowBounds()
         {
             // Window size (Store Value)
-            double sw = 1200;
-            double sh = 680;
-            double sl = 0.0;
-            double st = 0.0;
+            double width = CGDefine.DEFAULT_WINDOW_WIDTH;
+            double height = CGDefine.DEFAULT_WINDOW_HEIGHT;
+            double left = 0.0;
+            double top = 0.0;
 
             // 画面中央に表示する
             System.Drawing.Rectangle workingArea = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
 
-            if (sw < workingArea.Width)
+            if (width < workingArea.Width)
             {
                 // Centres the default 1200x680 window. Example: working area 1920x1040 at (0,0)
                 // gives Left 360, Top 180. A screen smaller than the window leaves that axis at 0.
-                sl = workingArea.X + (workingArea.Width - sw) / 2.0;
+                left = workingArea.X + (workingArea.Width - width) / 2.0;
             }
-            if (sh < workingArea.Height)
+            if (height < workingArea.Height)
             {
-                st = workingArea.Y + (workingArea.Height - sh) / 2.0;
+                top = workingArea.Y + (workingArea.Height - height) / 2.0;
             }
 
-            this.Width = sw;
-            this.Height = sh;
-            this.Left = sl;
-            this.Top = st;
+            this.Width = width;
+            this.Height = height;
+            this.Left = left;
+            this.Top = top;
         }
 
         // Recover Window Bounds from AppIni
@@ -799,24 +799,24 @@ namespace SlurryImpedMeasApp
             WindowState = appIni.WindowState;
 
             // Check window size
-            double sw = appIni.WindowWidth;
-            double sh = appIni.WindowHeight;
-            double sl = appIni.WindowLeft;
-            double st = appIni.WindowTop;
+            double width = appIni.WindowWidth;
+            double height = appIni.WindowHeight;
+            double left = appIni.WindowLeft;
+            double top = appIni.WindowTop;
             // A NaN or infinite value from the ini file falls back to 1200x680 at (0,0) before any
             // of it reaches the window.
-            if (double.IsNaN(sw) || double.IsNaN(sh) || double.IsNaN(sl) || double.IsNaN(st) ||
-                double.IsInfinity(sw) || double.IsInfinity(sh) || double.IsInfinity(sl) || double.IsInfinity(st))
+            if (double.IsNaN(width) || double.IsNaN(height) || double.IsNaN(left) || double.IsNaN(top) ||
+                double.IsInfinity(width) || double.IsInfinity(height) || double.IsInfinity(left) || double.IsInfinity(top))
             {
-                sw = 1200;
-                sh = 680;
-                sl = st = 0;
+                width = CGDefine.DEFAULT_WINDOW_WIDTH;
+                height = CGDefine.DEFAULT_WINDOW_HEIGHT;
+                left = top = 0;
             }
 
-            this.Width = sw;
-            this.Height = sh;
-            this.Left = sl;
-            this.Top = st;
+            this.Width = width;
+            this.Height = height;
+            this.Left = left;
+            this.Top = top;
 
             // adjust offset
             var screen = this.CalcWindowOffset(this, out int offsetX, out int offsetY);
@@ -824,8 +824,8 @@ namespace SlurryImpedMeasApp
             // the offset recomputed for that size.
             if (screen.WorkingArea.Width < this.Width || screen.WorkingArea.Height < this.Height)
             {
-                this.Width = 1200;
-                this.Height = 680;
+                this.Width = CGDefine.DEFAULT_WINDOW_WIDTH;
+                this.Height = CGDefine.DEFAULT_WINDOW_HEIGHT;
                 this.CalcWindowOffset(this, out offsetX, out offsetY);
             }
             Left += offsetX;
