@@ -33,7 +33,7 @@ namespace SlurryImpedMeasApp
         
         private string m_settingSaveFolder = CGDefine.AppBinDirectory;
 
-        private E_PAGE m_currnetPage = E_PAGE.E_MEAS;
+        private E_PAGE m_currentPage = E_PAGE.E_MEAS;
         private Dictionary<ToggleButton, E_PAGE> m_pageTbl = null;
         private Dictionary<E_PAGE, IBasePage> m_pageNameTbl = null;
 
@@ -229,7 +229,7 @@ namespace SlurryImpedMeasApp
         {
             m_wlog.LogOpe("Loaded [Window].");
 
-            InitalizeWindowBounds();
+            InitializeWindowBounds();
 
             SetDefaultLanguage();
 
@@ -355,21 +355,21 @@ namespace SlurryImpedMeasApp
         {
             try
             {
-                foreach (var om in m_pageTbl)
+                foreach (var pageButton in m_pageTbl)
                 {
-                    if (clickTarget == om.Key)
+                    if (clickTarget == pageButton.Key)
                     {
                         // Re-checking the clicked button keeps one page button checked, since
                         // clicking an already checked ToggleButton would otherwise uncheck it.
-                        om.Key.IsChecked = true;
+                        pageButton.Key.IsChecked = true;
 
-                        m_currnetPage = om.Value;
+                        m_currentPage = pageButton.Value;
 
-                        ChangePage(om.Value);
+                        ChangePage(pageButton.Value);
                     }
                     else
                     {
-                        om.Key.IsChecked = false;
+                        pageButton.Key.IsChecked = false;
                     }
                 }
             }
@@ -751,19 +751,19 @@ namespace SlurryImpedMeasApp
 
             // Relies on m_pageNameTbl having been built in the constructor, and on every page in
             // it being a Page.
-            foreach (Page frame in m_pageNameTbl.Values)
+            foreach (Page page in m_pageNameTbl.Values)
             {
-                if (frame != null)
+                if (page != null)
                 {
                     // Each page gets the summed margin on its right and bottom only. Example:
                     // Thickness(7) gives a page margin of (0,0,14,14).
-                    frame.Margin = new Thickness(0, 0, margin.Left + margin.Right, margin.Top + margin.Bottom);
+                    page.Margin = new Thickness(0, 0, margin.Left + margin.Right, margin.Top + margin.Bottom);
                 }
             }
         }
 
         // Initialize Window Bounds (see base application window object)
-        private void InitalizeWindowBounds()
+        private void InitializeWindowBounds()
         {
             // Window size (Store Value)
             double width = CGDefine.DEFAULT_WINDOW_WIDTH;
@@ -960,7 +960,7 @@ namespace SlurryImpedMeasApp
                 var screenWindowArea = System.Drawing.Rectangle.Intersect(screen.WorkingArea, windowBounds);
                 // The area is computed in long so that large screens cannot overflow int when
                 // multiplied.
-                var area = (long)screenWindowArea.Width * (long)screenWindowArea.Height;
+                var area = (long)screenWindowArea.Width * screenWindowArea.Height;
                 if (maxArea < area)
                 {
                     maxArea = area;
