@@ -284,7 +284,7 @@ public class CRwIni {
     /// <returns>対象メンバー値(double型)</returns>
     public static double ReadDouble(string strFilePath, string strSec, string strKey, double dDefault)
     {
-        double  flagRslt = dDefault;
+        double  dRslt = dDefault;
         string  tsRslt;
         // The default goes through the same F6 text, so a missing key returns it rounded, e.g.
         // 0.1234567 comes back as 0.123457.
@@ -292,12 +292,12 @@ public class CRwIni {
         try {
             // An empty or non-numeric value such as "abc" logs and returns dDefault exactly,
             // without the rounding.
-            flagRslt = double.Parse(tsRslt,DEF_CULTURE);
+            dRslt = double.Parse(tsRslt,DEF_CULTURE);
         }
         catch( Exception ex ){
             LogError(LOG_MOD_NAME, "ReadDouble", "Failed Convert. <{0}>", ex.Message);
         }
-        return flagRslt;
+        return dRslt;
     }
 
     /// <summary>iniファイル情報：double型情報書き込み</summary>
