@@ -162,11 +162,11 @@ namespace GALRALIX.Helper
 
                     // Converts ticks to milliseconds: 5,000,000 ticks at a frequency of 10,000,000
                     // Hz gives 500 ms.
-                    double ts = (double)m_swTimeList[i].ElapsedTicks / (double)Stopwatch.Frequency * 1000;
+                    double timeMs = (double)m_swTimeList[i].ElapsedTicks / Stopwatch.Frequency * 1000;
 
-                    double avgMs = (0 < m_restartCnt[i]) ? ts / m_restartCnt[i] : 0.0;
+                    double avgMs = (0 < m_restartCnt[i]) ? timeMs / m_restartCnt[i] : 0.0;
                     wrt.WriteLine(string.Format("{0},{1},{2},{3},{4},{5}",
-                        i, m_restartCnt[i], m_swTimeList[i].ElapsedTicks, avg, ts, avgMs));
+                        i, m_restartCnt[i], m_swTimeList[i].ElapsedTicks, avg, timeMs, avgMs));
                 }
 
 
