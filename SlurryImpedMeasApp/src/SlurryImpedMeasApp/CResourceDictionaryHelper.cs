@@ -181,10 +181,9 @@ namespace SlurryImpedMeasApp
 
 		public static System.Windows.FontWeight GetFontWeight(string key, bool isDefault = false)
 		{
-			var obj = GetValueObject(key, isDefault);
-			if (obj is System.Windows.FontWeight) {
-				var fontWeight = (System.Windows.FontWeight)obj;
-				return fontWeight;
+			var value = GetValueObject(key, isDefault);
+			if (value is System.Windows.FontWeight) {
+				return (System.Windows.FontWeight)value;
 			}
 			return System.Windows.FontWeights.Normal;
 		}
