@@ -58,10 +58,10 @@ namespace SlurryImpedMeasApp
             {
                 string strBuff;
 
-                int i = CRwIni.ReadInt(Path.Combine(strDirPath, strFileName), "GENERAL", "DELETE_TIME", 0);
+                int deleteHour = CRwIni.ReadInt(Path.Combine(strDirPath, strFileName), "GENERAL", "DELETE_TIME", 0);
                 // Clamped to an hour of day, 0 to 23, so it can match DateTime.Now.Hour; an INI
                 // value of 30 becomes 23.
-                DeleteTime = DS.Tools.CTools.GetRange<int>(i, 0, 23);
+                DeleteTime = DS.Tools.CTools.GetRange<int>(deleteHour, 0, 23);
 
                 if (!App.ReadFile(strDirPath, strFileName, "APP", CGDefine.AppBinName, out strBuff))
                 {
@@ -100,10 +100,10 @@ namespace SlurryImpedMeasApp
                 //ログファイル削除結果
                 foreach(var log in m_listLog)
                 {
-                    log.GetDeleteResult(out string str);
-                    if (!string.IsNullOrEmpty(str))
+                    log.GetDeleteResult(out string deleteResult);
+                    if (!string.IsNullOrEmpty(deleteResult))
                     {
-                        App.Info(LOG_MOD_NAME, $"LogDelete [{log.Name}] Result=({str})");
+                        App.Info(LOG_MOD_NAME, $"LogDelete [{log.Name}] Result=({deleteResult})");
                     }
 
                 }
@@ -169,17 +169,17 @@ namespace SlurryImpedMeasApp
         #region Private method
         private void NotifyLogWriterClient()
         {
-            foreach (var wc in m_listLogWriterClient)
+            foreach (var client in m_listLogWriterClient)
             {
-                wc.NotifyLogWriter();
+                client.NotifyLogWriter();
             }
         }
 
         private void NotifyLogDeleteClient()
         {
-            foreach (var wc in m_listLogWriterClient)
+            foreach (var client in m_listLogWriterClient)
             {
-                wc.NotifyLogDelete();
+                client.NotifyLogDelete();
             }
         }
 
@@ -229,10 +229,10 @@ namespace SlurryImpedMeasApp
                     System.Threading.Thread.Sleep(500);
                     foreach (var log in m_listLog)
                     {
-                        log.GetDeleteResult(out string str);
-                        if (!string.IsNullOrEmpty(str))
+                        log.GetDeleteResult(out string deleteResult);
+                        if (!string.IsNullOrEmpty(deleteResult))
                         {
-                            App.Info(LOG_MOD_NAME, $"LogDelete [{log.Name}] Result=({str})");
+                            App.Info(LOG_MOD_NAME, $"LogDelete [{log.Name}] Result=({deleteResult})");
                         }
                     }
                 }
