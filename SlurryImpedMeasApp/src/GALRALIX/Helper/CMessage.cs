@@ -111,20 +111,20 @@ namespace GALRALIX.Helper
         {
             List<CMessageStruct> messageList = m_messageList;
             string ret = null;
-            int count = 0;
+            int index = 0;
 
             try
             {
                 // Linear search that takes the first match; returns null when no message has this
                 // ID.
-                while (count < messageList.Count())
+                while (index < messageList.Count())
                 {
-                    if (messageList[count].ID == id)
+                    if (messageList[index].ID == id)
                     {
-                        ret = messageList[count].Message;
+                        ret = messageList[index].Message;
                         break;
                     }
-                    ++count;
+                    ++index;
                 }
             }
             catch
@@ -140,28 +140,28 @@ namespace GALRALIX.Helper
         public string GetDescription(int id)
         {
             List<CMessageStruct> messageList = m_messageList;
-            int count = 0;
+            int index = 0;
 
             try
             {
-                while (count < messageList.Count())
+                while (index < messageList.Count())
                 {
-                    if (messageList[count].ID == id)
+                    if (messageList[index].ID == id)
                     {
                         break;
                     }
-                    ++count;
+                    ++index;
                 }
             }
             catch
             {
                 return null;
             }
-            if (count >= messageList.Count)
+            if (index >= messageList.Count)
             {
                 return null;
             }
-            return messageList[count].Description;
+            return messageList[index].Description;
         }
 
         /// <summary>
@@ -170,21 +170,21 @@ namespace GALRALIX.Helper
         public CMessageStruct GetMessageStruct(int id)
         {
             List<CMessageStruct> messageList = m_messageList;
-            int count = 0;
+            int index = 0;
             // Returns the stored instance, not a copy, so changes made through it show in later
             // lookups.
             CMessageStruct ret = null;
 
             try
             {
-                while (count < messageList.Count())
+                while (index < messageList.Count())
                 {
-                    if (messageList[count].ID == id)
+                    if (messageList[index].ID == id)
                     {
-                        ret = messageList[count];
+                        ret = messageList[index];
                         break;
                     }
-                    ++count;
+                    ++index;
                 }
             }
             catch
