@@ -33,7 +33,7 @@ namespace SlurryImpedMeasApp
         
         private string m_settingSaveFolder = CGDefine.AppBinDirectory;
 
-        private E_PAGE m_currnetPage = E_PAGE.E_MEAS;
+        private E_PAGE m_currentPage = E_PAGE.E_MEAS;
         private Dictionary<ToggleButton, E_PAGE> m_pageTbl = null;
         private Dictionary<E_PAGE, IBasePage> m_pageNameTbl = null;
 
@@ -229,7 +229,7 @@ namespace SlurryImpedMeasApp
         {
             m_wlog.LogOpe("Loaded [Window].");
 
-            InitalizeWindowBounds();
+            InitializeWindowBounds();
 
             SetDefaultLanguage();
 
@@ -355,21 +355,21 @@ namespace SlurryImpedMeasApp
         {
             try
             {
-                foreach (var om in m_pageTbl)
+                foreach (var pageButton in m_pageTbl)
                 {
-                    if (clickTarget == om.Key)
+                    if (clickTarget == pageButton.Key)
                     {
                         // Re-checking the clicked button keeps one page button checked, since
                         // clicking an already checked ToggleButton would otherwise uncheck it.
-                        om.Key.IsChecked = true;
+                        pageButton.Key.IsChecked = true;
 
-                        m_currnetPage = om.Value;
+                        m_currentPage = pageButton.Value;
 
-                        ChangePage(om.Value);
+                        ChangePage(pageButton.Value);
                     }
                     else
                     {
-                        om.Key.IsChecked = false;
+                        pageButton.Key.IsChecked = false;
                     }
                 }
             }
@@ -576,14 +576,14 @@ namespace SlurryImpedMeasApp
                     DataMeasCondition measCondition = new DataMeasCondition();
                     if (measCondition.WriteXml(dlg.FileName) == false)
                     {
-                        ShowErrorMessage("ERR011-014");
+                        ShowErrorMessage(CGMsgId.ERR_MEAS_CONDITIONS_SAVE);
                     }
                 }
             }
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -608,7 +608,7 @@ namespace SlurryImpedMeasApp
                     DataMeasCondition measCondition = new DataMeasCondition();
                     if (measCondition.ReadXml(dlg.FileName) == false)
                     {
-                        ShowErrorMessage("ERR011-015");
+                        ShowErrorMessage(CGMsgId.ERR_MEAS_CONDITIONS_LOAD);
                     }
                     else
                     {
@@ -617,7 +617,7 @@ namespace SlurryImpedMeasApp
                         // loaded without an instrument attached.
                         if ((ret == false) && (err != E_DEV_CMD_ERR.ERR_NOT_CONN))
                         {
-                            CMessageBox.ShowErrorMessage("ERR050-004", m_wlog);
+                            CMessageBox.ShowErrorMessage(CGMsgId.ERR_UPDATE_SETUP, m_wlog);
                         }
 
                         // The loaded setups are written to the settings file whatever the device
@@ -632,7 +632,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -670,7 +670,7 @@ namespace SlurryImpedMeasApp
                 return;
             }
 
-            CMessageBox.ShowInfoMessage("MSG051-001");
+            CMessageBox.ShowInfoMessage(CGMsgId.MSG_CHANGE_DECIMAL_SEPARATOR);
 
             App.RestartApplication();
         }
@@ -751,44 +751,44 @@ namespace SlurryImpedMeasApp
 
             // Relies on m_pageNameTbl having been built in the constructor, and on every page in
             // it being a Page.
-            foreach (Page frame in m_pageNameTbl.Values)
+            foreach (Page page in m_pageNameTbl.Values)
             {
-                if (frame != null)
+                if (page != null)
                 {
                     // Each page gets the summed margin on its right and bottom only. Example:
                     // Thickness(7) gives a page margin of (0,0,14,14).
-                    frame.Margin = new Thickness(0, 0, margin.Left + margin.Right, margin.Top + margin.Bottom);
+                    page.Margin = new Thickness(0, 0, margin.Left + margin.Right, margin.Top + margin.Bottom);
                 }
             }
         }
 
         // Initialize Window Bounds (see base application window object)
-        private void InitalizeWindowBounds()
+        private void InitializeWindowBounds()
         {
             // Window size (Store Value)
-            double sw = 1200;
-            double sh = 680;
-            double sl = 0.0;
-            double st = 0.0;
+            double width = CGDefine.DEFAULT_WINDOW_WIDTH;
+            double height = CGDefine.DEFAULT_WINDOW_HEIGHT;
+            double left = 0.0;
+            double top = 0.0;
 
             // 画面中央に表示する
             System.Drawing.Rectangle workingArea = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
 
-            if (sw < workingArea.Width)
+            if (width < workingArea.Width)
             {
                 // Centres the default 1200x680 window. Example: working area 1920x1040 at (0,0)
                 // gives Left 360, Top 180. A screen smaller than the window leaves that axis at 0.
-                sl = workingArea.X + (workingArea.Width - sw) / 2.0;
+                left = workingArea.X + (workingArea.Width - width) / 2.0;
             }
-            if (sh < workingArea.Height)
+            if (height < workingArea.Height)
             {
-                st = workingArea.Y + (workingArea.Height - sh) / 2.0;
+                top = workingArea.Y + (workingArea.Height - height) / 2.0;
             }
 
-            this.Width = sw;
-            this.Height = sh;
-            this.Left = sl;
-            this.Top = st;
+            this.Width = width;
+            this.Height = height;
+            this.Left = left;
+            this.Top = top;
         }
 
         // Recover Window Bounds from AppIni
@@ -799,24 +799,24 @@ namespace SlurryImpedMeasApp
             WindowState = appIni.WindowState;
 
             // Check window size
-            double sw = appIni.WindowWidth;
-            double sh = appIni.WindowHeight;
-            double sl = appIni.WindowLeft;
-            double st = appIni.WindowTop;
+            double width = appIni.WindowWidth;
+            double height = appIni.WindowHeight;
+            double left = appIni.WindowLeft;
+            double top = appIni.WindowTop;
             // A NaN or infinite value from the ini file falls back to 1200x680 at (0,0) before any
             // of it reaches the window.
-            if (double.IsNaN(sw) || double.IsNaN(sh) || double.IsNaN(sl) || double.IsNaN(st) ||
-                double.IsInfinity(sw) || double.IsInfinity(sh) || double.IsInfinity(sl) || double.IsInfinity(st))
+            if (double.IsNaN(width) || double.IsNaN(height) || double.IsNaN(left) || double.IsNaN(top) ||
+                double.IsInfinity(width) || double.IsInfinity(height) || double.IsInfinity(left) || double.IsInfinity(top))
             {
-                sw = 1200;
-                sh = 680;
-                sl = st = 0;
+                width = CGDefine.DEFAULT_WINDOW_WIDTH;
+                height = CGDefine.DEFAULT_WINDOW_HEIGHT;
+                left = top = 0;
             }
 
-            this.Width = sw;
-            this.Height = sh;
-            this.Left = sl;
-            this.Top = st;
+            this.Width = width;
+            this.Height = height;
+            this.Left = left;
+            this.Top = top;
 
             // adjust offset
             var screen = this.CalcWindowOffset(this, out int offsetX, out int offsetY);
@@ -824,8 +824,8 @@ namespace SlurryImpedMeasApp
             // the offset recomputed for that size.
             if (screen.WorkingArea.Width < this.Width || screen.WorkingArea.Height < this.Height)
             {
-                this.Width = 1200;
-                this.Height = 680;
+                this.Width = CGDefine.DEFAULT_WINDOW_WIDTH;
+                this.Height = CGDefine.DEFAULT_WINDOW_HEIGHT;
                 this.CalcWindowOffset(this, out offsetX, out offsetY);
             }
             Left += offsetX;
@@ -960,7 +960,7 @@ namespace SlurryImpedMeasApp
                 var screenWindowArea = System.Drawing.Rectangle.Intersect(screen.WorkingArea, windowBounds);
                 // The area is computed in long so that large screens cannot overflow int when
                 // multiplied.
-                var area = (long)screenWindowArea.Width * (long)screenWindowArea.Height;
+                var area = (long)screenWindowArea.Width * screenWindowArea.Height;
                 if (maxArea < area)
                 {
                     maxArea = area;
