@@ -375,7 +375,7 @@ namespace SlurryImpedMeasApp
                 // The delegates are nulled before += so that handlers from an earlier run are not
                 // called twice.
                 m_measTask.WaitStartDisp = null;
-                m_measTask.PostRequestPorc = null;
+                m_measTask.PostRequestProc = null;
                 m_measTask.PostProc = null;
                 m_measTask.PostMeasFinish = null;
 
@@ -385,13 +385,13 @@ namespace SlurryImpedMeasApp
                 //--  start trigger
                 m_measTask.WaitStartDisp += functions.WaitingTrigger;
                 //--  initial command
-                m_measTask.PostRequestPorc += functions.Post_Request;
+                m_measTask.PostRequestProc += functions.Post_Request;
                 //--  proc
                 m_measTask.PostProc += functions.Post_Meas;
                 //--  final command
                 m_measTask.PostMeasFinish += functions.Post_Finish;
                 //--  init csv (exec after request)
-                m_measTask.PostRequestPorc += InitMeasCsv;
+                m_measTask.PostRequestProc += InitMeasCsv;
                 //#################################################################
 
                 //--- set conditions into monitor controller.

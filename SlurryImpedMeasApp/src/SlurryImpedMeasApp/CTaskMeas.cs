@@ -59,7 +59,7 @@ namespace SlurryImpedMeasApp
         private bool m_isExternalStop;  // External stop request
 
         private bool m_isInternalStop;  // Internal stop request
-        private bool m_isPuase;         // Is pause request      
+        private bool m_isPause;         // Is pause request      
         private E_MEAS_ERR m_meas_errcode;  // Measure error code
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace SlurryImpedMeasApp
         private IDataDevReq m_reqDevData;   // Request device data
         private CDevCmdBase.DataOutput m_outputLcr;     // Lcr measure data
         
-        private string m_waringMsg = "";
+        private string m_warningMsg = "";
 
         /// <summary>Init task</summary>
         /// <param name="logger">Local logger</param>
@@ -187,7 +187,7 @@ namespace SlurryImpedMeasApp
         private Action<E_MEAS_TRIGGER, DataMeasTrigProgMonitor> m_waitStartDisp;
         private Action<CDevCmdBase.DataOutput> m_postProc;
         private Action<IDataDevOutput> m_postMeasFinish;
-        private Action<IDataDevReq> m_postRequestPorc;
+        private Action<IDataDevReq> m_postRequestProc;
 
         /// <summary>
         /// Waiting start display function
@@ -255,20 +255,20 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// After of request proccess function.
         /// </summary>
-        public Action<IDataDevReq> PostRequestPorc
+        public Action<IDataDevReq> PostRequestProc
         {
             get
             {
                 lock (m_lock)
                 {
-                    return m_postRequestPorc;
+                    return m_postRequestProc;
                 }
             }
             set
             {
                 lock (m_lock)
                 {
-                    m_postRequestPorc = value;
+                    m_postRequestProc = value;
                 }
             }
         }
@@ -420,7 +420,7 @@ namespace SlurryImpedMeasApp
                 IsInternalStop = false;
 
                 // Warning Message reset
-                m_waringMsg = "";
+                m_warningMsg = "";
 
                 // To measurement mode
                 InterStat = E_INTERNAL_STAT.MEAS;
@@ -449,7 +449,7 @@ namespace SlurryImpedMeasApp
             {
                 // While paused, Execute does not call Run, so stop requests are not judged either
                 // until the pause is lifted.
-                m_isPuase = isPause;
+                m_isPause = isPause;
             }
         }
 
@@ -575,7 +575,7 @@ namespace SlurryImpedMeasApp
                 else
                 {
                     // Per state process
-                    if (_measStatAck == E_MS_TASK_STAT.RUN && !m_isPuase)
+                    if (_measStatAck == E_MS_TASK_STAT.RUN && !m_isPause)
                     {
                         // Pause is read once per tick, so it takes effect before the next point,
                         // never in the middle of one.
@@ -828,7 +828,7 @@ namespace SlurryImpedMeasApp
             // The output is passed on even after a failed query. The explicit cast throws if the
             // output is not an IDataDevReq.
             m_reqDevData = (IDataDevReq)m_cmdReq.Output();
-            PostRequestPorc?.Invoke(m_reqDevData);
+            PostRequestProc?.Invoke(m_reqDevData);
             
 
             return ret;
@@ -1131,7 +1131,7 @@ namespace SlurryImpedMeasApp
         /// <returns>Execute successful !</returns>
         private bool CheckStop(IDevCmd cmdMeas)
         {
-            return ((m_cmdMeasMain.Output() as CDevCmdBase.DataOutput) as CDevCmdBase.DataOutput).CheckStop();
+            return (m_cmdMeasMain.Output() as CDevCmdBase.DataOutput).CheckStop();
         }
 
         /// <summary>
@@ -1169,37 +1169,37 @@ namespace SlurryImpedMeasApp
         private bool CheckMeasValueError(E_STATUS commonStat, string errMsg)
         {
             bool isError = false;
-            var beforeWrnMsg = m_waringMsg;
+            var beforeWrnMsg = m_warningMsg;
 
             switch (commonStat)
             {
                 // SUCCESS clears the remembered message, so a later warning is logged again.
                 case E_STATUS.SUCCESS:
-                    m_waringMsg = "";
+                    m_warningMsg = "";
                     isError = false;
                     break;
                 // Warnings are logged but do not stop the run.
                 case E_STATUS.WARNING:
-                    m_waringMsg = "Occur measurement value warning. (" + errMsg + ")";
+                    m_warningMsg = "Occur measurement value warning. (" + errMsg + ")";
                     isError = false;
                     break;
                 case E_STATUS.ERROR:
                 // Any status other than SUCCESS or WARNING is treated as an error.
                 default:
-                    m_waringMsg = "Occur measurement value error. (" + errMsg + ")";
+                    m_warningMsg = "Occur measurement value error. (" + errMsg + ")";
                     isError = true;
                     break;
             }
 
             // Output log
-            if (!String.IsNullOrEmpty(m_waringMsg))
+            if (!String.IsNullOrEmpty(m_warningMsg))
             {
                 // Previous warning message is different ?
-                if (beforeWrnMsg != m_waringMsg)
+                if (beforeWrnMsg != m_warningMsg)
                 {
                     // Logged only when the text changes, so a warning repeated on every point
                     // appears once.
-                    m_wlog.LogWrn(m_waringMsg);
+                    m_wlog.LogWrn(m_warningMsg);
                 }
             }
 
@@ -1272,7 +1272,7 @@ namespace SlurryImpedMeasApp
         private void SetRepeatTrigger()
         {
             m_measCount = 0;
-            m_waringMsg = "";
+            m_warningMsg = "";
         }
 
         #endregion
