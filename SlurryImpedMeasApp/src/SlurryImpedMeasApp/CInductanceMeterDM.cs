@@ -76,10 +76,10 @@ namespace SlurryImpedMeasApp
             {
                 throw new ArgumentNullException("logger is NULL.");
             }
-            LOG_MOD_NAME = this.GetType().Name;
+            LOG_MOD_NAME = GetType().Name;
             try
             {
-                m_wlog = new CLocalLogWrapper(this.LOG_MOD_NAME, new E_LOG_ID[] { E_LOG_ID.APP });
+                m_wlog = new CLocalLogWrapper(LOG_MOD_NAME, new E_LOG_ID[] { E_LOG_ID.APP });
                 m_devErr = new CCtrlDmyDev<E_MEAS_VAL_ERR_LCR>(ERR_FOLDER);
             }
             catch (Exception e)
@@ -120,13 +120,13 @@ namespace SlurryImpedMeasApp
         /// <returns>LCR型情報</returns>
         public override DataLcrType GetConnectLcrTypeAndChange(bool isChange)
         {
-            DataLcrType connectLcrType = this.GetLcrTypeInfo(DevInfo);
+            DataLcrType connectLcrType = GetLcrTypeInfo(DevInfo);
 
             // コンストラクタでm_lcrType=本処理資料ファイルのLCR型情報
             if (isChange && m_lcrType != null && connectLcrType != null && m_lcrType.Name != connectLcrType.Name)
             {
                 // LCRメータの型情報が現在設定値のものと異なる場合、データの変換を行い、LCR型情報の切り替えを行います。
-                this.ConvertSetupByLcrType(this.m_lcrType, connectLcrType);
+                ConvertSetupByLcrType(m_lcrType, connectLcrType);
                 m_wlog.LogInf(string.Format("Change LCR meter from {0} to {1}. (" +
                     "[{2},{3},{4})" + string.Format("(typ:{0})", connectLcrType.Name),
                     m_lcrType.Name, connectLcrType.Name,
@@ -174,8 +174,8 @@ namespace SlurryImpedMeasApp
                 m_wlog.LogTrc(string.Format("  [timeout] {0}", m_serialSettings.Timeout));
 
                 //=コネクト後モデルが絞り込まれる
-                DataLcrType connectLcrType = this.GetLcrTypeInfo(DevInfo);
-                this.ConvertSetupByLcrType(this.m_lcrType, connectLcrType);
+                DataLcrType connectLcrType = GetLcrTypeInfo(DevInfo);
+                ConvertSetupByLcrType(m_lcrType, connectLcrType);
 
                 DevInfo.OptionObject = connectLcrType;
                 IsConnect = ret;
@@ -203,7 +203,7 @@ namespace SlurryImpedMeasApp
             try
             {
                 m_wlog.LogAct("call UpdateDisconnectOne.");
-                this.IsConnect = false;
+                IsConnect = false;
                 return true;
             }
             catch (Exception e)
@@ -214,7 +214,7 @@ namespace SlurryImpedMeasApp
             finally
             {
                 // DevInfoはじめの情報になる
-                this.DevInfo.Initialize();
+                DevInfo.Initialize();
             }
         }
 
@@ -224,13 +224,12 @@ namespace SlurryImpedMeasApp
         /// <returns>接続が確認できたかどうか</returns>
         public override bool CheckConnect()
         {
-            bool ret = true;
             if (!m_isDummy)
             {
                 return base.CheckConnect();
             }
             m_wlog.LogAct("call CheckConnect.");
-            return this.IsConnect = ret;
+            return IsConnect = true;
         }
 
         /// <summary>
@@ -250,13 +249,12 @@ namespace SlurryImpedMeasApp
         /// <returns>処理が成功したかどうか</returns>
         public override bool Init()
         {
-            bool ret = true;
             if (!m_isDummy)
             {
                 return base.Init();
             }
             m_wlog.LogAct("call Init");
-            return ret;
+            return true;
         }
 
         /// <summary>
@@ -378,7 +376,7 @@ namespace SlurryImpedMeasApp
                 m_wlog.LogAct(string.Format("call Calibration.(?)"));
             }
             m_calibStartTime = DateTime.Now;
-            this.IsCancelCalibration = false;
+            IsCancelCalibration = false;
 
             return true;
         }
@@ -401,7 +399,7 @@ namespace SlurryImpedMeasApp
             // 3秒待ったら成功(中止後は失敗)
             if (CALIB_TIME_MS <= deltaTime.TotalMilliseconds)
             {
-                m_isCalibSuccess = !this.IsCancelCalibration;
+                m_isCalibSuccess = !IsCancelCalibration;
                 return true;
             }
             return false;
@@ -419,8 +417,8 @@ namespace SlurryImpedMeasApp
                 return base.CancelCalibration(data);
             }
             m_isCalibSuccess = false;
-            this.m_calibStartTime = DateTime.MinValue;
-            this.IsCancelCalibration = true;
+            m_calibStartTime = DateTime.MinValue;
+            IsCancelCalibration = true;
             return true;
         }
 
@@ -437,7 +435,7 @@ namespace SlurryImpedMeasApp
                 return base.CheckCalibration(data, out errCode);
             }
             errCode = 0;
-            return this.m_isCalibSuccess;
+            return m_isCalibSuccess;
         }
 
         /// <summary>
@@ -461,7 +459,7 @@ namespace SlurryImpedMeasApp
             {
                 return base.RequestSettings();
             }
-            m_wlog.LogAct("call Request " + this.Name + ".");
+            m_wlog.LogAct("call Request " + Name + ".");
             return new DataReqLcrSettings()
             {
                 Lev = "CV", 
