@@ -25,7 +25,7 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// CVリミッタエラー判定しきい値(%) 大きい時
         /// </summary>
-        private const double CV_LIMITTER_THRESH_RATE = 95.0;
+        private const double CV_LIMITER_THRESH_RATE = 95.0;
 
         /// <summary>
         /// 取得した測定値のエラーの判定(優先順に設定)
@@ -218,8 +218,8 @@ namespace SlurryImpedMeasApp
                 return retDevInfo;
             }
             // A dash is logged when no error number is available so the message is never blank.
-            var dummy = (string.IsNullOrEmpty(errNo)) ? "---" : errNo;
-            m_wlog.LogWrn(string.Format("Retry find device. ({0}, err:{1})", Name, dummy));
+            var errNoText = (string.IsNullOrEmpty(errNo)) ? "---" : errNo;
+            m_wlog.LogWrn(string.Format("Retry find device. ({0}, err:{1})", Name, errNoText));
 
             return null;
         }
@@ -626,13 +626,13 @@ namespace SlurryImpedMeasApp
             cmdList.AddRange( cmds);
 
             // レンジ・スピード
-            var lcrSettin = measRefSett.LcrSettings;
-            cmds = GetCommandSetRange(lcrSettin);
+            var lcrSettings = measRefSett.LcrSettings;
+            cmds = GetCommandSetRange(lcrSettings);
             cmdList.AddRange( cmds);
-            cmdList.Add(":SPEE " + CGDefine.LcrSpeedEnum[lcrSettin.Speed]);    // LCRメータ スピード
+            cmdList.Add(":SPEE " + CGDefine.LcrSpeedEnum[lcrSettings.Speed]);    // LCRメータ スピード
 
             // ケーブル長
-            cmdList.Add(":CORR:CABL " + lcrSettin.CableLength);
+            cmdList.Add(":CORR:CABL " + lcrSettings.CableLength);
 
             return cmdList;
         }
@@ -643,11 +643,11 @@ namespace SlurryImpedMeasApp
             var sweepSettings = settings.SweepSettings;
 
             // 固定周波数
-            string fmt = ":FREQ " + CTools.DoubleToStringPeriod(sweepSettings.StartFrequency, "");
+            string cmd = ":FREQ " + CTools.DoubleToStringPeriod(sweepSettings.StartFrequency, "");
             // 周波数の取得もできる
             m_measInput.Frequency = sweepSettings.StartFrequency;
 
-            return fmt;
+            return cmd;
         }
 
         private string[] GetCommandSetLev(DataMeasRefSetupMeasLevel measLevel)
@@ -924,17 +924,17 @@ namespace SlurryImpedMeasApp
         {
             try
             {
-                var fmt = ":FREQ " + CTools.DoubleToStringPeriod(freq, "");
+                var cmd = ":FREQ " + CTools.DoubleToStringPeriod(freq, "");
 
-                if (!Send(fmt))
+                if (!Send(cmd))
                 {
-                    m_wlog.LogErr("Failed send frequency update cmd \"" + fmt + "\" to " + Name + ".");
+                    m_wlog.LogErr("Failed send frequency update cmd \"" + cmd + "\" to " + Name + ".");
                     return false;
                 }
                 string resEsr;
                 if (m_commCtrl.SendAndReceive("*ESR?", out resEsr) && resEsr != "0")
                 {
-                    m_wlog.LogErr("Failed cmd \"" + fmt + "\". (ESR:" + resEsr + ")");
+                    m_wlog.LogErr("Failed cmd \"" + cmd + "\". (ESR:" + resEsr + ")");
                     if(isCheckESR)
                     {
                         return false;
@@ -1278,11 +1278,10 @@ namespace SlurryImpedMeasApp
                 }
 
                 // 補正エラーの取得
-                var reqCmd = cmd;
                 string resCmd;
-                if (!SendAndReceive(reqCmd, out resCmd))
+                if (!SendAndReceive(cmd, out resCmd))
                 {
-                    m_wlog.LogErr("Failed get requency cmd \"" + reqCmd + "\" to " + Name + ".");
+                    m_wlog.LogErr("Failed get requency cmd \"" + cmd + "\" to " + Name + ".");
                     return false;
                 }
                 int iResult;
@@ -1503,16 +1502,16 @@ namespace SlurryImpedMeasApp
             else
             {
                 // 周波数が高い方から成功するか
-                var tmpInfos = foundInfos.OrderByDescending(item => item.FreqMax.Value).ToArray();
+                var candidates = foundInfos.OrderByDescending(item => item.FreqMax.Value).ToArray();
                 // Candidates sharing the same identity string are tried from highest maximum
                 // frequency down; the first one whose maximum frequency the meter accepts is
                 // chosen, and the last is taken without testing.
-                for (int i = 0; i < tmpInfos.Length; i++)
+                for (int i = 0; i < candidates.Length; i++)
                 {
-                    var item = tmpInfos[i];
+                    var item = candidates[i];
                     // The last candidate needs no test since there is nothing left to fall back
                     // to.
-                    if(tmpInfos.Length-1 <= i)
+                    if(candidates.Length-1 <= i)
                     {
                         retInfo = item;
                         break;
@@ -1707,22 +1706,22 @@ namespace SlurryImpedMeasApp
                 }
 
                 // 応答内項目のインデックス
-                int i4CorFlg = 0;
-                int iVal = 1;
+                int iVmoni = 0;
+                int iImoni = 1;
                 // With more than four fields the first field is taken to be a flag, and voltage
                 // and current shift one place right; with two to four fields voltage is field 0
                 // and current field 1.
                 if (4 < items.Length)
                 {
-                    i4CorFlg++;
-                    iVal++;
+                    iVmoni++;
+                    iImoni++;
                 }
 
                 string outp = "";
                 data.OrgAsciiResponse = result;
-                data.Vmoni      = CTools.StringPeriodToDouble(items[i4CorFlg], out outp);
+                data.Vmoni      = CTools.StringPeriodToDouble(items[iVmoni], out outp);
                 data.VmoniStr   = outp;
-                data.Imoni      = CTools.StringPeriodToDouble(items[iVal], out outp);
+                data.Imoni      = CTools.StringPeriodToDouble(items[iImoni], out outp);
                 data.ImoniStr   = outp;
                 return true;
             }
@@ -1747,7 +1746,7 @@ namespace SlurryImpedMeasApp
             if(m_curMeasLevel != null && (isAuto ? m_curMeasLevel.AutoSignalMode : m_curMeasLevel.ManualSignalMode) != E_LCR_SIGNAL_MODE.CC)
             {
                 // 設定値閾値
-                var threshV = (isAuto ? m_curMeasLevel.AutoVoltage : m_curMeasLevel.ManualVoltage) * CV_LIMITTER_THRESH_RATE / 100.0;
+                var threshV = (isAuto ? m_curMeasLevel.AutoVoltage : m_curMeasLevel.ManualVoltage) * CV_LIMITER_THRESH_RATE / 100.0;
                 if (v < threshV)
                 {
                     return DataLcrMoni.E_CVLIMITER_ERR.ERROR;
