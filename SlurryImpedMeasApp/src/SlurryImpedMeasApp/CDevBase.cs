@@ -519,17 +519,17 @@ namespace SlurryImpedMeasApp
         protected bool SetIdnRes(string idnRes, DataDevInfo devInfo)
         {
             // ,区切りて各値を読む
-            string[] tmps = idnRes.Split(new char[] { ',' });
+            string[] fields = idnRes.Split(new char[] { ',' });
             // At least four comma-separated fields are needed (maker, model, serial number,
             // version); extra fields are ignored. A null idnRes throws at Split.
-            if (tmps == null || tmps.Length < 4)
+            if (fields == null || fields.Length < 4)
             {
                 return false;
             }
-            devInfo.Maker = tmps[0].Trim();
-            devInfo.DtlName = tmps[1].Trim();
-            devInfo.SerialNo = tmps[2].Trim();
-            devInfo.Version = tmps[3].Trim();
+            devInfo.Maker = fields[0].Trim();
+            devInfo.DtlName = fields[1].Trim();
+            devInfo.SerialNo = fields[2].Trim();
+            devInfo.Version = fields[3].Trim();
             return true;
         }
 
