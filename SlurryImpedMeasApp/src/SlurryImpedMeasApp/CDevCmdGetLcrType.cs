@@ -161,17 +161,16 @@ namespace SlurryImpedMeasApp
                     if (dataLcrType == null)
                     {
                         //An error has occurred
-                        CInductanceMeterBase.E_ERR_CODE ovLcrErr;
+                        CInductanceMeterBase.E_ERR_CODE lcrErr;
                         // LastErrCode is a raw number; a value outside E_ERR_CODE is reported as
                         // an internal error and not mapped.
-                        if (!CTools.TryEnumCast<CInductanceMeterBase.E_ERR_CODE>(lcr.LastErrCode, out ovLcrErr))
+                        if (!CTools.TryEnumCast<CInductanceMeterBase.E_ERR_CODE>(lcr.LastErrCode, out lcrErr))
                         {
                             SetErr(E_DEV_CMD_ERR.ERR_INTERNAL);
                         }
                         else
                         {
-                            E_DEV_CMD_ERR convErr = ConvInductanceMeterErrToCmdErr(ovLcrErr);
-                            SetErr(convErr);
+                            SetErr(ConvInductanceMeterErrToCmdErr(lcrErr));
                         }
 
                         return null;

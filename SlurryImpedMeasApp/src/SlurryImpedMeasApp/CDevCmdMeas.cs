@@ -54,16 +54,16 @@ namespace SlurryImpedMeasApp
         public override bool Init(object inData = null, CDevCommandInfo info = null)
         {
             //Type conversion
-            CDevMeasCommandParam inCommandPram = inData as CDevMeasCommandParam;
+            CDevMeasCommandParam inCommandParam = inData as CDevMeasCommandParam;
 
-            if (inCommandPram == null)
+            if (inCommandParam == null)
             {
                 //input error
                 throw new ArgumentNullException("Argument inData is NULL.");
             }
 
             //Store command parameters
-            m_param = inCommandPram;
+            m_param = inCommandParam;
             // The output refers to the same DataCtrlMeas instance the adapter fills, so results
             // show up in the output without being copied.
             m_outData.MeasData = m_param.Result;

@@ -108,17 +108,16 @@ namespace SlurryImpedMeasApp
                     m_reqDevInfo = lcr.RequestSettings();
                     if (m_reqDevInfo == null || !m_reqDevInfo.IsSuccess)
                     {
-                        CInductanceMeterBase.E_ERR_CODE ovLcrErr;
+                        CInductanceMeterBase.E_ERR_CODE lcrErr;
                         // An unknown numeric error code is reported as an internal error; known
                         // codes are translated to command errors.
-                        if (!CTools.TryEnumCast<CInductanceMeterBase.E_ERR_CODE>(lcr.LastErrCode, out ovLcrErr))
+                        if (!CTools.TryEnumCast<CInductanceMeterBase.E_ERR_CODE>(lcr.LastErrCode, out lcrErr))
                         {
                             SetErr(E_DEV_CMD_ERR.ERR_INTERNAL);
                         }
                         else
                         {
-                            E_DEV_CMD_ERR convErr = ConvInductanceMeterErrToCmdErr(ovLcrErr);
-                            SetErr(convErr);
+                            SetErr(ConvInductanceMeterErrToCmdErr(lcrErr));
                         }
 
                         return false;
