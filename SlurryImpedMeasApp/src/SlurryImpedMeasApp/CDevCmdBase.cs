@@ -78,9 +78,9 @@ namespace SlurryImpedMeasApp
                 {
                     return false;
                 }
-                // Stops only when every recorded error has device code 2. Any other code means
-                // processing goes on.
-                if( ErrList.Where( item => item.ErrDev != 2 ).Any() )
+                // Stops only when every recorded error has device code RECV_STOP (2). Any other
+                // code means processing goes on.
+                if( ErrList.Where( item => item.ErrDev != (int)CInductanceMeterBase.E_ERR_CODE.RECV_STOP ).Any() )
                 {
                     return false;
                 }
