@@ -124,7 +124,7 @@ namespace SlurryImpedMeasApp
             {
                 SetProperty(ref m_valuePress, value);
 
-                if(double.MinValue == value)
+                if(UNKNOWN_VALUE_PRESS_D == value)
                 {
                     SetStrValuePress(UNKNOWN_VALUE_PRESS);
                 }
@@ -192,7 +192,7 @@ namespace SlurryImpedMeasApp
             {
                 SetProperty(ref m_valueDisp, value);
 
-                if (double.MinValue == value)
+                if (UNKNOWN_VALUE_DISP_D == value)
                 {
                     SetStrValueDisp(UNKNOWN_VALUE_DISP);
                 }
@@ -273,7 +273,7 @@ namespace SlurryImpedMeasApp
             {
                 SetProperty(ref m_eUnitWait, value); 
                 
-                if(double.MinValue == ValuePress)
+                if(UNKNOWN_VALUE_PRESS_D == ValuePress)
                 {
                     SetStrValuePress(UNKNOWN_VALUE_PRESS);
                 }
@@ -323,10 +323,8 @@ namespace SlurryImpedMeasApp
             
             if (isError)
             {
-                string valueError = value;
-
                 StrValuePress = UNKNOWN_VALUE_PRESS + " " + strUnit;
-                StrErrorPress = valueError;   // 前面数値をError表示
+                StrErrorPress = value;   // 前面数値をError表示
             }
             else
             {
@@ -350,10 +348,8 @@ namespace SlurryImpedMeasApp
 
             if (isError)
             {
-                string valueError = value;
-
                 StrValueDisp = UNKNOWN_VALUE_DISP + " mm";
-                StrErrorDisp = valueError;   // 前面数値をError表示
+                StrErrorDisp = value;   // 前面数値をError表示
             }
             else
             {
