@@ -1655,18 +1655,18 @@ namespace SlurryImpedMeasApp
                 data.OrgAsciiResponse = result;
 
                 //STATUS
-                data.Status = int.Parse(items[0]);
-                data.StatusStr = items[0];
+                data.Status = int.Parse(items[(int)DataLcrOutVal18.E_ORDER.IDX_STAT]);
+                data.StatusStr = items[(int)DataLcrOutVal18.E_ORDER.IDX_STAT];
                 // The reply is read as status, Rs, X, Z, phase in that field order, matching
                 // PAR1..PAR4 set to RS, X, Z, PHASE in Init; changing those parameters without
                 // changing these indexes puts values in the wrong fields.
-                data.Z      = CTools.StringPeriodToDouble(items[3], out outp);
+                data.Z      = CTools.StringPeriodToDouble(items[(int)DataLcrOutVal18.E_ORDER.IDX_Z], out outp);
                 data.ZStr   = outp;
-                data.Phase  = CTools.StringPeriodToDouble(items[4], out outp);
+                data.Phase  = CTools.StringPeriodToDouble(items[(int)DataLcrOutVal18.E_ORDER.IDX_PHASE], out outp);
                 data.PhaseStr = outp;
-                data.Rs     = CTools.StringPeriodToDouble(items[1], out outp);
+                data.Rs     = CTools.StringPeriodToDouble(items[(int)DataLcrOutVal18.E_ORDER.IDX_RS], out outp);
                 data.RsStr  = outp;
-                data.X      = CTools.StringPeriodToDouble(items[2], out outp);
+                data.X      = CTools.StringPeriodToDouble(items[(int)DataLcrOutVal18.E_ORDER.IDX_X], out outp);
                 data.XStr   = outp;
 
                 // Status codes not in the table still parse successfully and are reported as
