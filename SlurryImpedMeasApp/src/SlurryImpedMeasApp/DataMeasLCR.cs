@@ -37,9 +37,9 @@ namespace SlurryImpedMeasApp
         {
             // The three parts are created here so that Clear, ToString and IsSet can use them
             // straight away.
-            InValue = new SlurryImpedMeasApp.DataLcrIn();
-            Values = new SlurryImpedMeasApp.DataLcrOutVal18();
-            Moni = new SlurryImpedMeasApp.DataLcrMoni();
+            InValue = new DataLcrIn();
+            Values = new DataLcrOutVal18();
+            Moni = new DataLcrMoni();
         }
 
         /// <summary>
