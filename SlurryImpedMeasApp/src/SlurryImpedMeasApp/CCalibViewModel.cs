@@ -180,7 +180,7 @@ namespace SlurryImpedMeasApp
 						return;
 					}
 
-					await Task.Run((System.Action)Clear);
+					await Task.Run(Clear);
 				}));
 			}
 		}
@@ -191,7 +191,7 @@ namespace SlurryImpedMeasApp
 			get {
 				return _execCommand ?? (_execCommand = new CDelegateCommand(async delegate(object obj) {
 					m_wlog.LogOpe("Click [ExecCommand].");
-					await Task.Run((System.Action)Exec);
+					await Task.Run(Exec);
 				}));
 			}
 		}
@@ -206,7 +206,7 @@ namespace SlurryImpedMeasApp
 						return;
 					}
 
-					await Task.Run((System.Action)Cancel);
+					await Task.Run(Cancel);
 				}));
 			}
 		}
