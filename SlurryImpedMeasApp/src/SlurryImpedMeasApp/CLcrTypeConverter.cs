@@ -36,8 +36,8 @@ namespace SlurryImpedMeasApp
                 sett.SweepSettings.StopFrequency.MaxValue = dstInfo.FreqMax.Value;
                 sett.SweepSettings.StartFrequency.Value = (orgStart == srcInfo.FreqMin.Value || dstInfo.FreqMax.Value <= orgStart) ? dstInfo.FreqMin.Value : orgStart;
                 sett.SweepSettings.StopFrequency.Value = (orgStop == srcInfo.FreqMax.Value || orgStop <= dstInfo.FreqMin.Value) ? dstInfo.FreqMax.Value : orgStop;
-                isConv |= (orgStart != sett.SweepSettings.StartFrequency.Value) ? true : false;
-                isConv |= (orgStop != sett.SweepSettings.StopFrequency.Value) ? true : false;
+                isConv |= orgStart != sett.SweepSettings.StartFrequency.Value;
+                isConv |= orgStop != sett.SweepSettings.StopFrequency.Value;
                 if (isConv)
                 {
                     wlog?.LogTrc($"Convert LCR frequency. " +
