@@ -268,7 +268,7 @@ namespace SlurryImpedMeasApp
                 }
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 throw;
             }
@@ -942,7 +942,7 @@ namespace SlurryImpedMeasApp
                 }
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 throw;
             }
@@ -979,7 +979,7 @@ namespace SlurryImpedMeasApp
                 freqStr = result;
                 return true;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 throw;
             }
@@ -1011,7 +1011,7 @@ namespace SlurryImpedMeasApp
 
                 return false;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 throw;
             }
