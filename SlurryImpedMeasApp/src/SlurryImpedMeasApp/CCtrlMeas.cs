@@ -117,12 +117,12 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// エラー表示管理
         /// </summary>
-        /// <param name="actDipErr"></param>
-        public void SetMonConnectErrMsgDelegate(Action<List<(E_DEVTYP_NO, E_ERR_CONN_CODE)>> actDipErr)
+        /// <param name="actDispErr"></param>
+        public void SetMonConnectErrMsgDelegate(Action<List<(E_DEVTYP_NO, E_ERR_CONN_CODE)>> actDispErr)
         {
             if (m_connTask != null)
             {
-                m_connTask.DispErrMsg = actDipErr;
+                m_connTask.DispErrMsg = actDispErr;
             }
         }
 
