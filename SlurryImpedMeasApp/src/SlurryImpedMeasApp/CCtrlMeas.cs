@@ -453,7 +453,7 @@ namespace SlurryImpedMeasApp
         /// <returns></returns>
         public bool IsReflectMeasMode()
         {
-            return (m_measTask.CheckReflectStateTransition());
+            return m_measTask.CheckReflectStateTransition();
         }
 
         /// <summary>
