@@ -117,12 +117,12 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// エラー表示管理
         /// </summary>
-        /// <param name="actDipErr"></param>
-        public void SetMonConnectErrMsgDelegate(Action<List<(E_DEVTYP_NO, E_ERR_CONN_CODE)>> actDipErr)
+        /// <param name="actDispErr"></param>
+        public void SetMonConnectErrMsgDelegate(Action<List<(E_DEVTYP_NO, E_ERR_CONN_CODE)>> actDispErr)
         {
             if (m_connTask != null)
             {
-                m_connTask.DispErrMsg = actDipErr;
+                m_connTask.DispErrMsg = actDispErr;
             }
         }
 
@@ -375,7 +375,7 @@ namespace SlurryImpedMeasApp
                 // The delegates are nulled before += so that handlers from an earlier run are not
                 // called twice.
                 m_measTask.WaitStartDisp = null;
-                m_measTask.PostRequestPorc = null;
+                m_measTask.PostRequestProc = null;
                 m_measTask.PostProc = null;
                 m_measTask.PostMeasFinish = null;
 
@@ -385,13 +385,13 @@ namespace SlurryImpedMeasApp
                 //--  start trigger
                 m_measTask.WaitStartDisp += functions.WaitingTrigger;
                 //--  initial command
-                m_measTask.PostRequestPorc += functions.Post_Request;
+                m_measTask.PostRequestProc += functions.Post_Request;
                 //--  proc
                 m_measTask.PostProc += functions.Post_Meas;
                 //--  final command
                 m_measTask.PostMeasFinish += functions.Post_Finish;
                 //--  init csv (exec after request)
-                m_measTask.PostRequestPorc += InitMeasCsv;
+                m_measTask.PostRequestProc += InitMeasCsv;
                 //#################################################################
 
                 //--- set conditions into monitor controller.
@@ -453,7 +453,7 @@ namespace SlurryImpedMeasApp
         /// <returns></returns>
         public bool IsReflectMeasMode()
         {
-            return (m_measTask.CheckReflectStateTransition());
+            return m_measTask.CheckReflectStateTransition();
         }
 
         /// <summary>
