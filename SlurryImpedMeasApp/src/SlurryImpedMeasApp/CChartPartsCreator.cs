@@ -249,7 +249,7 @@ namespace SlurryImpedMeasApp
 		/// double.MinValue and double.MaxValue act as "not given", leaving that limit on auto. An
 		/// empty format keeps the library default.
 		/// </summary>
-		public LinearAxis CreateAxisLine(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = 3.0, bool valueInverse = false, bool isTitlteHidden = false)
+		public LinearAxis CreateAxisLine(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = 3.0, bool valueInverse = false, bool isTitleHidden = false)
 		{
 			try
 			{
@@ -295,7 +295,7 @@ namespace SlurryImpedMeasApp
 					linearAxis.StartPosition = 1.0;
 					linearAxis.EndPosition = 0.0;
 				}
-				if (isTitlteHidden)
+				if (isTitleHidden)
 				{
 					// Negative distances push the title out of the visible area while the text
 					// stays set.
@@ -315,7 +315,7 @@ namespace SlurryImpedMeasApp
 		/// Same options as CreateAxisLine. Minimum should be positive, because the axis is
 		/// logarithmic.
 		/// </summary>
-		public LogarithmicAxis CreateAxisLog(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = 3.0, bool valueInverse = false, bool isTitlteHidden = false)
+		public LogarithmicAxis CreateAxisLog(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = 3.0, bool valueInverse = false, bool isTitleHidden = false)
 		{
 			try
 			{
@@ -359,7 +359,7 @@ namespace SlurryImpedMeasApp
 					logarithmicAxis.StartPosition = 1.0;
 					logarithmicAxis.EndPosition = 0.0;
 				}
-				if (isTitlteHidden)
+				if (isTitleHidden)
 				{
 					logarithmicAxis.TitlePosition = -10.0;
 					logarithmicAxis.AxisTitleDistance = -10.0;
@@ -416,14 +416,14 @@ namespace SlurryImpedMeasApp
 				{
 					// The aspect ratio is read from the plot area each time the mouse is pressed,
 					// so the rectangle follows the current window size.
-					DelegatePlotCommand<OxyMouseDownEventArgs> command = new DelegatePlotCommand<OxyMouseDownEventArgs>(delegate(IPlotView v, IController c, OxyMouseDownEventArgs a)
+					DelegatePlotCommand<OxyMouseDownEventArgs> zoomCommand = new DelegatePlotCommand<OxyMouseDownEventArgs>(delegate(IPlotView v, IController c, OxyMouseDownEventArgs a)
 					{
 						double height = TargetModel.PlotArea.Height;
 						double width = TargetModel.PlotArea.Width;
 						double ratio = height / width;
 						c.AddMouseManipulator(v, new ZoomSameReactangleManipulator(v, ratio), a);
 					});
-					plotController.BindMouseDown(OxyMouseButton.Left, command);
+					plotController.BindMouseDown(OxyMouseButton.Left, zoomCommand);
 				}
 				plotController.BindMouseDown(OxyMouseButton.Right, null);
 				plotController.BindMouseEnter(PlotCommands.HoverPointsOnlyTrack);
@@ -433,11 +433,11 @@ namespace SlurryImpedMeasApp
 				}
 				else
 				{
-					DelegatePlotCommand<OxyMouseWheelEventArgs> command2 = new DelegatePlotCommand<OxyMouseWheelEventArgs>(delegate(IPlotView view, IController controller, OxyMouseWheelEventArgs args)
+					DelegatePlotCommand<OxyMouseWheelEventArgs> wheelCommand = new DelegatePlotCommand<OxyMouseWheelEventArgs>(delegate(IPlotView view, IController controller, OxyMouseWheelEventArgs args)
 					{
 						HandleZoomSameStepByWheel(view, args, 1.0);
 					});
-					plotController.BindMouseWheel(command2);
+					plotController.BindMouseWheel(wheelCommand);
 				}
 				return plotController;
 			}
@@ -456,7 +456,7 @@ namespace SlurryImpedMeasApp
 		{
 			ZoomSameStepManipulator zoomSameStepManipulator = new ZoomSameStepManipulator(view)
 			{
-				Step = (double)args.Delta * 0.001 * factor,
+				Step = args.Delta * 0.001 * factor,
 				FineControl = args.IsControlDown
 			};
 			zoomSameStepManipulator.Started(args);
@@ -580,13 +580,13 @@ namespace SlurryImpedMeasApp
 		/// </summary>
 		private OxyColor GetStrokeColor(OxyColor baseColor)
 		{
-			int num = baseColor.R - 40;
-			int num2 = baseColor.G - 40;
-			int num3 = baseColor.B - 40;
-			byte b = ((num < 0) ? ((byte)0) : ((byte)num));
-			byte b2 = ((num2 < 0) ? ((byte)0) : ((byte)num2));
-			byte b3 = ((num3 < 0) ? ((byte)0) : ((byte)num3));
-			return OxyColor.FromRgb(b, b2, b3);
+			int red = baseColor.R - 40;
+			int green = baseColor.G - 40;
+			int blue = baseColor.B - 40;
+			byte redByte = red < 0 ? (byte)0 : (byte)red;
+			byte greenByte = green < 0 ? (byte)0 : (byte)green;
+			byte blueByte = blue < 0 ? (byte)0 : (byte)blue;
+			return OxyColor.FromRgb(redByte, greenByte, blueByte);
 		}
 
 		public ElementCollection<Series> GetSeriesCollection()
@@ -841,33 +841,32 @@ namespace SlurryImpedMeasApp
 			// Example: a 400x200 area gives 2.0; X 0..10 against Y 0..10 gives a data ratio of
 			// 1.0, so the else branch widens X.
 			OxyRect plotArea = model.PlotArea;
-			double num = plotArea.Height;
-			double num2 = plotArea.Width / num;
-			double num3 = rangeX.Max - rangeX.Min;
-			double num4 = rangeY.Max - rangeY.Min;
+			double areaRatio = plotArea.Width / plotArea.Height;
+			double spanX = rangeX.Max - rangeX.Min;
+			double spanY = rangeY.Max - rangeY.Min;
 			// A zero or inverted span would divide by zero or flip the axis, so the ranges are
 			// left untouched.
-			if (num3 <= 0.0 || num4 <= 0.0)
+			if (spanX <= 0.0 || spanY <= 0.0)
 			{
 				return;
 			}
-			double num5 = num3 / num4;
+			double dataRatio = spanX / spanY;
 			// Widen whichever range is too narrow for the screen, keeping its centre, so one data
 			// unit spans equal pixels on both axes. Example: a 200x400 area gives 0.5 against a
 			// data ratio of 1.0, so the half-height is 10*1/0.5/2 = 10 and Y 0..10 becomes -5..15.
-			if (num2 < num5)
+			if (areaRatio < dataRatio)
 			{
-				double num6 = num4 * num5 / num2 / 2.0;
-				double num7 = (rangeY.Min + rangeY.Max) / 2.0;
-				rangeY = new CRangeValue<double>(num7 - num6, num7 + num6);
+				double halfSpan = spanY * dataRatio / areaRatio / 2.0;
+				double center = (rangeY.Min + rangeY.Max) / 2.0;
+				rangeY = new CRangeValue<double>(center - halfSpan, center + halfSpan);
 			}
 			else
 			{
 				// Example: area ratio 2 and data ratio 1 give a half-width of 10*2/1/2 = 10, so X
 				// 0..10 becomes -5..15, which is 20 wide against 10 high.
-				double num6 = num3 * num2 / num5 / 2.0;
-				double num7 = (rangeX.Min + rangeX.Max) / 2.0;
-				rangeX = new CRangeValue<double>(num7 - num6, num7 + num6);
+				double halfSpan = spanX * areaRatio / dataRatio / 2.0;
+				double center = (rangeX.Min + rangeX.Max) / 2.0;
+				rangeX = new CRangeValue<double>(center - halfSpan, center + halfSpan);
 			}
 			FitPlotArea(rangeX, rangeY, isUpdate, isUseSIPrefixsX, isUseSIPrefixsY, model);
 		}
@@ -979,10 +978,8 @@ namespace SlurryImpedMeasApp
 			// the first point.
 			try
 			{
-				ScreenPoint item = scatterSeries.Transform(dataPoint);
-				points.Add(item);
-				ScreenPoint screenPoint = scatterSeries.Transform(new DataPoint(TargetModel.Axes[1].Maximum, TargetModel.Axes[0].Maximum));
-				points.Add(screenPoint);
+				points.Add(scatterSeries.Transform(dataPoint));
+				points.Add(scatterSeries.Transform(new DataPoint(TargetModel.Axes[1].Maximum, TargetModel.Axes[0].Maximum)));
 			}
 			catch (Exception)
 			{
