@@ -149,7 +149,7 @@ namespace SlurryImpedMeasApp
 
 		public PlotModel TargetModel { get; private set; }
 
-		public LegendPosition LegendPosition { get; set; } = LegendPosition.RightTop;
+		public LegendPosition LegendPosition { get; set; } = DEF_LEG_POS;
 
 		private bool m_isLegendVisible = true;
 
@@ -228,14 +228,14 @@ namespace SlurryImpedMeasApp
 				return new Legend
 				{
 					LegendPosition = LegendPosition,
-					LegendPlacement = LegendPlacement.Outside,
-					LegendFontSize = 10.5,
+					LegendPlacement = DEF_LEG_PLACE,
+					LegendFontSize = DEF_LEG_FONT_SIZE,
 					AllowUseFullExtent = true,
-					LegendLineSpacing = 5.0,
-					LegendMargin = 0.0,
-					LegendColumnSpacing = 0.0,
-					LegendPadding = 0.0,
-					LegendSymbolMargin = 0.0
+					LegendLineSpacing = DEF_LEG_LINE_SPACE,
+					LegendMargin = DEF_LEG_MARGIN,
+					LegendColumnSpacing = DEF_LEG_COL_SPACE,
+					LegendPadding = DEF_LEG_PADDING,
+					LegendSymbolMargin = DEF_LEG_SYMBOL_MARGIN
 				};
 			}
 			catch (Exception ex)
@@ -249,23 +249,23 @@ namespace SlurryImpedMeasApp
 		/// double.MinValue and double.MaxValue act as "not given", leaving that limit on auto. An
 		/// empty format keeps the library default.
 		/// </summary>
-		public LinearAxis CreateAxisLine(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = 3.0, bool valueInverse = false, bool isTitleHidden = false)
+		public LinearAxis CreateAxisLine(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = DEF_AXIS_TITLE_DISTANCE, bool valueInverse = false, bool isTitleHidden = false)
 		{
 			try
 			{
 				LinearAxis linearAxis = new LinearAxis
 				{
 					Position = pos,
-					TickStyle = TickStyle.Inside,
-					MajorGridlineStyle = LineStyle.Automatic,
-					MinorGridlineStyle = LineStyle.Solid,
-					FontSize = 10.5,
-					TextColor = OxyColor.Parse("#FF4F4F4F"),
-					FontWeight = 400.0,
-					AxislineColor = OxyColor.Parse("#FFDBDBDB"),
+					TickStyle = DEF_AXIS_TICKSTYLE,
+					MajorGridlineStyle = DEF_AXIS_MJR_GRID_LINE_STYLE,
+					MinorGridlineStyle = DEF_AXIS_MNR_GRID_LINE_STYLE,
+					FontSize = DEF_AXIS_FONT_SIZE,
+					TextColor = OxyColor.Parse(DEF_AXIS_TEXT_COLOR),
+					FontWeight = DEF_AXIS_FONT_WEIGHTS,
+					AxislineColor = OxyColor.Parse(DEF_AXIS_BOARDER_COLOR),
 					MajorGridlineColor = OxyColor.Parse("#FFDBDBDB"),
-					MajorGridlineThickness = 1.0,
-					MinorGridlineThickness = 0.0,
+					MajorGridlineThickness = DEF_AXIS_MJR_GRID_LINE_THICKNESS,
+					MinorGridlineThickness = DEF_AXIS_MNR_GRID_LINE_THICKNESS,
 					AxisTitleDistance = titleDistance,
 					Title = title
 				};
@@ -285,9 +285,9 @@ namespace SlurryImpedMeasApp
 				{
 					// A single zero-initialised entry draws one thicker gridline at value 0.
 					linearAxis.ExtraGridlines = new double[1];
-					linearAxis.ExtraGridlineThickness = 2.0;
-					linearAxis.ExtraGridlineColor = OxyColor.Parse("#FFDBDBDB");
-					linearAxis.ExtraGridlineStyle = LineStyle.Solid;
+					linearAxis.ExtraGridlineThickness = DEF_AXIS_EXT_GRID_LINE_THICKNESS;
+					linearAxis.ExtraGridlineColor = OxyColor.Parse(DEF_AXIS_EXT_GRID_LINE_COLOR);
+					linearAxis.ExtraGridlineStyle = DEF_AXIS_EXT_GRID_LINE_STYLE;
 				}
 				if (valueInverse)
 				{
@@ -315,23 +315,23 @@ namespace SlurryImpedMeasApp
 		/// Same options as CreateAxisLine. Minimum should be positive, because the axis is
 		/// logarithmic.
 		/// </summary>
-		public LogarithmicAxis CreateAxisLog(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = 3.0, bool valueInverse = false, bool isTitleHidden = false)
+		public LogarithmicAxis CreateAxisLog(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = DEF_AXIS_TITLE_DISTANCE, bool valueInverse = false, bool isTitleHidden = false)
 		{
 			try
 			{
 				LogarithmicAxis logarithmicAxis = new LogarithmicAxis
 				{
 					Position = pos,
-					TickStyle = TickStyle.Inside,
-					MajorGridlineStyle = LineStyle.Automatic,
-					MinorGridlineStyle = LineStyle.Solid,
-					FontSize = 10.5,
-					TextColor = OxyColor.Parse("#FF4F4F4F"),
-					FontWeight = 400.0,
-					AxislineColor = OxyColor.Parse("#FFDBDBDB"),
+					TickStyle = DEF_AXIS_TICKSTYLE,
+					MajorGridlineStyle = DEF_AXIS_MJR_GRID_LINE_STYLE,
+					MinorGridlineStyle = DEF_AXIS_MNR_GRID_LINE_STYLE,
+					FontSize = DEF_AXIS_FONT_SIZE,
+					TextColor = OxyColor.Parse(DEF_AXIS_TEXT_COLOR),
+					FontWeight = DEF_AXIS_FONT_WEIGHTS,
+					AxislineColor = OxyColor.Parse(DEF_AXIS_BOARDER_COLOR),
 					MajorGridlineColor = OxyColor.Parse("#FFDBDBDB"),
-					MajorGridlineThickness = 1.0,
-					MinorGridlineThickness = 0.0,
+					MajorGridlineThickness = DEF_AXIS_MJR_GRID_LINE_THICKNESS,
+					MinorGridlineThickness = DEF_AXIS_MNR_GRID_LINE_THICKNESS,
 					AxisTitleDistance = titleDistance,
 					Title = title
 				};
@@ -350,9 +350,9 @@ namespace SlurryImpedMeasApp
 				if (isDispExtraGridLine)
 				{
 					logarithmicAxis.ExtraGridlines = new double[1];
-					logarithmicAxis.ExtraGridlineThickness = 2.0;
-					logarithmicAxis.ExtraGridlineColor = OxyColor.Parse("#FFDBDBDB");
-					logarithmicAxis.ExtraGridlineStyle = LineStyle.Solid;
+					logarithmicAxis.ExtraGridlineThickness = DEF_AXIS_EXT_GRID_LINE_THICKNESS;
+					logarithmicAxis.ExtraGridlineColor = OxyColor.Parse(DEF_AXIS_EXT_GRID_LINE_COLOR);
+					logarithmicAxis.ExtraGridlineStyle = DEF_AXIS_EXT_GRID_LINE_STYLE;
 				}
 				if (valueInverse)
 				{
@@ -492,14 +492,14 @@ namespace SlurryImpedMeasApp
 		/// Colour priority: a valid palette index first, then the hex string, then palette entry 0.
 		/// The stroke is only drawn when isStroke is true.
 		/// </summary>
-		public ScatterSeries CreateSeriesScatter(string title = "", int fillColorNo = -1, string fillColor = "#BF007F", bool isStroke = false, double markerSize = 4.0)
+		public ScatterSeries CreateSeriesScatter(string title = "", int fillColorNo = -1, string fillColor = DEF_SERI_FILL_COLOR, bool isStroke = false, double markerSize = DEF_SERI_MARKER_SIZE)
 		{
 			try
 			{
 				ScatterSeries scatterSeries = new ScatterSeries
 				{
 					Title = title,
-					MarkerType = MarkerType.Circle,
+					MarkerType = DEF_SERI_MARKER_TYPE,
 					MarkerSize = markerSize
 				};
 				if (0 <= fillColorNo && fillColorNo < DEF_SERI_MARKER_COLOR_LIST.Count)
@@ -517,7 +517,7 @@ namespace SlurryImpedMeasApp
 				if (isStroke)
 				{
 					scatterSeries.MarkerStroke = GetStrokeColor(scatterSeries.MarkerFill);
-					scatterSeries.MarkerStrokeThickness = 2.0;
+					scatterSeries.MarkerStrokeThickness = DEF_SERI_MARKER_STROKE_THICKNESS;
 				}
 				return scatterSeries;
 			}
@@ -532,14 +532,14 @@ namespace SlurryImpedMeasApp
 		/// Follows the same colour priority as CreateSeriesScatter, applied to both the marker and
 		/// the error bar.
 		/// </summary>
-		public ScatterErrorSeries CreateScatterErrorSeries(double barStopWidth, string title = "", int fillColorNo = -1, string fillColor = "#BF007F")
+		public ScatterErrorSeries CreateScatterErrorSeries(double barStopWidth, string title = "", int fillColorNo = -1, string fillColor = DEF_SERI_FILL_COLOR)
 		{
 			try
 			{
 				ScatterErrorSeries scatterErrorSeries = new ScatterErrorSeries
 				{
 					Title = title,
-					MarkerType = MarkerType.Circle,
+					MarkerType = DEF_SERI_MARKER_TYPE,
 					ErrorBarStopWidth = barStopWidth
 				};
 				if (0 <= fillColorNo && fillColorNo < DEF_SERI_MARKER_COLOR_LIST.Count)
@@ -598,11 +598,11 @@ namespace SlurryImpedMeasApp
 		{
 			try
 			{
-				model.DefaultFont = "Segoe UI";
-				model.DefaultFontSize = 10.5;
+				model.DefaultFont = FONT_DEFAULT;
+				model.DefaultFontSize = DEF_FONT_SIZE;
 				model.PlotMargins = DEF_PLOT_MARGINS;
-				model.PlotAreaBorderColor = OxyColor.Parse("#FFDBDBDB");
-				model.PlotAreaBorderThickness = new OxyThickness(0.5);
+				model.PlotAreaBorderColor = OxyColor.Parse(DEF_BOARDER_COLOR);
+				model.PlotAreaBorderThickness = new OxyThickness(DEF_PLOT_BORDER_THICKNESS);
 				model.PlotArea.Offset(0.0, 0.0);
 				model.PlotAndAxisArea.Offset(0.0, 0.0);
 			}
