@@ -80,7 +80,6 @@ namespace SlurryImpedMeasApp
             result = null;
             try
             {
-                bool flag;
                 DataPreprocInternal calcData;
                 Preproc.PreExecute(new DataInput
                 {
@@ -100,13 +99,10 @@ namespace SlurryImpedMeasApp
                 // the check.
                 if (errorCode == 0 || errorCode >= 2 && errorCode <= 4)
                 {
-                    flag = true;
-                    return flag;
+                    return true;
                 }
 
-                flag = false;
-
-                return flag;
+                return false;
             }
             catch (Exception ex)
             {
@@ -323,8 +319,7 @@ namespace SlurryImpedMeasApp
             OutputLogBulkCircuitParams(initialValMode, initalBulkCircuitParams);
 
             var cond = new AnalysisConditions(anaRelaxationProcessNum, bulkBoundaryLow, realCompMinScrResult, freqLowIndex, freqHighIndex, freqLow, freqHigh, initialValMode, initalBulkCircuitParams, 0d, false, 1);
-            var setting = new Settings(cond);
-            return setting;
+            return new Settings(cond);
         }
 
         private BulkCircuitParam CreateBulkCircuitParam(double dcr, DataAnlsSettingsCircuit circuit)
