@@ -563,9 +563,9 @@ namespace SlurryImpedMeasApp
         /// the relaxation frequencies found. NaN when nothing is selected or there is no such
         /// process.
         /// </summary>
-        private static double GetRelaxationValue(DataAnlsResult result, double[] values, double value28, E_RLAXATION_NAME relax)
+        private static double GetRelaxationValue(DataAnlsResult result, double[] values, double otherThanHighestValue, E_RLAXATION_NAME relax)
         {
-            int num = result.RelaxPeakFreq.Count(freq => !double.IsNaN(freq));
+            int processCount = result.RelaxPeakFreq.Count(freq => !double.IsNaN(freq));
             int index;
             switch (relax)
             {
@@ -576,17 +576,17 @@ namespace SlurryImpedMeasApp
                     index = 1;
                     break;
                 case E_RLAXATION_NAME.THE_LOWEST:
-                    index = num - 1;
+                    index = processCount - 1;
                     break;
                 case E_RLAXATION_NAME.SECOND_LOWEST:
-                    index = num - 2;
+                    index = processCount - 2;
                     break;
                 case E_RLAXATION_NAME.OTHER_THAN:
-                    return value28;
+                    return otherThanHighestValue;
                 default:
                     return double.NaN;
             }
-            return (0 <= index && index < num && index < values.Length) ? values[index] : double.NaN;
+            return (0 <= index && index < processCount && index < values.Length) ? values[index] : double.NaN;
         }
         #endregion
     }
