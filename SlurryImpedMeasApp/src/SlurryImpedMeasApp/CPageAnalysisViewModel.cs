@@ -210,10 +210,10 @@ namespace SlurryImpedMeasApp
         private bool IsEnoughSettings(DataAnlsSettings settings)
         {
             if (settings.InitValue == E_ANA_INIT_VALUE.MANUAL
-                && CGDefine.AnaRelaxationProcessNumIntTable.TryGetValue(settings.RelaxationNumMode, out int num))
+                && CGDefine.AnaRelaxationProcessNumIntTable.TryGetValue(settings.RelaxationNumMode, out int relaxationProcessNum))
             {
                 var circuits = new DataAnlsSettingsCircuit[] { settings.Circuit1, settings.Circuit2, settings.Circuit3, settings.Circuit4 };
-                if (double.IsNaN(settings.DCR.Value) || circuits.Take(num).Any(item => !item.IsSet()))
+                if (double.IsNaN(settings.DCR.Value) || circuits.Take(relaxationProcessNum).Any(item => !item.IsSet()))
                 {
                     return false;
                 }
