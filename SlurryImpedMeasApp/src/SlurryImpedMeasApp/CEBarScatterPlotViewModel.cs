@@ -260,7 +260,7 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// EBar散布図を構成する系列データ
         /// </summary>
-        private Dictionary<DataSeriesEBar, ScatterErrorSeries> m_serisTable = new Dictionary<DataSeriesEBar, ScatterErrorSeries>();
+        private Dictionary<DataSeriesEBar, ScatterErrorSeries> m_seriesTable = new Dictionary<DataSeriesEBar, ScatterErrorSeries>();
 
         /// <summary>
         /// チャート拡大表示ボタン表示可否
@@ -591,10 +591,10 @@ namespace SlurryImpedMeasApp
         {
             // The colour comes from the data series, so each category keeps the colour it was
             // given.
-            var oxySeri = m_chartCreator.CreateScatterErrorSeries(5, series.Name, -1, series.ColorCode);
+            var oxySeri = m_chartCreator.CreateScatterErrorSeries(ERROR_BAR_STOP_WIDTH, series.Name, -1, series.ColorCode);
             // Dictionary.Add throws on a duplicate key; Add only reaches here for a series that is
             // not yet in m_data.Series.
-            m_serisTable.Add(series, oxySeri);
+            m_seriesTable.Add(series, oxySeri);
             series.Points.ForEach(p =>
             {
                 oxySeri.Points.Add(new ScatterErrorPoint(p.X, p.Y, p.ErrorX, p.ErrorY));
@@ -614,11 +614,11 @@ namespace SlurryImpedMeasApp
         /// <param name="series">系列データ</param>
         private void DeletePlotModelSeries(DataSeriesEBar series)
         {
-            if (m_serisTable.ContainsKey(series))
+            if (m_seriesTable.ContainsKey(series))
             {
-                var oxySeri = m_serisTable[series];
+                var oxySeri = m_seriesTable[series];
                 PlotModelEBar.Series.Remove(oxySeri);
-                m_serisTable.Remove(series);
+                m_seriesTable.Remove(series);
 
                 // After a removal the later series move down one index, so their points' X values
                 // are rewritten to their new category positions.
@@ -635,9 +635,9 @@ namespace SlurryImpedMeasApp
         /// <param name="name">系列データのタイトル</param>
         private void UpdatePlotModelSeriesName(DataSeriesEBar series, string name)
         {
-            if (m_serisTable.ContainsKey(series))
+            if (m_seriesTable.ContainsKey(series))
             {
-                m_serisTable[series].Title = name;
+                m_seriesTable[series].Title = name;
                 UpdateCategoryAxis();       // カテゴリ軸の再調整
                 UpdateDisp(false);          // 再描画
             }
@@ -648,7 +648,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         private void UpdatePlotModel()
         {
-            foreach (var map in m_serisTable)
+            foreach (var map in m_seriesTable)
             {
                 var series = map.Key;
                 var oxySeri = map.Value;
@@ -675,10 +675,10 @@ namespace SlurryImpedMeasApp
             m_axisX.Labels.Clear();
             // The label list is first filled with one empty string per series, so that it can be
             // assigned by index in any order.
-            m_axisX.Labels.AddRange(Enumerable.Repeat(String.Empty, m_serisTable.Count));
-            foreach (var series in m_serisTable.Keys)
+            m_axisX.Labels.AddRange(Enumerable.Repeat(String.Empty, m_seriesTable.Count));
+            foreach (var series in m_seriesTable.Keys)
             {
-                var oxySeri = m_serisTable[series];
+                var oxySeri = m_seriesTable[series];
                 // The label slot follows the series position in the plot model, not the order in
                 // which the dictionary is enumerated.
                 int index = PlotModelEBar.Series.IndexOf(oxySeri);
@@ -732,7 +732,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         private void UpdateCaptureEnable()
         {
-            if (0 < m_serisTable.Count)
+            if (0 < m_seriesTable.Count)
             {
                 if (!IsEnableButtons)
                 {
