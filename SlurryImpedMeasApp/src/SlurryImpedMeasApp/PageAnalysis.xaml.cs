@@ -132,7 +132,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
         private void MeasListHeaderCheckBox_Click(object sender, RoutedEventArgs e)
@@ -160,7 +160,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
         private void MeasFileSelectButton_Click(object sender, RoutedEventArgs e)
@@ -195,7 +195,7 @@ namespace SlurryImpedMeasApp
                 if (!m_vm.AnalysisData.CanAddMeasurementResults(csvFileNames))
                 {
                     m_wlog.LogErr("Error measurement result list has exceeded its limit.");
-                    CMessageBox.ShowErrorMessageAsync("ERR070-002");
+                    CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_ANA_REGIST_MEAS_CSV_MAX);
                     // The finally block still resets the cursor after this early return.
                     return;
                 }
@@ -218,7 +218,7 @@ namespace SlurryImpedMeasApp
                     catch (Exception ex)
                     {
                         m_wlog.LogErr(ex);
-                        CMessageBox.ShowErrorMessage("ERR000-001");
+                        CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
                     }
                     finally
                     {
@@ -231,7 +231,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
             finally
             {
@@ -265,7 +265,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
         private void plotNyquist_MouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -295,7 +295,7 @@ namespace SlurryImpedMeasApp
                     if (!m_vm.AnalysisData.CanAddMeasurementResults(csvFileNames))
                     {
                         m_wlog.LogErr("Error measurement result list has exceeded its limit.");
-                        CMessageBox.ShowErrorMessageAsync("ERR070-002");
+                        CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_ANA_REGIST_MEAS_CSV_MAX);
                         return;
                     }
                     //追加中はファイル選択不可にする
@@ -315,7 +315,7 @@ namespace SlurryImpedMeasApp
                         catch (Exception ex)
                         {
                             m_wlog.LogErr(ex);
-                            CMessageBox.ShowErrorMessageAsync("ERR000-001");
+                            CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_COMMON_INTERNAL_ERR);
                         }
                         finally
                         {
@@ -327,7 +327,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessageAsync("ERR000-001");
+                CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
             finally
             {
@@ -388,7 +388,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -424,7 +424,7 @@ namespace SlurryImpedMeasApp
 
                 #region SaveDialog
 
-                string title = App.AppMessage.GetMessage("MSG070-009");
+                string title = App.AppMessage.GetMessage(CGMsgId.MSG_ANA_PROMPT_ANACSV_FILE_NAME);
                 var dlg = new Microsoft.Win32.SaveFileDialog()
                 {
                     Filter = "csv file (*.csv)|*.csv",
@@ -445,7 +445,7 @@ namespace SlurryImpedMeasApp
                     if (!m_vm.ExportCsv(data, path))
                     {
                         m_wlog.LogErr("Failed save analysis csv file.(" + path + ")");
-                        CMessageBox.ShowErrorMessage("ERR070-008");
+                        CMessageBox.ShowErrorMessage(CGMsgId.ERR_ANA_FAILD_SAVE_ANA_CSV);
                     }
                     else
                     {
@@ -465,13 +465,13 @@ namespace SlurryImpedMeasApp
                             else
                             {
                                 m_wlog.LogErr("Error Analysis result list has exceeded its limit.");
-                                CMessageBox.ShowErrorMessage("ERR040-002");
+                                CMessageBox.ShowErrorMessage(CGMsgId.ERR_VIEWER_ADD_LIMITED_LIST);
                             }
                         }
                         catch (Exception ex)
                         {
                             m_wlog.LogErr(ex);
-                            CMessageBox.ShowErrorMessage("ERR000-001");
+                            CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
                         }
                     }
                 }
@@ -479,7 +479,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 

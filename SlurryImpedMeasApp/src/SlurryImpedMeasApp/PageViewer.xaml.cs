@@ -139,7 +139,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
             finally
             {
@@ -189,7 +189,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
             finally
             {
@@ -208,7 +208,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -221,7 +221,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -234,7 +234,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -247,7 +247,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -260,7 +260,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -272,7 +272,7 @@ namespace SlurryImpedMeasApp
                 if (App.AppIni.Viewer_GroupMax <= m_vm.ViewerData.GroupCardVMList.Count())
                 {
                     m_wlog.LogErr("Error Group List has exceeded its limit.");
-                    CMessageBox.ShowErrorMessage("ERR040-003");
+                    CMessageBox.ShowErrorMessage(CGMsgId.ERR_VIEWER_CREATED_LIMITED_GROUP);
                     return;
                 }
 
@@ -281,7 +281,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -307,7 +307,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -360,7 +360,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -423,7 +423,7 @@ namespace SlurryImpedMeasApp
                 // it; the caller's finally clears it as well.
                 Mouse.OverrideCursor = null;
                 m_wlog.LogErr("Error Analysis result list has exceeded its limit.");
-                CMessageBox.ShowErrorMessageAsync("ERR040-002");
+                CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_VIEWER_ADD_LIMITED_LIST);
                 return;
             }
 
@@ -435,7 +435,7 @@ namespace SlurryImpedMeasApp
                 {
                     Mouse.OverrideCursor = null;
                     m_wlog.LogErr($"Error register analysis result list.(err:{err})");
-                    CMessageBox.ShowErrorMessageAsync("ERR000-001");
+                    CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_COMMON_INTERNAL_ERR);
                     return;
                 }
             }
@@ -446,7 +446,7 @@ namespace SlurryImpedMeasApp
                 Mouse.OverrideCursor = null;
 
                 string details = string.Join(",\n", wrnFileList.Select(item => item.fileName).ToArray());
-                CMessageBox.ShowErrorMessageAsync("ERR040-001", $"{details}");
+                CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_VIEWER_FAILED_LOAD_FILE, $"{details}");
             }
         }
 
