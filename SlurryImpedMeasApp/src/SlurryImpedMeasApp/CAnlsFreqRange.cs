@@ -67,8 +67,8 @@ namespace SlurryImpedMeasApp
         private void CalculateCore(DataImpedance inData, double fs, E_ANA_CUTOFF_MODE method, double inputLowFreq, double inputHighFreq,
             out int indexLow, out int indexHigh, out double freqLow, out double freqHigh)
         {
-            freqHigh = 0.0f;
-            freqLow = 0.0f;
+            freqHigh = 0.0;
+            freqLow = 0.0;
             DataInternal calcData = new DataInternal();
             // All later index outputs refer to positions in this frequency-ascending copy, not in
             // inData.
@@ -179,9 +179,9 @@ namespace SlurryImpedMeasApp
                                 .Select(xs => Math.Abs(xs)).Max();
 
                 //リアクタンスが最大値となる点を取得する。
-                var ret = Enumerable.Where(Enumerable.Select(filtedMedianX, (xs, index) => new { xs = Math.Abs(xs), index })
+                var peak = Enumerable.Where(Enumerable.Select(filtedMedianX, (xs, index) => new { xs = Math.Abs(xs), index })
                     , item => inData.F[item.index] >= fs && Math.Abs(item.xs) == maxOfX).First();
-                var offsetFreq = Math.Abs(filtedMedianX[ret.index]) * 2; // ハーフパワーを想定し2倍する
+                var offsetX = Math.Abs(filtedMedianX[peak.index]) * 2; // ハーフパワーを想定し2倍する
 
                 double diff = Double.MaxValue;
                 int index = 0;
@@ -193,7 +193,7 @@ namespace SlurryImpedMeasApp
                     // and the lowest frequency is returned.
                     if (inData.F[i] <= fs)
                     {
-                        var d = Math.Abs(diffX.ToArray()[i] - offsetFreq);
+                        var d = Math.Abs(diffX.ToArray()[i] - offsetX);
                         // Strict < keeps the first, lowest-frequency point among equal distances.
                         if (d < diff)
                         {
@@ -252,14 +252,14 @@ namespace SlurryImpedMeasApp
         {
             // OrderBy is a stable sort, so points with duplicate frequencies keep their input
             // order.
-            var ret = Enumerable.Select(inDatas.F, (value, index) => new { value, index })
+            var ordered = Enumerable.Select(inDatas.F, (value, index) => new { value, index })
                     .OrderBy(item => item.value).ToArray();
             var sorted = new DataImpedance();
-            sorted.F = ret.Select(item => item.value).ToArray();
+            sorted.F = ordered.Select(item => item.value).ToArray();
             // R and X are picked by each point's original index, so every F/R/X triple stays
             // together after sorting. Both arrays must be at least as long as F.
-            sorted.R = ret.Select(item => inDatas.R[item.index]).ToArray();
-            sorted.X = ret.Select(item => inDatas.X[item.index]).ToArray();
+            sorted.R = ordered.Select(item => inDatas.R[item.index]).ToArray();
+            sorted.X = ordered.Select(item => inDatas.X[item.index]).ToArray();
             return sorted;
         }
 
@@ -288,7 +288,7 @@ namespace SlurryImpedMeasApp
                 avg = avg + srcVals[i];
             }
 
-            return (avg / (double)windowSize);
+            return (avg / windowSize);
         }
 
         /// <summary>
@@ -325,8 +325,8 @@ namespace SlurryImpedMeasApp
 
             Array.Sort(Vals);
             // For an odd window this is the exact middle element, index 2 of 5.
-            int ret = (Vals.Length - 1) / 2;
-            return Vals[ret];
+            int middleIndex = (Vals.Length - 1) / 2;
+            return Vals[middleIndex];
         }
 
         /// <summary>
