@@ -7,10 +7,9 @@ namespace SlurryImpedMeasApp
     class CCaptureControl
     {
 
-        public static void SaveChartToClipBoard(FrameworkElement target)
+        public static void SaveChartToClipBoard(FrameworkElement captureTarget)
         {
 
-            var captureTarget = target as FrameworkElement;
             // The layout transform is removed while rendering so the bitmap is taken at
             // untransformed size, then put back afterwards.
             var trans = captureTarget.LayoutTransform;
