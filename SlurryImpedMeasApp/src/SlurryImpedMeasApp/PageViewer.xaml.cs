@@ -398,7 +398,7 @@ namespace SlurryImpedMeasApp
         {
             CAnlsCsv anlsCsv = new CAnlsCsv();
             List<(CAnlsCsv.E_ERR_CD err, string fileName)> wrnFileList = new List<(CAnlsCsv.E_ERR_CD err, string fileName)>();
-            List<(DataFileAnalysisProperty anlsProp, string fileName)> additonalRecords = new List<(DataFileAnalysisProperty anlsProp, string fileName)>();
+            List<(DataFileAnalysisProperty anlsProp, string fileName)> additionalRecords = new List<(DataFileAnalysisProperty anlsProp, string fileName)>();
 
             foreach (string fileName in anlsFiles)
             {
@@ -413,11 +413,11 @@ namespace SlurryImpedMeasApp
                     continue;
                 }
 
-                anlsPropList.ForEach(item => { additonalRecords.Add((item, fileName)); });
+                anlsPropList.ForEach(item => { additionalRecords.Add((item, fileName)); });
             }
 
             // Check record count.
-            if (!m_vm.CheckAdditionalAnalysisFileNum(additonalRecords.Count))
+            if (!m_vm.CheckAdditionalAnalysisFileNum(additionalRecords.Count))
             {
                 // The wait cursor is cleared before each message so the message is not shown under
                 // it; the caller's finally clears it as well.
@@ -427,7 +427,7 @@ namespace SlurryImpedMeasApp
                 return;
             }
 
-            foreach ((DataFileAnalysisProperty anlsProp, string fileName) item in additonalRecords)
+            foreach ((DataFileAnalysisProperty anlsProp, string fileName) item in additionalRecords)
             {
                 // Stops at the first failure; records added before it stay registered.
                 DataPageViewer.E_ERR_CD err = m_vm.ViewerData.AddAnalysis(item.anlsProp, item.fileName);
@@ -446,7 +446,7 @@ namespace SlurryImpedMeasApp
                 Mouse.OverrideCursor = null;
 
                 string details = string.Join(",\n", wrnFileList.Select(item => item.fileName).ToArray());
-                CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_VIEWER_FAILED_LOAD_FILE, $"{details}");
+                CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_VIEWER_FAILED_LOAD_FILE, details);
             }
         }
 
