@@ -15,12 +15,12 @@ namespace SlurryImpedMeasApp
     {
         object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if(value is TrackerHitResult xAxis)
+            if(value is TrackerHitResult hitResult)
             {
                 // 目盛のフォーマットが数値だった場合、値に対してフォーマットをかけた文字列で返す
-                bool isLebelFormat = xAxis.YAxis.LabelFormatter == new Func<double, string>(DS.Tools.CTools.GetLabelFormat);
+                bool isLabelFormat = hitResult.YAxis.LabelFormatter == new Func<double, string>(DS.Tools.CTools.GetLabelFormat);
 
-                if (xAxis.Item is ScatterErrorPoint point)
+                if (hitResult.Item is ScatterErrorPoint point)
                 {
                     double dispAvg = point.Y;
                     // ErrorY is the full bar height, so the shown deviation and min/max use half
@@ -28,30 +28,30 @@ namespace SlurryImpedMeasApp
                     double dispDev = point.ErrorY / 2;
                     double dispMin = point.Y - point.ErrorY / 2;
                     double dispMax = point.Y + point.ErrorY / 2;
-                    if ((parameter is E_CHART_PARAMETER))
+                    if (parameter is E_CHART_PARAMETER)
                     {
                         switch ((E_CHART_PARAMETER)parameter)
                         {
                             case E_CHART_PARAMETER.AVERAGE:
-                                if(isLebelFormat)
+                                if(isLabelFormat)
                                 {
                                     return CTools.GetLabelFormat(dispAvg);
                                 }
                                 return dispAvg;
                             case E_CHART_PARAMETER.DEVIATION:
-                                if (isLebelFormat)
+                                if (isLabelFormat)
                                 {
                                     return CTools.GetLabelFormat(dispDev);
                                 }
                                 return dispDev;
                             case E_CHART_PARAMETER.RANGE_MIN:
-                                if (isLebelFormat)
+                                if (isLabelFormat)
                                 {
                                     return CTools.GetLabelFormat(dispMin);
                                 }
                                 return dispMin;
                             case E_CHART_PARAMETER.RANGE_MAX:
-                                if (isLebelFormat)
+                                if (isLabelFormat)
                                 {
                                     return CTools.GetLabelFormat(dispMax);
                                 }
@@ -61,7 +61,7 @@ namespace SlurryImpedMeasApp
                 }
                 // A hit on anything other than an error point, or an unknown parameter, falls back
                 // to the tracker's own text.
-                return xAxis.Text;
+                return hitResult.Text;
             }
             return value;
         }
