@@ -69,7 +69,7 @@ namespace SlurryImpedMeasApp
         }
 
         //全件チェックボックス変更中フラグ
-        private bool m_updatingCheckBoxs = false;
+        private bool m_updatingCheckBoxes = false;
 
 
 
@@ -97,7 +97,6 @@ namespace SlurryImpedMeasApp
         //解析ファイルリスト追加
         public bool AddFiles(DataFileAnalysisProperty file)
         {
-            bool err = true;
             //IDを設定
             file.PropertyChanged += FileAnalysisPropertyObservePropertyChanged;
             // The ID must be assigned before the Insert below, because GetNextId reads Items[0].
@@ -109,15 +108,13 @@ namespace SlurryImpedMeasApp
             //ヘッダのチェックボックス状態再計算
             UpdateHeaderCheckbox();
 
-            return err;
+            return true;
         }
 
         //解析ファイルリスト追加
         //単体ファイル or フォルダ
         public bool AddFile(string filePath, bool existCheck = true, bool isUpdateHeaderCheckBox = true)
         {
-            bool err = true;
-
             // A folder adds every *.csv in it and in all its subfolders. A folder with no CSV
             // files adds nothing.
             if (Directory.Exists(filePath) == true)
@@ -153,13 +150,11 @@ namespace SlurryImpedMeasApp
             }
 
 
-            return err;
+            return true;
         }
 
         public bool AddFiles(List<string> filePath, bool existCheck = true)
         {
-            bool err = true;
-
             filePath.ForEach(item =>
             {
                 //ファイル情報取得
@@ -170,7 +165,7 @@ namespace SlurryImpedMeasApp
             //ヘッダのチェックボックス状態再計算
             UpdateHeaderCheckbox();
 
-            return err;
+            return true;
         }
 
         //解析ファイルリスト指定行の単体削除
@@ -214,14 +209,14 @@ namespace SlurryImpedMeasApp
         /// </summary>
         public void SetAllChecked(bool isChecked, bool onlyEnable = true)
         {
-            m_updatingCheckBoxs = true;
+            m_updatingCheckBoxes = true;
             // ToList takes a snapshot, so setting IsChecked does not change the sequence while it
             // is being walked.
             Items.Where(item => onlyEnable == false || item.IsRowEnabled == true).ToList().ForEach(item =>
             {
                 item.IsChecked = isChecked;
             });
-            m_updatingCheckBoxs = false;
+            m_updatingCheckBoxes = false;
         }
 
         //全体チェックの制御
@@ -304,7 +299,7 @@ namespace SlurryImpedMeasApp
                 // A change to IsRowEnabled alters which rows count, so the header must be
                 // recalculated for it too.
                 case nameof(DataFileAnalysisProperty.IsRowEnabled):
-                    if (m_updatingCheckBoxs == false)
+                    if (m_updatingCheckBoxes == false)
                     {
                         UpdateHeaderCheckbox();
                     }
