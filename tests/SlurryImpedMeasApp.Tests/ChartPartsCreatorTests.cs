@@ -16,7 +16,7 @@ public class ChartPartsCreatorTests
         chart.AddAxis(chart.CreateAxisLine(AxisPosition.Bottom, "X"));
         var seri = chart.CreateSeriesScatter("s", 0);
         seri.Points.AddRange(new[] { new ScatterPoint(1, 1), new ScatterPoint(2, 2) });
-        chart.AddSeris(seri);
+        chart.AddSeries(seri);
         return chart;
     }
 
@@ -27,10 +27,10 @@ public class ChartPartsCreatorTests
         chart.CreateModelBase();
         var err = chart.CreateScatterErrorSeries(5, "e");
         err.Points.Add(new ScatterErrorPoint(1, 1, 0.1, 0.1));
-        chart.AddErrorSeris(err);
+        chart.AddErrorSeries(err);
         var seri = chart.CreateSeriesScatter("s", 1);
         seri.Points.Add(new ScatterPoint(1, 1));
-        chart.AddSeris(seri);
+        chart.AddSeries(seri);
         return chart;
     }
 

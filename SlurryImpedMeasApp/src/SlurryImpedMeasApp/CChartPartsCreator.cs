@@ -746,7 +746,7 @@ namespace SlurryImpedMeasApp
 				if (!TryGetSeries(seriIdx, out var seri))
 				{
 					seri = CreateSeriesScatter(title, colorIdx);
-					AddSeris(seri);
+					AddSeries(seri);
 				}
 				seri.Title = title;
 				seri.Points.Clear();
@@ -783,12 +783,12 @@ namespace SlurryImpedMeasApp
 			TargetModel.Axes.Add(axis);
 		}
 
-		public void AddSeris(ScatterSeries series)
+		public void AddSeries(ScatterSeries series)
 		{
 			TargetModel.Series.Add(series);
 		}
 
-		public void AddErrorSeris(ScatterErrorSeries series)
+		public void AddErrorSeries(ScatterErrorSeries series)
 		{
 			TargetModel.Series.Add(series);
 		}
@@ -821,7 +821,7 @@ namespace SlurryImpedMeasApp
 			TargetModel.Series.Clear();
 		}
 
-		public void FitAspectRation(CRangeValue<double> rangeX, CRangeValue<double> rangeY, bool isUpdate = false, bool isUseSIPrefixsX = true, bool isUseSIPrefixsY = true, PlotModel model = null)
+		public void FitAspectRatio(CRangeValue<double> rangeX, CRangeValue<double> rangeY, bool isUpdate = false, bool isUseSIPrefixsX = true, bool isUseSIPrefixsY = true, PlotModel model = null)
 		{
 			if (model == null)
 			{

@@ -105,7 +105,7 @@ namespace SlurryImpedMeasApp
                 ScatterSeries oxySeries = m_chartCreator.CreateSeriesScatter(series.Name, -1, series.ColorCode);
                 m_data.Series.Add(series);
                 m_seriesTable.Add(series, oxySeries);
-                m_chartCreator.AddSeris(oxySeries);
+                m_chartCreator.AddSeries(oxySeries);
                 UpdatePoints();
             }
             catch (Exception ex)

@@ -448,9 +448,9 @@ namespace SlurryImpedMeasApp
             // Axes[0] is Y and Axes[1] is X for FitPlotArea and the zoom manipulators.
             m_chart.AddAxis(m_chart.CreateAxisLine(AxisPosition.Left, "X [Ω]", isDispExtraGridLine: true, valueInverse: true));
             m_chart.AddAxis(m_chart.CreateAxisLine(AxisPosition.Bottom, "Rs [Ω]", isDispExtraGridLine: true));
-            m_chart.AddSeris(m_chart.CreateSeriesScatter("Measured", SERIES_MEAS));
-            m_chart.AddSeris(m_chart.CreateSeriesScatter("Fitting", SERIES_FITTING));
-            m_chart.AddSeris(m_chart.CreateSeriesScatter("Relaxation peak", SERIES_RELAX_PEAK, isStroke: true, markerSize: 6.0));
+            m_chart.AddSeries(m_chart.CreateSeriesScatter("Measured", SERIES_MEAS));
+            m_chart.AddSeries(m_chart.CreateSeriesScatter("Fitting", SERIES_FITTING));
+            m_chart.AddSeries(m_chart.CreateSeriesScatter("Relaxation peak", SERIES_RELAX_PEAK, isStroke: true, markerSize: 6.0));
             m_plotController = m_chart.CreateController(CChartPartsCreator.E_SW_ZOOM_TYPE.E_ZOOM_SAME_RATION);
             m_rangeX = null;
             m_rangeY = null;
@@ -536,7 +536,7 @@ namespace SlurryImpedMeasApp
             }
             m_fitWidth = model.Width;
             m_fitHeight = model.Height;
-            m_chart.FitAspectRation(m_rangeX, m_rangeY, isUpdate: true);
+            m_chart.FitAspectRatio(m_rangeX, m_rangeY, isUpdate: true);
         }
 
         private static List<ScatterPoint> CreatePoints(DataImpedance impedance)
