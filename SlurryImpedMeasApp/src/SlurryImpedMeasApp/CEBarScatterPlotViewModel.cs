@@ -712,9 +712,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         private void Fit()
         {
-            CRangeValue<double> rangeX = null;
-            CRangeValue<double> rangeY = null;
-            (rangeX, rangeY) = CalcChartRange(m_data.Series);
+            (CRangeValue<double> rangeX, CRangeValue<double> rangeY) = CalcChartRange(m_data.Series);
 
             m_chartCreator.FitPlotArea(rangeX, rangeY, false, m_isUseSIPrefixsX, m_isUseSIPrefixsY, PlotModelEBar);
         }
@@ -898,14 +896,14 @@ namespace SlurryImpedMeasApp
                 if (angle == X_VAL_LABEL_ANGLE_NARROW1)
                 {
                     //微調整を行い始めた場合は左右の余白が変わるように調整する
-                    OxyThickness? padding = PLOT_AREA_PADDING;
+                    OxyThickness padding = PLOT_AREA_PADDING;
                     if (m_isAdjustRightPadding == true)
                     {
                         // At 45° the slanted labels need more room on the right, so the right
                         // padding is widened to 14 when the constructor asked for this.
                         padding = new OxyThickness(PLOT_AREA_PADDING.Left, PLOT_AREA_PADDING.Top, X_ANGLE_NARROW1_PADDING_RIGHT, PLOT_AREA_PADDING.Bottom);
                     }
-                    m_chartCreator.SetPadding(padding.Value);
+                    m_chartCreator.SetPadding(padding);
                 }
                 else if (angle == X_VAL_LABEL_ANGLE_NARROW2)
                 {
