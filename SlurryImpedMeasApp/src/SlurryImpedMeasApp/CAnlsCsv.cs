@@ -649,25 +649,25 @@ namespace SlurryImpedMeasApp
                     property.Settings.FreqHigh.Value = ParseDouble(fields, itemCount++);                    // 解析設定(高領域カットオフ値)
                     property.Settings.FreqLow.Value = ParseDouble(fields, itemCount++);                     // 解析設定(低領域カットオフ値)
 
-                    var rdpeakfreq = new double[DATA_PEAR_NUM];
-                    var rrratios = new double[DATA_PEAR_NUM];
+                    var relaxPeakFreqs = new double[DATA_PEAR_NUM];
+                    var rratios = new double[DATA_PEAR_NUM];
                     var uniformities = new double[DATA_PEAR_NUM];
                     for (int i = 0; i < DATA_PEAR_NUM; i++)
                     {
                         // The zero-based column index for process i is 12 + 3*i. For example, i =
                         // 1 puts RelaxFreq2 at index 15 and Uniformity2 at index 17.
-                        rdpeakfreq[i] = property.IsDispAnls ? ParseDouble(fields, itemCount) : double.NaN;   // 緩和周波数1～8     
+                        relaxPeakFreqs[i] = property.IsDispAnls ? ParseDouble(fields, itemCount) : double.NaN;   // 緩和周波数1～8     
                         itemCount++;
 
-                        rrratios[i] = property.IsDispAnls ? ParseDouble(fields, itemCount) : double.NaN;      // Rratio1～8
+                        rratios[i] = property.IsDispAnls ? ParseDouble(fields, itemCount) : double.NaN;      // Rratio1～8
                         itemCount++;
 
                         uniformities[i] = property.IsDispAnls ? ParseDouble(fields, itemCount) : double.NaN;  // Uniformity1～8
                         itemCount++;
                     }
 
-                    property.Results.RelaxPeakFreq = rdpeakfreq;
-                    property.Results.Rratios = rrratios;
+                    property.Results.RelaxPeakFreq = relaxPeakFreqs;
+                    property.Results.Rratios = rratios;
                     property.Results.Uniformity = uniformities;
 
                     property.Results.RelaxPeakFreq28 = property.IsDispAnls ? ParseDouble(fields, itemCount) : double.NaN; itemCount++;    // 緩和周波数2～8
