@@ -179,8 +179,7 @@ namespace SlurryImpedMeasApp
 
                 if (SUCCESS_STATUS_FROM_ANLS_ENGINE == StatusCode)
                 {
-                    ret = CGFunc.GetResourceDictionaryString("AnalysisPage.columnStatus.Content");
-                    return ret;
+                    return CGFunc.GetResourceDictionaryString("AnalysisPage.columnStatus.Content");
                 }
 
                 //解析エラー時はステータスに応じてメッセージをリソースから取得
