@@ -295,7 +295,7 @@ namespace SlurryImpedMeasApp
 
             // Initial value setting
             // Initial Bulk circuit elements setting
-            BulkCircuitParam[] initalBulkCircuitParams = null;
+            BulkCircuitParam[] initialBulkCircuitParams = null;
             int initialValMode = (int)settings.InitValue;
 
             // If the relaxation mode has no integer entry, as AUTO may not, manual initial values
@@ -307,18 +307,18 @@ namespace SlurryImpedMeasApp
                 DataAnlsSettingsCircuit[] circuits = new DataAnlsSettingsCircuit[] { settings.Circuit1, settings.Circuit2, settings.Circuit3, settings.Circuit4 };
                 // Only four circuit settings exist, so a relaxation count above 4 would index past
                 // the circuits array.
-                initalBulkCircuitParams = new BulkCircuitParam[relaxationProcessNum];
+                initialBulkCircuitParams = new BulkCircuitParam[relaxationProcessNum];
                 for (int ix = 0; ix < relaxationProcessNum; ix++)
                 {
                     // DCR and each circuit value are read through .Value, which throws if the
                     // setting is unset.
-                    initalBulkCircuitParams[ix] = CreateBulkCircuitParam(settings.DCR.Value, circuits[ix]);
+                    initialBulkCircuitParams[ix] = CreateBulkCircuitParam(settings.DCR.Value, circuits[ix]);
                 }
             }
 
-            OutputLogBulkCircuitParams(initialValMode, initalBulkCircuitParams);
+            OutputLogBulkCircuitParams(initialValMode, initialBulkCircuitParams);
 
-            var cond = new AnalysisConditions(anaRelaxationProcessNum, bulkBoundaryLow, realCompMinScrResult, freqLowIndex, freqHighIndex, freqLow, freqHigh, initialValMode, initalBulkCircuitParams, 0d, false, 1);
+            var cond = new AnalysisConditions(anaRelaxationProcessNum, bulkBoundaryLow, realCompMinScrResult, freqLowIndex, freqHighIndex, freqLow, freqHigh, initialValMode, initialBulkCircuitParams, 0d, false, 1);
             return new Settings(cond);
         }
 
@@ -331,16 +331,16 @@ namespace SlurryImpedMeasApp
             return new BulkCircuitParam(resistanceOhm, cpeP, relaxFreqHz);
         }
 
-        private void OutputLogBulkCircuitParams(int initialValMode, BulkCircuitParam[] initalBulkCircuitParams)
+        private void OutputLogBulkCircuitParams(int initialValMode, BulkCircuitParam[] initialBulkCircuitParams)
         {
             var sb = new System.Text.StringBuilder();
             // Mode 0 is logged as Auto and every other mode as Manual.
             sb.Append($"Initial bulk config of analysis... initialValMode:{initialValMode}({((initialValMode == 0) ? "Auto" : "Manual")})");
-            if (initialValMode == 1 && initalBulkCircuitParams != null)
+            if (initialValMode == 1 && initialBulkCircuitParams != null)
             {
-                for (int ix = 0; ix < initalBulkCircuitParams.Count(); ix++)
+                for (int ix = 0; ix < initialBulkCircuitParams.Count(); ix++)
                 {
-                    var parm = initalBulkCircuitParams[ix];
+                    var parm = initialBulkCircuitParams[ix];
                     sb.Append($", [{ix}]resOhm:{parm.ResistanceOhm.ToString("0.00000E+00")}" +
                         $",cpeP:{parm.CpeP.ToString("0.00000E+00")}" +
                         $",raxFqHz:{parm.RelaxFreqHz.ToString("0.00000E+00")}");
@@ -388,8 +388,8 @@ namespace SlurryImpedMeasApp
             result.CutOffHighOfDll = anls.AnalysisResult_.CutoffFreqHighHz;
             result.CutOffLowOfDll = anls.AnalysisResult_.CutoffFreqLowHz;
 
-            result.HighFreqEEC = ConvertCircuiteModeTypeHighFreqPart(anls.AnalysisResult_.CircuitModelTypeHighFreqPart);
-            result.LowFreqEEC = ConvertCircuiteModelTypeLowFreqPart(anls.AnalysisResult_.CircuitModelTypeLowFreqPart);
+            result.HighFreqEEC = ConvertCircuitModelTypeHighFreqPart(anls.AnalysisResult_.CircuitModelTypeHighFreqPart);
+            result.LowFreqEEC = ConvertCircuitModelTypeLowFreqPart(anls.AnalysisResult_.CircuitModelTypeLowFreqPart);
 
             // Simulated impedance for final results
             if (anls.FinalSimulatedImpedance != null)
@@ -463,7 +463,7 @@ namespace SlurryImpedMeasApp
             }
         }
 
-        private E_HIGH_FREQ_EEC ConvertCircuiteModeTypeHighFreqPart(int circuitModelTypeHighFreqPart)
+        private E_HIGH_FREQ_EEC ConvertCircuitModelTypeHighFreqPart(int circuitModelTypeHighFreqPart)
         {
             switch (circuitModelTypeHighFreqPart)
             {
@@ -478,7 +478,7 @@ namespace SlurryImpedMeasApp
 
         }
 
-        private E_LOW_FREQ_EEC ConvertCircuiteModelTypeLowFreqPart(int circuitModelTypeLowFreqPart)
+        private E_LOW_FREQ_EEC ConvertCircuitModelTypeLowFreqPart(int circuitModelTypeLowFreqPart)
         {
             switch (circuitModelTypeLowFreqPart)
             {
@@ -494,11 +494,11 @@ namespace SlurryImpedMeasApp
         private void Dump(string measFileName, 
             DataAnlsSettings settings, DataPreprocOutput preRes, DataSearchinitOutput searchRes, 
             int freqLowIndex, int freqHighIndex, double freqLow, double freqHigh, 
-            DataAnlsResult result, string status, AnalysisImpedanceSingleFile anlsSignleFile)
+            DataAnlsResult result, string status, AnalysisImpedanceSingleFile anlsSingleFile)
         {
             try
             {
-                string anlsDllInfo = anlsSignleFile.GetDebugInfo();
+                string anlsDllInfo = anlsSingleFile.GetDebugInfo();
                 string folder = GetDumpFolderName();
                 DateTime now = DateTime.Now;
                 // The name carries a timestamp to the second, so two dumps of one file within a
