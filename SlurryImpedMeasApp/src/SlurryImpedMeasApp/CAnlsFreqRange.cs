@@ -158,34 +158,34 @@ namespace SlurryImpedMeasApp
             {
                 int dataLen = inData.X.Length;
 
-                double[] filtedMoveX = new double[dataLen];
-                double[] filtedMedianX = new double[dataLen];
+                double[] filteredMoveX = new double[dataLen];
+                double[] filteredMedianX = new double[dataLen];
 
                 for (int i = 0; i < dataLen; i++)
                 {
                     // The median filter below reads from this averaged array, so the average must
                     // be computed first.
-                    filtedMoveX[i] = FilterMovingAverage(i, inData.X, WINDOW_SIZE_MOVING_FILTER); // 移動平均フィルタ
+                    filteredMoveX[i] = FilterMovingAverage(i, inData.X, WINDOW_SIZE_MOVING_FILTER); // 移動平均フィルタ
                 }
 
                 for (int i = 0; i < dataLen; i++)
                 {
-                    filtedMedianX[i] = FilterMedian(i, filtedMoveX, WINDOW_SIZE_MEDIAM_FILTER); // 中央値フィルタ
+                    filteredMedianX[i] = FilterMedian(i, filteredMoveX, WINDOW_SIZE_MEDIAM_FILTER); // 中央値フィルタ
                 }
 
                 // fs以上の範囲で、リアクタンスの最大値を取得する。
                 //※Xは負値（逆起電力）があり得ることから、絶対値で最大値を求める。
-                var maxOfX = Enumerable.Where(Enumerable.Select(filtedMedianX, (xs, index) => xs), (xs, index) => inData.F[index] >= fs)
+                var maxOfX = Enumerable.Where(Enumerable.Select(filteredMedianX, (xs, index) => xs), (xs, index) => inData.F[index] >= fs)
                                 .Select(xs => Math.Abs(xs)).Max();
 
                 //リアクタンスが最大値となる点を取得する。
-                var peak = Enumerable.Where(Enumerable.Select(filtedMedianX, (xs, index) => new { xs = Math.Abs(xs), index })
+                var peak = Enumerable.Where(Enumerable.Select(filteredMedianX, (xs, index) => new { xs = Math.Abs(xs), index })
                     , item => inData.F[item.index] >= fs && Math.Abs(item.xs) == maxOfX).First();
-                var offsetX = Math.Abs(filtedMedianX[peak.index]) * 2; // ハーフパワーを想定し2倍する
+                var offsetX = Math.Abs(filteredMedianX[peak.index]) * 2; // ハーフパワーを想定し2倍する
 
                 double diff = Double.MaxValue;
                 int index = 0;
-                var diffX = Enumerable.Select(filtedMedianX, (xs) => Math.Abs(xs));
+                var diffX = Enumerable.Select(filteredMedianX, (xs) => Math.Abs(xs));
                 // fs以下の範囲で、オフセット値との差異が最も小さいリアクタンスの周波数をフィッティングする範囲のLOWの値として取得する
                 for (int i = 0; i < dataLen; i++)
                 {
