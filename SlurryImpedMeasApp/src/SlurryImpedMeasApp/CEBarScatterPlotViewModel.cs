@@ -74,7 +74,7 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// 軸ラベルが一つのアイテムが横に並んで描画できるか計算する時の間隔サイズ
         /// </summary>
-        private const double X_VAL_LABLE_ONE_ITEM_MARGIN = 4.0;
+        private const double X_VAL_LABEL_ONE_ITEM_MARGIN = 4.0;
         /// <summary>
         /// X軸ラベルの角度（通常表示）
         /// </summary>
@@ -941,7 +941,7 @@ namespace SlurryImpedMeasApp
 
             // dispXRange is used as the number of label slots. Example: a label 40 wide plus a gap
             // of 4, with a span of 5, needs 220.
-            double axmaxWidthItemMargin = (itemMaxW + X_VAL_LABLE_ONE_ITEM_MARGIN) * dispXRange;
+            double axmaxWidthItemMargin = (itemMaxW + X_VAL_LABEL_ONE_ITEM_MARGIN) * dispXRange;
             if (plotAreaW > axmaxWidthItemMargin)
             {
                 //項目が表示領域よりも狭い場合はラベルの角度を通常表示
@@ -950,7 +950,7 @@ namespace SlurryImpedMeasApp
 
             // At 45° or 90° each label takes about one line height across, so the height of "W"
             // plus the gap, times the span, is the width needed.
-            double oneItemHeight = (GetTextHeight("W", PlotModelEBar.DefaultFont, PlotModelEBar.DefaultFontSize) + X_VAL_LABLE_ONE_ITEM_MARGIN) * dispXRange;
+            double oneItemHeight = (GetTextHeight("W", PlotModelEBar.DefaultFont, PlotModelEBar.DefaultFontSize) + X_VAL_LABEL_ONE_ITEM_MARGIN) * dispXRange;
             if (plotAreaW > oneItemHeight)
             {
                 return X_VAL_LABEL_ANGLE_NARROW1;
