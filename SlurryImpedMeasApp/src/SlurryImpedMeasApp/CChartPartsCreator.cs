@@ -905,8 +905,8 @@ namespace SlurryImpedMeasApp
 				// clamped to CHART_MIN_POSITIVE.
 				if (model.Axes[0] is LogarithmicAxis)
 				{
-					model.Axes[0].Minimum = ((rangeY.Min <= 0.0) ? CHART_MIN_POSITIVE : rangeY.Min);
-					model.Axes[0].Maximum = ((rangeY.Max <= 0.0) ? CHART_MIN_POSITIVE : rangeY.Max);
+					model.Axes[0].Minimum = rangeY.Min <= 0.0 ? CHART_MIN_POSITIVE : rangeY.Min;
+					model.Axes[0].Maximum = rangeY.Max <= 0.0 ? CHART_MIN_POSITIVE : rangeY.Max;
 					model.Axes[0].Zoom(model.Axes[0].Minimum, model.Axes[0].Maximum);
 					// When both limits clamp to the same value the range is empty, so the axis
 					// falls back to auto-scaling.
