@@ -67,8 +67,8 @@ namespace SlurryImpedMeasApp
         private void CalculateCore(DataImpedance inData, double fs, E_ANA_CUTOFF_MODE method, double inputLowFreq, double inputHighFreq,
             out int indexLow, out int indexHigh, out double freqLow, out double freqHigh)
         {
-            freqHigh = 0.0f;
-            freqLow = 0.0f;
+            freqHigh = 0.0;
+            freqLow = 0.0;
             DataInternal calcData = new DataInternal();
             // All later index outputs refer to positions in this frequency-ascending copy, not in
             // inData.
@@ -158,34 +158,34 @@ namespace SlurryImpedMeasApp
             {
                 int dataLen = inData.X.Length;
 
-                double[] filtedMoveX = new double[dataLen];
-                double[] filtedMedianX = new double[dataLen];
+                double[] filteredMoveX = new double[dataLen];
+                double[] filteredMedianX = new double[dataLen];
 
                 for (int i = 0; i < dataLen; i++)
                 {
                     // The median filter below reads from this averaged array, so the average must
                     // be computed first.
-                    filtedMoveX[i] = FilterMovingAverage(i, inData.X, WINDOW_SIZE_MOVING_FILTER); // 移動平均フィルタ
+                    filteredMoveX[i] = FilterMovingAverage(i, inData.X, WINDOW_SIZE_MOVING_FILTER); // 移動平均フィルタ
                 }
 
                 for (int i = 0; i < dataLen; i++)
                 {
-                    filtedMedianX[i] = FilterMedian(i, filtedMoveX, WINDOW_SIZE_MEDIAM_FILTER); // 中央値フィルタ
+                    filteredMedianX[i] = FilterMedian(i, filteredMoveX, WINDOW_SIZE_MEDIAM_FILTER); // 中央値フィルタ
                 }
 
                 // fs以上の範囲で、リアクタンスの最大値を取得する。
                 //※Xは負値（逆起電力）があり得ることから、絶対値で最大値を求める。
-                var maxOfX = Enumerable.Where(Enumerable.Select(filtedMedianX, (xs, index) => xs), (xs, index) => inData.F[index] >= fs)
+                var maxOfX = Enumerable.Where(Enumerable.Select(filteredMedianX, (xs, index) => xs), (xs, index) => inData.F[index] >= fs)
                                 .Select(xs => Math.Abs(xs)).Max();
 
                 //リアクタンスが最大値となる点を取得する。
-                var ret = Enumerable.Where(Enumerable.Select(filtedMedianX, (xs, index) => new { xs = Math.Abs(xs), index })
+                var peak = Enumerable.Where(Enumerable.Select(filteredMedianX, (xs, index) => new { xs = Math.Abs(xs), index })
                     , item => inData.F[item.index] >= fs && Math.Abs(item.xs) == maxOfX).First();
-                var offsetFreq = Math.Abs(filtedMedianX[ret.index]) * 2; // ハーフパワーを想定し2倍する
+                var offsetX = Math.Abs(filteredMedianX[peak.index]) * 2; // ハーフパワーを想定し2倍する
 
                 double diff = Double.MaxValue;
                 int index = 0;
-                var diffX = Enumerable.Select(filtedMedianX, (xs) => Math.Abs(xs));
+                var diffX = Enumerable.Select(filteredMedianX, (xs) => Math.Abs(xs));
                 // fs以下の範囲で、オフセット値との差異が最も小さいリアクタンスの周波数をフィッティングする範囲のLOWの値として取得する
                 for (int i = 0; i < dataLen; i++)
                 {
@@ -193,7 +193,7 @@ namespace SlurryImpedMeasApp
                     // and the lowest frequency is returned.
                     if (inData.F[i] <= fs)
                     {
-                        var d = Math.Abs(diffX.ToArray()[i] - offsetFreq);
+                        var d = Math.Abs(diffX.ToArray()[i] - offsetX);
                         // Strict < keeps the first, lowest-frequency point among equal distances.
                         if (d < diff)
                         {
@@ -252,14 +252,14 @@ namespace SlurryImpedMeasApp
         {
             // OrderBy is a stable sort, so points with duplicate frequencies keep their input
             // order.
-            var ret = Enumerable.Select(inDatas.F, (value, index) => new { value, index })
+            var ordered = Enumerable.Select(inDatas.F, (value, index) => new { value, index })
                     .OrderBy(item => item.value).ToArray();
             var sorted = new DataImpedance();
-            sorted.F = ret.Select(item => item.value).ToArray();
+            sorted.F = ordered.Select(item => item.value).ToArray();
             // R and X are picked by each point's original index, so every F/R/X triple stays
             // together after sorting. Both arrays must be at least as long as F.
-            sorted.R = ret.Select(item => inDatas.R[item.index]).ToArray();
-            sorted.X = ret.Select(item => inDatas.X[item.index]).ToArray();
+            sorted.R = ordered.Select(item => inDatas.R[item.index]).ToArray();
+            sorted.X = ordered.Select(item => inDatas.X[item.index]).ToArray();
             return sorted;
         }
 
@@ -288,7 +288,7 @@ namespace SlurryImpedMeasApp
                 avg = avg + srcVals[i];
             }
 
-            return (avg / (double)windowSize);
+            return (avg / windowSize);
         }
 
         /// <summary>
@@ -325,8 +325,8 @@ namespace SlurryImpedMeasApp
 
             Array.Sort(Vals);
             // For an odd window this is the exact middle element, index 2 of 5.
-            int ret = (Vals.Length - 1) / 2;
-            return Vals[ret];
+            int middleIndex = (Vals.Length - 1) / 2;
+            return Vals[middleIndex];
         }
 
         /// <summary>

@@ -149,7 +149,7 @@ namespace SlurryImpedMeasApp
 
 		public PlotModel TargetModel { get; private set; }
 
-		public LegendPosition LegendPosition { get; set; } = LegendPosition.RightTop;
+		public LegendPosition LegendPosition { get; set; } = DEF_LEG_POS;
 
 		private bool m_isLegendVisible = true;
 
@@ -228,14 +228,14 @@ namespace SlurryImpedMeasApp
 				return new Legend
 				{
 					LegendPosition = LegendPosition,
-					LegendPlacement = LegendPlacement.Outside,
-					LegendFontSize = 10.5,
+					LegendPlacement = DEF_LEG_PLACE,
+					LegendFontSize = DEF_LEG_FONT_SIZE,
 					AllowUseFullExtent = true,
-					LegendLineSpacing = 5.0,
-					LegendMargin = 0.0,
-					LegendColumnSpacing = 0.0,
-					LegendPadding = 0.0,
-					LegendSymbolMargin = 0.0
+					LegendLineSpacing = DEF_LEG_LINE_SPACE,
+					LegendMargin = DEF_LEG_MARGIN,
+					LegendColumnSpacing = DEF_LEG_COL_SPACE,
+					LegendPadding = DEF_LEG_PADDING,
+					LegendSymbolMargin = DEF_LEG_SYMBOL_MARGIN
 				};
 			}
 			catch (Exception ex)
@@ -249,23 +249,23 @@ namespace SlurryImpedMeasApp
 		/// double.MinValue and double.MaxValue act as "not given", leaving that limit on auto. An
 		/// empty format keeps the library default.
 		/// </summary>
-		public LinearAxis CreateAxisLine(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = 3.0, bool valueInverse = false, bool isTitlteHidden = false)
+		public LinearAxis CreateAxisLine(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = DEF_AXIS_TITLE_DISTANCE, bool valueInverse = false, bool isTitleHidden = false)
 		{
 			try
 			{
 				LinearAxis linearAxis = new LinearAxis
 				{
 					Position = pos,
-					TickStyle = TickStyle.Inside,
-					MajorGridlineStyle = LineStyle.Automatic,
-					MinorGridlineStyle = LineStyle.Solid,
-					FontSize = 10.5,
-					TextColor = OxyColor.Parse("#FF4F4F4F"),
-					FontWeight = 400.0,
-					AxislineColor = OxyColor.Parse("#FFDBDBDB"),
+					TickStyle = DEF_AXIS_TICKSTYLE,
+					MajorGridlineStyle = DEF_AXIS_MJR_GRID_LINE_STYLE,
+					MinorGridlineStyle = DEF_AXIS_MNR_GRID_LINE_STYLE,
+					FontSize = DEF_AXIS_FONT_SIZE,
+					TextColor = OxyColor.Parse(DEF_AXIS_TEXT_COLOR),
+					FontWeight = DEF_AXIS_FONT_WEIGHTS,
+					AxislineColor = OxyColor.Parse(DEF_AXIS_BOARDER_COLOR),
 					MajorGridlineColor = OxyColor.Parse("#FFDBDBDB"),
-					MajorGridlineThickness = 1.0,
-					MinorGridlineThickness = 0.0,
+					MajorGridlineThickness = DEF_AXIS_MJR_GRID_LINE_THICKNESS,
+					MinorGridlineThickness = DEF_AXIS_MNR_GRID_LINE_THICKNESS,
 					AxisTitleDistance = titleDistance,
 					Title = title
 				};
@@ -285,9 +285,9 @@ namespace SlurryImpedMeasApp
 				{
 					// A single zero-initialised entry draws one thicker gridline at value 0.
 					linearAxis.ExtraGridlines = new double[1];
-					linearAxis.ExtraGridlineThickness = 2.0;
-					linearAxis.ExtraGridlineColor = OxyColor.Parse("#FFDBDBDB");
-					linearAxis.ExtraGridlineStyle = LineStyle.Solid;
+					linearAxis.ExtraGridlineThickness = DEF_AXIS_EXT_GRID_LINE_THICKNESS;
+					linearAxis.ExtraGridlineColor = OxyColor.Parse(DEF_AXIS_EXT_GRID_LINE_COLOR);
+					linearAxis.ExtraGridlineStyle = DEF_AXIS_EXT_GRID_LINE_STYLE;
 				}
 				if (valueInverse)
 				{
@@ -295,7 +295,7 @@ namespace SlurryImpedMeasApp
 					linearAxis.StartPosition = 1.0;
 					linearAxis.EndPosition = 0.0;
 				}
-				if (isTitlteHidden)
+				if (isTitleHidden)
 				{
 					// Negative distances push the title out of the visible area while the text
 					// stays set.
@@ -315,23 +315,23 @@ namespace SlurryImpedMeasApp
 		/// Same options as CreateAxisLine. Minimum should be positive, because the axis is
 		/// logarithmic.
 		/// </summary>
-		public LogarithmicAxis CreateAxisLog(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = 3.0, bool valueInverse = false, bool isTitlteHidden = false)
+		public LogarithmicAxis CreateAxisLog(AxisPosition pos, string title, bool isDispExtraGridLine = false, string format = "", double minimum = double.MinValue, double maximum = double.MaxValue, double titleDistance = DEF_AXIS_TITLE_DISTANCE, bool valueInverse = false, bool isTitleHidden = false)
 		{
 			try
 			{
 				LogarithmicAxis logarithmicAxis = new LogarithmicAxis
 				{
 					Position = pos,
-					TickStyle = TickStyle.Inside,
-					MajorGridlineStyle = LineStyle.Automatic,
-					MinorGridlineStyle = LineStyle.Solid,
-					FontSize = 10.5,
-					TextColor = OxyColor.Parse("#FF4F4F4F"),
-					FontWeight = 400.0,
-					AxislineColor = OxyColor.Parse("#FFDBDBDB"),
+					TickStyle = DEF_AXIS_TICKSTYLE,
+					MajorGridlineStyle = DEF_AXIS_MJR_GRID_LINE_STYLE,
+					MinorGridlineStyle = DEF_AXIS_MNR_GRID_LINE_STYLE,
+					FontSize = DEF_AXIS_FONT_SIZE,
+					TextColor = OxyColor.Parse(DEF_AXIS_TEXT_COLOR),
+					FontWeight = DEF_AXIS_FONT_WEIGHTS,
+					AxislineColor = OxyColor.Parse(DEF_AXIS_BOARDER_COLOR),
 					MajorGridlineColor = OxyColor.Parse("#FFDBDBDB"),
-					MajorGridlineThickness = 1.0,
-					MinorGridlineThickness = 0.0,
+					MajorGridlineThickness = DEF_AXIS_MJR_GRID_LINE_THICKNESS,
+					MinorGridlineThickness = DEF_AXIS_MNR_GRID_LINE_THICKNESS,
 					AxisTitleDistance = titleDistance,
 					Title = title
 				};
@@ -350,16 +350,16 @@ namespace SlurryImpedMeasApp
 				if (isDispExtraGridLine)
 				{
 					logarithmicAxis.ExtraGridlines = new double[1];
-					logarithmicAxis.ExtraGridlineThickness = 2.0;
-					logarithmicAxis.ExtraGridlineColor = OxyColor.Parse("#FFDBDBDB");
-					logarithmicAxis.ExtraGridlineStyle = LineStyle.Solid;
+					logarithmicAxis.ExtraGridlineThickness = DEF_AXIS_EXT_GRID_LINE_THICKNESS;
+					logarithmicAxis.ExtraGridlineColor = OxyColor.Parse(DEF_AXIS_EXT_GRID_LINE_COLOR);
+					logarithmicAxis.ExtraGridlineStyle = DEF_AXIS_EXT_GRID_LINE_STYLE;
 				}
 				if (valueInverse)
 				{
 					logarithmicAxis.StartPosition = 1.0;
 					logarithmicAxis.EndPosition = 0.0;
 				}
-				if (isTitlteHidden)
+				if (isTitleHidden)
 				{
 					logarithmicAxis.TitlePosition = -10.0;
 					logarithmicAxis.AxisTitleDistance = -10.0;
@@ -416,14 +416,14 @@ namespace SlurryImpedMeasApp
 				{
 					// The aspect ratio is read from the plot area each time the mouse is pressed,
 					// so the rectangle follows the current window size.
-					DelegatePlotCommand<OxyMouseDownEventArgs> command = new DelegatePlotCommand<OxyMouseDownEventArgs>(delegate(IPlotView v, IController c, OxyMouseDownEventArgs a)
+					DelegatePlotCommand<OxyMouseDownEventArgs> zoomCommand = new DelegatePlotCommand<OxyMouseDownEventArgs>(delegate(IPlotView v, IController c, OxyMouseDownEventArgs a)
 					{
 						double height = TargetModel.PlotArea.Height;
 						double width = TargetModel.PlotArea.Width;
 						double ratio = height / width;
 						c.AddMouseManipulator(v, new ZoomSameReactangleManipulator(v, ratio), a);
 					});
-					plotController.BindMouseDown(OxyMouseButton.Left, command);
+					plotController.BindMouseDown(OxyMouseButton.Left, zoomCommand);
 				}
 				plotController.BindMouseDown(OxyMouseButton.Right, null);
 				plotController.BindMouseEnter(PlotCommands.HoverPointsOnlyTrack);
@@ -433,11 +433,11 @@ namespace SlurryImpedMeasApp
 				}
 				else
 				{
-					DelegatePlotCommand<OxyMouseWheelEventArgs> command2 = new DelegatePlotCommand<OxyMouseWheelEventArgs>(delegate(IPlotView view, IController controller, OxyMouseWheelEventArgs args)
+					DelegatePlotCommand<OxyMouseWheelEventArgs> wheelCommand = new DelegatePlotCommand<OxyMouseWheelEventArgs>(delegate(IPlotView view, IController controller, OxyMouseWheelEventArgs args)
 					{
 						HandleZoomSameStepByWheel(view, args, 1.0);
 					});
-					plotController.BindMouseWheel(command2);
+					plotController.BindMouseWheel(wheelCommand);
 				}
 				return plotController;
 			}
@@ -456,7 +456,7 @@ namespace SlurryImpedMeasApp
 		{
 			ZoomSameStepManipulator zoomSameStepManipulator = new ZoomSameStepManipulator(view)
 			{
-				Step = (double)args.Delta * 0.001 * factor,
+				Step = args.Delta * 0.001 * factor,
 				FineControl = args.IsControlDown
 			};
 			zoomSameStepManipulator.Started(args);
@@ -492,14 +492,14 @@ namespace SlurryImpedMeasApp
 		/// Colour priority: a valid palette index first, then the hex string, then palette entry 0.
 		/// The stroke is only drawn when isStroke is true.
 		/// </summary>
-		public ScatterSeries CreateSeriesScatter(string title = "", int fillColorNo = -1, string fillColor = "#BF007F", bool isStroke = false, double markerSize = 4.0)
+		public ScatterSeries CreateSeriesScatter(string title = "", int fillColorNo = -1, string fillColor = DEF_SERI_FILL_COLOR, bool isStroke = false, double markerSize = DEF_SERI_MARKER_SIZE)
 		{
 			try
 			{
 				ScatterSeries scatterSeries = new ScatterSeries
 				{
 					Title = title,
-					MarkerType = MarkerType.Circle,
+					MarkerType = DEF_SERI_MARKER_TYPE,
 					MarkerSize = markerSize
 				};
 				if (0 <= fillColorNo && fillColorNo < DEF_SERI_MARKER_COLOR_LIST.Count)
@@ -517,7 +517,7 @@ namespace SlurryImpedMeasApp
 				if (isStroke)
 				{
 					scatterSeries.MarkerStroke = GetStrokeColor(scatterSeries.MarkerFill);
-					scatterSeries.MarkerStrokeThickness = 2.0;
+					scatterSeries.MarkerStrokeThickness = DEF_SERI_MARKER_STROKE_THICKNESS;
 				}
 				return scatterSeries;
 			}
@@ -532,14 +532,14 @@ namespace SlurryImpedMeasApp
 		/// Follows the same colour priority as CreateSeriesScatter, applied to both the marker and
 		/// the error bar.
 		/// </summary>
-		public ScatterErrorSeries CreateScatterErrorSeries(double barStopWidth, string title = "", int fillColorNo = -1, string fillColor = "#BF007F")
+		public ScatterErrorSeries CreateScatterErrorSeries(double barStopWidth, string title = "", int fillColorNo = -1, string fillColor = DEF_SERI_FILL_COLOR)
 		{
 			try
 			{
 				ScatterErrorSeries scatterErrorSeries = new ScatterErrorSeries
 				{
 					Title = title,
-					MarkerType = MarkerType.Circle,
+					MarkerType = DEF_SERI_MARKER_TYPE,
 					ErrorBarStopWidth = barStopWidth
 				};
 				if (0 <= fillColorNo && fillColorNo < DEF_SERI_MARKER_COLOR_LIST.Count)
@@ -580,13 +580,13 @@ namespace SlurryImpedMeasApp
 		/// </summary>
 		private OxyColor GetStrokeColor(OxyColor baseColor)
 		{
-			int num = baseColor.R - 40;
-			int num2 = baseColor.G - 40;
-			int num3 = baseColor.B - 40;
-			byte b = ((num < 0) ? ((byte)0) : ((byte)num));
-			byte b2 = ((num2 < 0) ? ((byte)0) : ((byte)num2));
-			byte b3 = ((num3 < 0) ? ((byte)0) : ((byte)num3));
-			return OxyColor.FromRgb(b, b2, b3);
+			int red = baseColor.R - 40;
+			int green = baseColor.G - 40;
+			int blue = baseColor.B - 40;
+			byte redByte = red < 0 ? (byte)0 : (byte)red;
+			byte greenByte = green < 0 ? (byte)0 : (byte)green;
+			byte blueByte = blue < 0 ? (byte)0 : (byte)blue;
+			return OxyColor.FromRgb(redByte, greenByte, blueByte);
 		}
 
 		public ElementCollection<Series> GetSeriesCollection()
@@ -598,11 +598,11 @@ namespace SlurryImpedMeasApp
 		{
 			try
 			{
-				model.DefaultFont = "Segoe UI";
-				model.DefaultFontSize = 10.5;
+				model.DefaultFont = FONT_DEFAULT;
+				model.DefaultFontSize = DEF_FONT_SIZE;
 				model.PlotMargins = DEF_PLOT_MARGINS;
-				model.PlotAreaBorderColor = OxyColor.Parse("#FFDBDBDB");
-				model.PlotAreaBorderThickness = new OxyThickness(0.5);
+				model.PlotAreaBorderColor = OxyColor.Parse(DEF_BOARDER_COLOR);
+				model.PlotAreaBorderThickness = new OxyThickness(DEF_PLOT_BORDER_THICKNESS);
 				model.PlotArea.Offset(0.0, 0.0);
 				model.PlotAndAxisArea.Offset(0.0, 0.0);
 			}
@@ -746,7 +746,7 @@ namespace SlurryImpedMeasApp
 				if (!TryGetSeries(seriIdx, out var seri))
 				{
 					seri = CreateSeriesScatter(title, colorIdx);
-					AddSeris(seri);
+					AddSeries(seri);
 				}
 				seri.Title = title;
 				seri.Points.Clear();
@@ -783,12 +783,12 @@ namespace SlurryImpedMeasApp
 			TargetModel.Axes.Add(axis);
 		}
 
-		public void AddSeris(ScatterSeries series)
+		public void AddSeries(ScatterSeries series)
 		{
 			TargetModel.Series.Add(series);
 		}
 
-		public void AddErrorSeris(ScatterErrorSeries series)
+		public void AddErrorSeries(ScatterErrorSeries series)
 		{
 			TargetModel.Series.Add(series);
 		}
@@ -821,7 +821,7 @@ namespace SlurryImpedMeasApp
 			TargetModel.Series.Clear();
 		}
 
-		public void FitAspectRation(CRangeValue<double> rangeX, CRangeValue<double> rangeY, bool isUpdate = false, bool isUseSIPrefixsX = true, bool isUseSIPrefixsY = true, PlotModel model = null)
+		public void FitAspectRatio(CRangeValue<double> rangeX, CRangeValue<double> rangeY, bool isUpdate = false, bool isUseSIPrefixsX = true, bool isUseSIPrefixsY = true, PlotModel model = null)
 		{
 			if (model == null)
 			{
@@ -841,33 +841,32 @@ namespace SlurryImpedMeasApp
 			// Example: a 400x200 area gives 2.0; X 0..10 against Y 0..10 gives a data ratio of
 			// 1.0, so the else branch widens X.
 			OxyRect plotArea = model.PlotArea;
-			double num = plotArea.Height;
-			double num2 = plotArea.Width / num;
-			double num3 = rangeX.Max - rangeX.Min;
-			double num4 = rangeY.Max - rangeY.Min;
+			double areaRatio = plotArea.Width / plotArea.Height;
+			double spanX = rangeX.Max - rangeX.Min;
+			double spanY = rangeY.Max - rangeY.Min;
 			// A zero or inverted span would divide by zero or flip the axis, so the ranges are
 			// left untouched.
-			if (num3 <= 0.0 || num4 <= 0.0)
+			if (spanX <= 0.0 || spanY <= 0.0)
 			{
 				return;
 			}
-			double num5 = num3 / num4;
+			double dataRatio = spanX / spanY;
 			// Widen whichever range is too narrow for the screen, keeping its centre, so one data
 			// unit spans equal pixels on both axes. Example: a 200x400 area gives 0.5 against a
 			// data ratio of 1.0, so the half-height is 10*1/0.5/2 = 10 and Y 0..10 becomes -5..15.
-			if (num2 < num5)
+			if (areaRatio < dataRatio)
 			{
-				double num6 = num4 * num5 / num2 / 2.0;
-				double num7 = (rangeY.Min + rangeY.Max) / 2.0;
-				rangeY = new CRangeValue<double>(num7 - num6, num7 + num6);
+				double halfSpan = spanY * dataRatio / areaRatio / 2.0;
+				double center = (rangeY.Min + rangeY.Max) / 2.0;
+				rangeY = new CRangeValue<double>(center - halfSpan, center + halfSpan);
 			}
 			else
 			{
 				// Example: area ratio 2 and data ratio 1 give a half-width of 10*2/1/2 = 10, so X
 				// 0..10 becomes -5..15, which is 20 wide against 10 high.
-				double num6 = num3 * num2 / num5 / 2.0;
-				double num7 = (rangeX.Min + rangeX.Max) / 2.0;
-				rangeX = new CRangeValue<double>(num7 - num6, num7 + num6);
+				double halfSpan = spanX * areaRatio / dataRatio / 2.0;
+				double center = (rangeX.Min + rangeX.Max) / 2.0;
+				rangeX = new CRangeValue<double>(center - halfSpan, center + halfSpan);
 			}
 			FitPlotArea(rangeX, rangeY, isUpdate, isUseSIPrefixsX, isUseSIPrefixsY, model);
 		}
@@ -906,8 +905,8 @@ namespace SlurryImpedMeasApp
 				// clamped to CHART_MIN_POSITIVE.
 				if (model.Axes[0] is LogarithmicAxis)
 				{
-					model.Axes[0].Minimum = ((rangeY.Min <= 0.0) ? CHART_MIN_POSITIVE : rangeY.Min);
-					model.Axes[0].Maximum = ((rangeY.Max <= 0.0) ? CHART_MIN_POSITIVE : rangeY.Max);
+					model.Axes[0].Minimum = rangeY.Min <= 0.0 ? CHART_MIN_POSITIVE : rangeY.Min;
+					model.Axes[0].Maximum = rangeY.Max <= 0.0 ? CHART_MIN_POSITIVE : rangeY.Max;
 					model.Axes[0].Zoom(model.Axes[0].Minimum, model.Axes[0].Maximum);
 					// When both limits clamp to the same value the range is empty, so the axis
 					// falls back to auto-scaling.
@@ -979,10 +978,8 @@ namespace SlurryImpedMeasApp
 			// the first point.
 			try
 			{
-				ScreenPoint item = scatterSeries.Transform(dataPoint);
-				points.Add(item);
-				ScreenPoint screenPoint = scatterSeries.Transform(new DataPoint(TargetModel.Axes[1].Maximum, TargetModel.Axes[0].Maximum));
-				points.Add(screenPoint);
+				points.Add(scatterSeries.Transform(dataPoint));
+				points.Add(scatterSeries.Transform(new DataPoint(TargetModel.Axes[1].Maximum, TargetModel.Axes[0].Maximum)));
 			}
 			catch (Exception)
 			{

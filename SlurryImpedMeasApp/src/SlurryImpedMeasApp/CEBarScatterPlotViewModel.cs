@@ -74,7 +74,7 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// 軸ラベルが一つのアイテムが横に並んで描画できるか計算する時の間隔サイズ
         /// </summary>
-        private const double X_VAL_LABLE_ONE_ITEM_MARGIN = 4.0;
+        private const double X_VAL_LABEL_ONE_ITEM_MARGIN = 4.0;
         /// <summary>
         /// X軸ラベルの角度（通常表示）
         /// </summary>
@@ -260,7 +260,7 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// EBar散布図を構成する系列データ
         /// </summary>
-        private Dictionary<DataSeriesEBar, ScatterErrorSeries> m_serisTable = new Dictionary<DataSeriesEBar, ScatterErrorSeries>();
+        private Dictionary<DataSeriesEBar, ScatterErrorSeries> m_seriesTable = new Dictionary<DataSeriesEBar, ScatterErrorSeries>();
 
         /// <summary>
         /// チャート拡大表示ボタン表示可否
@@ -591,10 +591,10 @@ namespace SlurryImpedMeasApp
         {
             // The colour comes from the data series, so each category keeps the colour it was
             // given.
-            var oxySeri = m_chartCreator.CreateScatterErrorSeries(5, series.Name, -1, series.ColorCode);
+            var oxySeri = m_chartCreator.CreateScatterErrorSeries(ERROR_BAR_STOP_WIDTH, series.Name, -1, series.ColorCode);
             // Dictionary.Add throws on a duplicate key; Add only reaches here for a series that is
             // not yet in m_data.Series.
-            m_serisTable.Add(series, oxySeri);
+            m_seriesTable.Add(series, oxySeri);
             series.Points.ForEach(p =>
             {
                 oxySeri.Points.Add(new ScatterErrorPoint(p.X, p.Y, p.ErrorX, p.ErrorY));
@@ -614,11 +614,11 @@ namespace SlurryImpedMeasApp
         /// <param name="series">系列データ</param>
         private void DeletePlotModelSeries(DataSeriesEBar series)
         {
-            if (m_serisTable.ContainsKey(series))
+            if (m_seriesTable.ContainsKey(series))
             {
-                var oxySeri = m_serisTable[series];
+                var oxySeri = m_seriesTable[series];
                 PlotModelEBar.Series.Remove(oxySeri);
-                m_serisTable.Remove(series);
+                m_seriesTable.Remove(series);
 
                 // After a removal the later series move down one index, so their points' X values
                 // are rewritten to their new category positions.
@@ -635,9 +635,9 @@ namespace SlurryImpedMeasApp
         /// <param name="name">系列データのタイトル</param>
         private void UpdatePlotModelSeriesName(DataSeriesEBar series, string name)
         {
-            if (m_serisTable.ContainsKey(series))
+            if (m_seriesTable.ContainsKey(series))
             {
-                m_serisTable[series].Title = name;
+                m_seriesTable[series].Title = name;
                 UpdateCategoryAxis();       // カテゴリ軸の再調整
                 UpdateDisp(false);          // 再描画
             }
@@ -648,7 +648,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         private void UpdatePlotModel()
         {
-            foreach (var map in m_serisTable)
+            foreach (var map in m_seriesTable)
             {
                 var series = map.Key;
                 var oxySeri = map.Value;
@@ -675,10 +675,10 @@ namespace SlurryImpedMeasApp
             m_axisX.Labels.Clear();
             // The label list is first filled with one empty string per series, so that it can be
             // assigned by index in any order.
-            m_axisX.Labels.AddRange(Enumerable.Repeat(String.Empty, m_serisTable.Count));
-            foreach (var series in m_serisTable.Keys)
+            m_axisX.Labels.AddRange(Enumerable.Repeat(String.Empty, m_seriesTable.Count));
+            foreach (var series in m_seriesTable.Keys)
             {
-                var oxySeri = m_serisTable[series];
+                var oxySeri = m_seriesTable[series];
                 // The label slot follows the series position in the plot model, not the order in
                 // which the dictionary is enumerated.
                 int index = PlotModelEBar.Series.IndexOf(oxySeri);
@@ -712,9 +712,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         private void Fit()
         {
-            CRangeValue<double> rangeX = null;
-            CRangeValue<double> rangeY = null;
-            (rangeX, rangeY) = CalcChartRange(m_data.Series);
+            (CRangeValue<double> rangeX, CRangeValue<double> rangeY) = CalcChartRange(m_data.Series);
 
             m_chartCreator.FitPlotArea(rangeX, rangeY, false, m_isUseSIPrefixsX, m_isUseSIPrefixsY, PlotModelEBar);
         }
@@ -732,7 +730,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         private void UpdateCaptureEnable()
         {
-            if (0 < m_serisTable.Count)
+            if (0 < m_seriesTable.Count)
             {
                 if (!IsEnableButtons)
                 {
@@ -898,14 +896,14 @@ namespace SlurryImpedMeasApp
                 if (angle == X_VAL_LABEL_ANGLE_NARROW1)
                 {
                     //微調整を行い始めた場合は左右の余白が変わるように調整する
-                    OxyThickness? padding = PLOT_AREA_PADDING;
+                    OxyThickness padding = PLOT_AREA_PADDING;
                     if (m_isAdjustRightPadding == true)
                     {
                         // At 45° the slanted labels need more room on the right, so the right
                         // padding is widened to 14 when the constructor asked for this.
                         padding = new OxyThickness(PLOT_AREA_PADDING.Left, PLOT_AREA_PADDING.Top, X_ANGLE_NARROW1_PADDING_RIGHT, PLOT_AREA_PADDING.Bottom);
                     }
-                    m_chartCreator.SetPadding(padding.Value);
+                    m_chartCreator.SetPadding(padding);
                 }
                 else if (angle == X_VAL_LABEL_ANGLE_NARROW2)
                 {
@@ -943,7 +941,7 @@ namespace SlurryImpedMeasApp
 
             // dispXRange is used as the number of label slots. Example: a label 40 wide plus a gap
             // of 4, with a span of 5, needs 220.
-            double axmaxWidthItemMargin = (itemMaxW + X_VAL_LABLE_ONE_ITEM_MARGIN) * dispXRange;
+            double axmaxWidthItemMargin = (itemMaxW + X_VAL_LABEL_ONE_ITEM_MARGIN) * dispXRange;
             if (plotAreaW > axmaxWidthItemMargin)
             {
                 //項目が表示領域よりも狭い場合はラベルの角度を通常表示
@@ -952,7 +950,7 @@ namespace SlurryImpedMeasApp
 
             // At 45° or 90° each label takes about one line height across, so the height of "W"
             // plus the gap, times the span, is the width needed.
-            double oneItemHeight = (GetTextHeight("W", PlotModelEBar.DefaultFont, PlotModelEBar.DefaultFontSize) + X_VAL_LABLE_ONE_ITEM_MARGIN) * dispXRange;
+            double oneItemHeight = (GetTextHeight("W", PlotModelEBar.DefaultFont, PlotModelEBar.DefaultFontSize) + X_VAL_LABEL_ONE_ITEM_MARGIN) * dispXRange;
             if (plotAreaW > oneItemHeight)
             {
                 return X_VAL_LABEL_ANGLE_NARROW1;

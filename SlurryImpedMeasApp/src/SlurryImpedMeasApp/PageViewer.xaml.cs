@@ -139,7 +139,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
             finally
             {
@@ -189,7 +189,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
             finally
             {
@@ -208,7 +208,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -221,7 +221,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -234,7 +234,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -247,7 +247,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -260,7 +260,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -272,7 +272,7 @@ namespace SlurryImpedMeasApp
                 if (App.AppIni.Viewer_GroupMax <= m_vm.ViewerData.GroupCardVMList.Count())
                 {
                     m_wlog.LogErr("Error Group List has exceeded its limit.");
-                    CMessageBox.ShowErrorMessage("ERR040-003");
+                    CMessageBox.ShowErrorMessage(CGMsgId.ERR_VIEWER_CREATED_LIMITED_GROUP);
                     return;
                 }
 
@@ -281,7 +281,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -307,7 +307,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -360,7 +360,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -398,7 +398,7 @@ namespace SlurryImpedMeasApp
         {
             CAnlsCsv anlsCsv = new CAnlsCsv();
             List<(CAnlsCsv.E_ERR_CD err, string fileName)> wrnFileList = new List<(CAnlsCsv.E_ERR_CD err, string fileName)>();
-            List<(DataFileAnalysisProperty anlsProp, string fileName)> additonalRecords = new List<(DataFileAnalysisProperty anlsProp, string fileName)>();
+            List<(DataFileAnalysisProperty anlsProp, string fileName)> additionalRecords = new List<(DataFileAnalysisProperty anlsProp, string fileName)>();
 
             foreach (string fileName in anlsFiles)
             {
@@ -413,21 +413,21 @@ namespace SlurryImpedMeasApp
                     continue;
                 }
 
-                anlsPropList.ForEach(item => { additonalRecords.Add((item, fileName)); });
+                anlsPropList.ForEach(item => { additionalRecords.Add((item, fileName)); });
             }
 
             // Check record count.
-            if (!m_vm.CheckAdditionalAnalysisFileNum(additonalRecords.Count))
+            if (!m_vm.CheckAdditionalAnalysisFileNum(additionalRecords.Count))
             {
                 // The wait cursor is cleared before each message so the message is not shown under
                 // it; the caller's finally clears it as well.
                 Mouse.OverrideCursor = null;
                 m_wlog.LogErr("Error Analysis result list has exceeded its limit.");
-                CMessageBox.ShowErrorMessageAsync("ERR040-002");
+                CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_VIEWER_ADD_LIMITED_LIST);
                 return;
             }
 
-            foreach ((DataFileAnalysisProperty anlsProp, string fileName) item in additonalRecords)
+            foreach ((DataFileAnalysisProperty anlsProp, string fileName) item in additionalRecords)
             {
                 // Stops at the first failure; records added before it stay registered.
                 DataPageViewer.E_ERR_CD err = m_vm.ViewerData.AddAnalysis(item.anlsProp, item.fileName);
@@ -435,7 +435,7 @@ namespace SlurryImpedMeasApp
                 {
                     Mouse.OverrideCursor = null;
                     m_wlog.LogErr($"Error register analysis result list.(err:{err})");
-                    CMessageBox.ShowErrorMessageAsync("ERR000-001");
+                    CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_COMMON_INTERNAL_ERR);
                     return;
                 }
             }
@@ -446,7 +446,7 @@ namespace SlurryImpedMeasApp
                 Mouse.OverrideCursor = null;
 
                 string details = string.Join(",\n", wrnFileList.Select(item => item.fileName).ToArray());
-                CMessageBox.ShowErrorMessageAsync("ERR040-001", $"{details}");
+                CMessageBox.ShowErrorMessageAsync(CGMsgId.ERR_VIEWER_FAILED_LOAD_FILE, details);
             }
         }
 
