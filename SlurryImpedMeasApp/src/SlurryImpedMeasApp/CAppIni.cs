@@ -81,7 +81,7 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// LCRメータ：通信タイムアウト[ms]
         /// </summary>
-        public int DevLcrMet_CommTimeoutMs { get; private set; } = CGDefine.DEAFAULT_SERIAL_COMM_TIMEOUT;
+        public int DevLcrMet_CommTimeoutMs { get; private set; } = CGDefine.DEFAULT_SERIAL_COMM_TIMEOUT;
 
         /// <summary>
         /// LCRメータ：測定タイムアウト[ms]

@@ -379,7 +379,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         /// <param name="pnpEntity"></param>
         /// <returns></returns>
-        public static bool FilterExccludeHiokiDevice(ManagementBaseObject pnpEntity)
+        public static bool FilterExcludeHiokiDevice(ManagementBaseObject pnpEntity)
         {
             return !FilterHiokiDevice(pnpEntity);
         }
@@ -423,7 +423,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         /// <param name="pnpEntity"></param>
         /// <returns></returns>
-        public static bool FilterExccludeHiokiAndStandardDriver(ManagementBaseObject pnpEntity)
+        public static bool FilterExcludeHiokiAndStandardDriver(ManagementBaseObject pnpEntity)
         {
             return !FilterHiokiOrStandardDriver(pnpEntity);
         }

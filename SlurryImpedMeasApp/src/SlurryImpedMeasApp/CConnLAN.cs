@@ -123,7 +123,7 @@ namespace SlurryImpedMeasApp
                     m_wlog.LogInf($"Delete device {dev.Name}.");
                     // The display is told the device is offline before the entry is dropped,
                     // because no later update will reach it.
-                    item.Screen?.Invoke(new CConnScreenInfo() { IsConect = false });
+                    item.Screen?.Invoke(new CConnScreenInfo() { IsConnect = false });
                     item.IsConnect = false;
                     item.ErrCode = E_ERR_CONN_CODE.UNKNOWN;
 
@@ -215,7 +215,7 @@ namespace SlurryImpedMeasApp
                 if (err == E_ERR_CONN_CODE.NONE)
                 {
                     m_wlog.LogTrc($"ConnectCoreDev device {dev.Name}. ({GetDevOptStr(dev)})");
-                    info.Screen?.Invoke(new CConnScreenInfo() { IsConect = true, DevInfo = dev.DevInfo });
+                    info.Screen?.Invoke(new CConnScreenInfo() { IsConnect = true, DevInfo = dev.DevInfo });
                     info.IsConnect = true;
                     // Once a connection succeeds the stored previous-connection data is cleared.
                     info.PrevConnect = null;
@@ -224,7 +224,7 @@ namespace SlurryImpedMeasApp
                 }
                 else
                 {
-                    info.Screen?.Invoke(new CConnScreenInfo() { IsConect = false });
+                    info.Screen?.Invoke(new CConnScreenInfo() { IsConnect = false });
                     info.IsConnect = false;
 
                     isConnected = false;
@@ -312,7 +312,7 @@ namespace SlurryImpedMeasApp
                 // connection settings.
                 Disconnect(dev);
                 m_wlog.LogWrn($"UpdateDisconnectOne device {dev.Name}. ({strDevOpt})");
-                info.Screen?.Invoke(new CConnScreenInfo() { IsConect = false });
+                info.Screen?.Invoke(new CConnScreenInfo() { IsConnect = false });
                 info.IsConnect = false;
                 // UNKNOWN differs from every specific failure code, so the first failed reconnect
                 // after a drop is always logged.

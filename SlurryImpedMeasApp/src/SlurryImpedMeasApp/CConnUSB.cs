@@ -129,7 +129,7 @@ namespace SlurryImpedMeasApp {
                     m_wlog.LogInf("Delete device " + dev.Name + ".");
                     // The screen is told about the disconnection before the entry is removed,
                     // because afterwards the callback can no longer be reached.
-                    connInfo.Screen?.Invoke(new CConnScreenInfo() { IsConect = false });
+                    connInfo.Screen?.Invoke(new CConnScreenInfo() { IsConnect = false });
                     connInfo.IsConnect = false;
                     connInfo.ErrCode = E_ERR_CONN_CODE.UNKNOWN;
                     m_connTbl.Remove(dev);
@@ -212,14 +212,14 @@ namespace SlurryImpedMeasApp {
                 var errCode = ConnectCore(dev, info.ErrCode, info.PrevConnect, devComs);
                 if (errCode == E_ERR_CONN_CODE.NONE) {
                     m_wlog.LogTrc("ConnectCoreDev device " + dev.Name + ". (" + GetDevOptStr(dev) + ")");
-                    info.Screen?.Invoke(new CConnScreenInfo() { IsConect = true, DevInfo = dev.DevInfo });
+                    info.Screen?.Invoke(new CConnScreenInfo() { IsConnect = true, DevInfo = dev.DevInfo });
                     info.IsConnect = true;
                     // The remembered port is dropped after a successful connection, so later
                     // connections are not steered by it.
                     info.PrevConnect = null;
                     ret = true;
                 } else {
-                    info.Screen?.Invoke(new CConnScreenInfo() { IsConect = false });
+                    info.Screen?.Invoke(new CConnScreenInfo() { IsConnect = false });
                     info.IsConnect = false;
                     ret = false;
                 }
@@ -368,7 +368,7 @@ namespace SlurryImpedMeasApp {
                 var devStr = GetDevOptStr(dev);
                 Disconnect(dev);
                 m_wlog.LogWrn("UpdateDisconnectOne device " + dev.Name + ". (" + devStr + ")");
-                info.Screen?.Invoke(new CConnScreenInfo() { IsConect = false });
+                info.Screen?.Invoke(new CConnScreenInfo() { IsConnect = false });
                 info.IsConnect = false;
                 info.ErrCode = E_ERR_CONN_CODE.UNKNOWN;
                 ret = true;

@@ -33,7 +33,7 @@ namespace SlurryImpedMeasApp {
         /// Registers one device per type; a device of a type already registered replaces the old
         /// one.
         /// </summary>
-        public void ResisterDevice(IDevBase dev) {
+        public void RegisterDevice(IDevBase dev) {
             if (m_devTbl.ContainsKey(dev.DevNo)) {
                 m_devTbl.Remove(dev.DevNo);
             }

@@ -85,7 +85,7 @@ namespace SlurryImpedMeasApp
         /// デバイスの登録
         /// </summary>
         /// <param name="dev"></param>
-        public void ResisterDevice(IDevBase dev)
+        public void RegisterDevice(IDevBase dev)
         {
             // Registering a device number that is already present replaces the old entry, so the
             // table always holds at most one device per type.

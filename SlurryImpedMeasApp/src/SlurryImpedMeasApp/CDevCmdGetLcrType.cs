@@ -88,7 +88,7 @@ namespace SlurryImpedMeasApp
                     m_cmdData.LcrType = dataLcrType;
                     m_cmdData.ConnInfo = new CConnScreenInfo()
                     {
-                        IsConect = dataLcrType != null,
+                        IsConnect = dataLcrType != null,
                         DevInfo = m_dev.DevInfo
                     };
                 }

@@ -214,7 +214,7 @@ namespace SlurryImpedMeasApp
             {
                 // 成功
                 var retDevInfo = new DataDevInfo() { Port = port };
-                SetIdnRes(m_serialSettings.QueryReuslt, retDevInfo);
+                SetIdnRes(m_serialSettings.QueryResult, retDevInfo);
                 return retDevInfo;
             }
             // A dash is logged when no error number is available so the message is never blank.
@@ -238,7 +238,7 @@ namespace SlurryImpedMeasApp
             try
             {
                 errNo = string.Empty;
-                port.QueryReuslt = "";
+                port.QueryResult = "";
 
                 // ポートオープン
                 if (!PortOpen(port, m_usbCtrl))
@@ -256,14 +256,14 @@ namespace SlurryImpedMeasApp
                     WriteSendDump("*IDN?");
                     WriteRecvDump(resSIDN);
                 }
-                port.QueryReuslt = resSIDN;
+                port.QueryResult = resSIDN;
                 if (resSIDN.Contains(SEARCH_RES_KEY))
                 {
                     // 判定はできている
                 }
                 else
                 {
-                    LogErrOnlyNew(string.Format("Found device response failed. ({0}, res:{1})", Name, port.QueryReuslt));
+                    LogErrOnlyNew(string.Format("Found device response failed. ({0}, res:{1})", Name, port.QueryResult));
                     return false;
                 }
                 return true;

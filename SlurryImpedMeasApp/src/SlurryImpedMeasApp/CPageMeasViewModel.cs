@@ -179,8 +179,8 @@ namespace SlurryImpedMeasApp
             m_ctrlCalib = new CCtrlCalib(log);
 
             m_devLcr = new CDevFactory(log).CreateDevice(E_DEVTYP_NO.DNO_LCR_MET);
-            m_ctrlMeas.ResisterDevice(m_devLcr);
-            m_ctrlCalib.ResisterDevice(m_devLcr);
+            m_ctrlMeas.RegisterDevice(m_devLcr);
+            m_ctrlCalib.RegisterDevice(m_devLcr);
 
             m_ctrlMeas.Init();
         }
@@ -282,7 +282,7 @@ namespace SlurryImpedMeasApp
             {
                 return;
             }
-            if (devStatLCR.IsConect && devStatLCR.DevInfo != null)
+            if (devStatLCR.IsConnect && devStatLCR.DevInfo != null)
             {
                 InputData.DevInfoIM.Copy(devStatLCR.DevInfo);
                 if (devStatLCR.DevInfo.OptionObject is DataLcrType lcrType)
@@ -290,7 +290,7 @@ namespace SlurryImpedMeasApp
                     InputData.ConnectLcrType = lcrType;
                 }
             }
-            DeviceStatInfo.StatLCR = devStatLCR.IsConect ? E_CONN_DEVICE.CONNECTED : E_CONN_DEVICE.DISCONNECTED;
+            DeviceStatInfo.StatLCR = devStatLCR.IsConnect ? E_CONN_DEVICE.CONNECTED : E_CONN_DEVICE.DISCONNECTED;
             EnableStartMeas = !IsMeasing && DeviceStatInfo.EnableMeasStart(InputData.ModeInfo.MeasMode);
         }
 
@@ -336,7 +336,7 @@ namespace SlurryImpedMeasApp
             {
                 return null;
             }
-            return new CConnScreenInfo() { IsConect = true, DevInfo = m_devLcr.DevInfo };
+            return new CConnScreenInfo() { IsConnect = true, DevInfo = m_devLcr.DevInfo };
         }
 
         /// <summary>

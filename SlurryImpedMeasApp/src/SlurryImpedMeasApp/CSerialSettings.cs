@@ -28,7 +28,7 @@ namespace SlurryImpedMeasApp
         /// <summary>　読込バッファーサイズ </summary>
         public int ReadBufferSize = 1024 * 64;
         /// <summary>　取得した要求結果 </summary>
-        public string QueryReuslt = "";
+        public string QueryResult = "";
 
         #endregion 
         #region コンストラクタ
@@ -54,7 +54,7 @@ namespace SlurryImpedMeasApp
             RtsEnable = src.RtsEnable;
             Timeout = src.Timeout;
             ReadBufferSize = src.ReadBufferSize;
-            QueryReuslt = src.QueryReuslt;
+            QueryResult = src.QueryResult;
         }
 
         #endregion
@@ -77,7 +77,7 @@ namespace SlurryImpedMeasApp
 					",RtsEnable=" + RtsEnable.ToString() +
 					",Timeout=" + Timeout.ToString() +
                     ",ReadBufferSize=" + ReadBufferSize.ToString() +
-					",QueryReuslt=" + QueryReuslt;
+					",QueryReuslt=" + QueryResult;
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace SlurryImpedMeasApp
                 (RtsEnable == target.RtsEnable) &&
                 (Timeout == target.Timeout) &&
                 (ReadBufferSize == target.ReadBufferSize) &&
-                (QueryReuslt == target.QueryReuslt))
+                (QueryResult == target.QueryResult))
             {
                 return true;
             }

@@ -14,7 +14,7 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// 接続中かどうか
         /// </summary>
-        public bool IsConect { get; set; }
+        public bool IsConnect { get; set; }
         /// <summary>
         /// 機器情報
         /// </summary>

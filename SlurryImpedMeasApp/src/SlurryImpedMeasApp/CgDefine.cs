@@ -86,7 +86,7 @@ namespace SlurryImpedMeasApp
         public const double APP_FONT_SCALE = 1.2;
         /// <summary>
         /// 通信のタイムアウト
-        public const int    DEAFAULT_SERIAL_COMM_TIMEOUT = 5000;
+        public const int    DEFAULT_SERIAL_COMM_TIMEOUT = 5000;
         /// <summary>
         /// 既定の設定ファイルを格納するフォルダ名
         /// </summary>

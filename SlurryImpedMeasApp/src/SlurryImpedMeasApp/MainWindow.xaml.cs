@@ -708,7 +708,7 @@ namespace SlurryImpedMeasApp
             window.Show();
         }
 
-        private void LcrTyepSetMenu_Click(object sender, RoutedEventArgs e)
+        private void LcrTypeSetMenu_Click(object sender, RoutedEventArgs e)
         {
             var window = new LcrTypeWindow
             {
