@@ -176,7 +176,7 @@ namespace SlurryImpedMeasApp
 					m_wlog.LogOpe("Click [ClearCommand].");
 					// Asks for confirmation before the stored result of the current step is
 					// erased.
-					if (CMessageBox.ShowOkCancelMessage("MSG020-004") != MessageBoxResult.OK) {
+					if (CMessageBox.ShowOkCancelMessage(CGMsgId.MSG_CALIB_ASK_RESET_DATE) != MessageBoxResult.OK) {
 						return;
 					}
 
@@ -202,7 +202,7 @@ namespace SlurryImpedMeasApp
 			get {
 				return _cancelCommand ?? (_cancelCommand = new CDelegateCommand(async delegate(object obj) {
 					m_wlog.LogOpe("Click [CancelCommand].");
-					if (CMessageBox.ShowOkCancelMessage("MSG020-005") != MessageBoxResult.OK) {
+					if (CMessageBox.ShowOkCancelMessage(CGMsgId.MSG_CALIB_ASK_CANCELE) != MessageBoxResult.OK) {
 						return;
 					}
 
@@ -319,10 +319,10 @@ namespace SlurryImpedMeasApp
 			case E_CALIB_TYPE.LCR_OPEN:
 				// Each step asks for its own confirmation first; choosing Cancel returns before
 				// any state is changed. This runs on a worker thread through Task.Run.
-				if (CMessageBox.ShowOkCancelMessage("MSG020-006") != MessageBoxResult.OK) { return; }
+				if (CMessageBox.ShowOkCancelMessage(CGMsgId.MSG_CALIB_SET_SA9001) != MessageBoxResult.OK) { return; }
 				break;
 			case E_CALIB_TYPE.LCR_SHORT:
-				if (CMessageBox.ShowOkCancelMessage("MSG020-003") != MessageBoxResult.OK) { return; }
+				if (CMessageBox.ShowOkCancelMessage(CGMsgId.MSG_CALIB_SET_SHORT_PLATE) != MessageBoxResult.OK) { return; }
 				break;
 			}
 
@@ -354,7 +354,7 @@ namespace SlurryImpedMeasApp
 			// reported success, and the screen does not advance to the next step.
 			if (IsCanceling) {
 				IsError = true;
-				CMessageBox.ShowWarningMessage("MSG020-008", null, false);
+				CMessageBox.ShowWarningMessage(CGMsgId.MSG_CALIB_CANCELED, null, false);
 				IsCanceling = false;
 				return;
 			}
@@ -383,17 +383,17 @@ namespace SlurryImpedMeasApp
 
 			if (ret) {
 				Data.LcrShort.ExecDateTime = System.DateTime.Now;
-				StatusMessage = App.AppMessage.GetMessage("MSG021-001");
-				m_msgIdSuccess = "MSG020-002";
+				StatusMessage = App.AppMessage.GetMessage(CGMsgId.MSG_CALIBSTAT_COMPLETED);
+				m_msgIdSuccess = CGMsgId.MSG_CALIB_SUCCESS_SHORT;
 			} else {
-				StatusMessage = App.AppMessage.GetMessage("ERR021-001");
-				m_msgIdError = "ERR020-002";
+				StatusMessage = App.AppMessage.GetMessage(CGMsgId.ERR_CALIBSTAT_FAIL);
+				m_msgIdError = CGMsgId.ERR_CALIB_SHORT_FAILURE;
 			}
 
 			// A cancel overrides whichever status text was set above, while the success or error
 			// message id stays as chosen.
 			if (IsCanceling) {
-				StatusMessage = App.AppMessage.GetMessage("MSG021-002");
+				StatusMessage = App.AppMessage.GetMessage(CGMsgId.MSG_CALIBSTAT_CANCELED);
 			}
 			return ret;
 		}
@@ -412,8 +412,8 @@ namespace SlurryImpedMeasApp
 			var cmd = m_ctrlCalib.CreateCalibCmd(devNo, calibData, cmdInfo) as CDevCmdCalib;
 			bool ret = ExecCalibration(cmd);
 			if (!ret) {
-				StatusMessage = App.AppMessage.GetMessage("ERR021-001");
-				m_msgIdError = "ERR020-003";
+				StatusMessage = App.AppMessage.GetMessage(CGMsgId.ERR_CALIBSTAT_FAIL);
+				m_msgIdError = CGMsgId.ERR_CALIB_INIT_FAILURE;
 				return ret;
 			}
 
@@ -428,15 +428,15 @@ namespace SlurryImpedMeasApp
 			ret = ExecCalibration(cmd);
 			if (ret) {
 				Data.LcrOpen.ExecDateTime = System.DateTime.Now;
-				StatusMessage = App.AppMessage.GetMessage("MSG021-001");
-				m_msgIdSuccess = "MSG020-001";
+				StatusMessage = App.AppMessage.GetMessage(CGMsgId.MSG_CALIBSTAT_COMPLETED);
+				m_msgIdSuccess = CGMsgId.MSG_CALIB_SUCCESS_OPEN;
 			} else {
-				StatusMessage = App.AppMessage.GetMessage("ERR021-001");
-				m_msgIdError = "ERR020-001";
+				StatusMessage = App.AppMessage.GetMessage(CGMsgId.ERR_CALIBSTAT_FAIL);
+				m_msgIdError = CGMsgId.ERR_CALIB_OPEN_FAILURE;
 			}
 
 			if (IsCanceling) {
-				StatusMessage = App.AppMessage.GetMessage("MSG021-002");
+				StatusMessage = App.AppMessage.GetMessage(CGMsgId.MSG_CALIBSTAT_CANCELED);
 			}
 			return ret;
 		}

@@ -208,7 +208,7 @@ namespace SlurryImpedMeasApp
                     m_viewModel.PauseMeas(true);
 
                     // 停止確認メッセージ
-                    if (CMessageBox.ShowOkCancelMessage("MSG011-001") != MessageBoxResult.OK)
+                    if (CMessageBox.ShowOkCancelMessage(CGMsgId.MSG_MEAS_ASK_STOP) != MessageBoxResult.OK)
                     {
                         // Returning from inside the try still runs the finally, so Cancel resumes
                         // the paused run.
@@ -294,7 +294,7 @@ namespace SlurryImpedMeasApp
                             if (!App.MeasRefSetupData.Compare(backup) && !m_viewModel.SetDevParam().isSuccess)
                             {
                                 // デバイスへの設定処理失敗
-                                CMessageBox.ShowErrorMessage("ERR050-004", m_wlog);
+                                CMessageBox.ShowErrorMessage(CGMsgId.ERR_UPDATE_SETUP, m_wlog);
                             }
 
                             // サンプルセットアップ 同軸ケーブル長変更時はキャリブレーションデータ削除
@@ -311,14 +311,14 @@ namespace SlurryImpedMeasApp
                         // This catch handles failures in the background part, which the outer
                         // catch cannot see.
                         m_wlog.LogErr(ex);
-                        CMessageBox.ShowErrorMessage("ERR000-001");
+                        CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
                     }
                 });
             }
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
         /// <summary>
@@ -355,13 +355,13 @@ namespace SlurryImpedMeasApp
                 if (!m_viewModel.SetDevParam().isSuccess)
                 {
                     // デバイスへの設定処理失敗
-                    CMessageBox.ShowErrorMessage("ERR050-004", m_wlog);
+                    CMessageBox.ShowErrorMessage(CGMsgId.ERR_UPDATE_SETUP, m_wlog);
                 }
             }
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
         /// <summary>
@@ -413,14 +413,14 @@ namespace SlurryImpedMeasApp
                     catch (Exception ex)
                     {
                         m_wlog.LogErr(ex);
-                        CMessageBox.ShowErrorMessage("ERR000-001");
+                        CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
                     }
                 });
             }
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
             }
         }
 
@@ -448,7 +448,7 @@ namespace SlurryImpedMeasApp
                 // 全デバイス接続済みの場合は通知のみ
                 if (m_viewModel.DeviceStatInfo.CheckDispAllDeviceConnected())
                 {
-                    CMessageBox.ShowInfoMessage("MSG011-005");
+                    CMessageBox.ShowInfoMessage(CGMsgId.MSG_MEAS_CONNECTED);
                     // 接続試行中メッセージOFF
                     m_viewModel.IsConnecting = false;
                     return;
@@ -466,7 +466,7 @@ namespace SlurryImpedMeasApp
                 // DispConnecting was not reached on this path, so the waiting message is cleared
                 // here.
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR011-999");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_MEAS_UNKNOWN);
 
                 // 接続試行中メッセージOFF
                 m_viewModel.IsConnecting = false;
@@ -583,7 +583,7 @@ namespace SlurryImpedMeasApp
                 // 「"」入力時
                 if (textBox.Text.Contains("\""))
                 {
-                    CMessageBox.ShowErrorMessage("ERR011-001");
+                    CMessageBox.ShowErrorMessage(CGMsgId.ERR_MEAS_COMMENT);
                     // 入力直前の状態に戻す
                     textBox.Text = m_prevComment;
                 }
@@ -608,7 +608,7 @@ namespace SlurryImpedMeasApp
             csvPath = "";
             try
             {
-                string dialogTitle = App.AppMessage.GetMessage("MSG011-002");
+                string dialogTitle = App.AppMessage.GetMessage(CGMsgId.MSG_MEAS_PROMPT_FILE_NAME);
 
                 // Stand-By Data csv 保存ファイル指定
                 SaveFileDialog dlg = new SaveFileDialog
@@ -635,7 +635,7 @@ namespace SlurryImpedMeasApp
             catch (Exception ex)
             {
                 m_wlog.LogErr(ex);
-                CMessageBox.ShowErrorMessage("ERR000-001");
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_COMMON_INTERNAL_ERR);
                 retFlag = false;
             }
             return retFlag;
