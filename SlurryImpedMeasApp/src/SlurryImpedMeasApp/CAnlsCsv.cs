@@ -64,7 +64,7 @@ namespace SlurryImpedMeasApp
         };
 
         // データ行項目数
-        private readonly int DATA_COLUM_NUM = HEADER_ITEMS.Length;
+        private readonly int DATA_COLUMN_NUM = HEADER_ITEMS.Length;
 
         /// <summary>
         /// This is the number of relaxation-process triples written per row. The row holds 12
@@ -590,7 +590,7 @@ namespace SlurryImpedMeasApp
                 string[] fields = GetCsvLine();
 
                 // ヘッダーとファイルのデータの項目数比較
-                if (fields != null && fields.Count() != DATA_COLUM_NUM)
+                if (fields != null && fields.Count() != DATA_COLUMN_NUM)
                 {
                     // 異なっていればエラー
                     m_wlog.LogErr("CSV file column number error.");

@@ -9,7 +9,7 @@ namespace SlurryImpedMeasApp
     class CAnlsFreqRange
     {
         const int WINDOW_SIZE_MOVING_FILTER = 7;  // 移動平均フィルタのウィンドウサイズ[フィルタ長]
-        const int WINDOW_SIZE_MEDIAM_FILTER = 5;  // 中央値フィルタのウィンドウサイズ[フィルタ長]
+        const int WINDOW_SIZE_MEDIAN_FILTER = 5;  // 中央値フィルタのウィンドウサイズ[フィルタ長]
 
         CLocalLogWrapper m_wlog;
         readonly string LOG_MOD_NAME = "";
@@ -170,7 +170,7 @@ namespace SlurryImpedMeasApp
 
                 for (int i = 0; i < dataLen; i++)
                 {
-                    filteredMedianX[i] = FilterMedian(i, filteredMoveX, WINDOW_SIZE_MEDIAM_FILTER); // 中央値フィルタ
+                    filteredMedianX[i] = FilterMedian(i, filteredMoveX, WINDOW_SIZE_MEDIAN_FILTER); // 中央値フィルタ
                 }
 
                 // fs以上の範囲で、リアクタンスの最大値を取得する。

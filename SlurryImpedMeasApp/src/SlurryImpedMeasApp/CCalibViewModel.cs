@@ -202,7 +202,7 @@ namespace SlurryImpedMeasApp
 			get {
 				return _cancelCommand ?? (_cancelCommand = new CDelegateCommand(async delegate(object obj) {
 					m_wlog.LogOpe("Click [CancelCommand].");
-					if (CMessageBox.ShowOkCancelMessage(CGMsgId.MSG_CALIB_ASK_CANCELE) != MessageBoxResult.OK) {
+					if (CMessageBox.ShowOkCancelMessage(CGMsgId.MSG_CALIB_ASK_CANCEL) != MessageBoxResult.OK) {
 						return;
 					}
 

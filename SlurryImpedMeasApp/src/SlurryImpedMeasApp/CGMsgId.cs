@@ -105,7 +105,7 @@ namespace SlurryImpedMeasApp
         public const string MSG_CALIB_SUCCESS_SHORT = "MSG020-002";     // ｼｮｰﾄ校正の成功を知らせるメッセージ
         public const string MSG_CALIB_SET_SHORT_PLATE = "MSG020-003";   // LCRのシャント台にネジ止めを要求するメッセージ
         public const string MSG_CALIB_ASK_RESET_DATE = "MSG020-004";    // 初期化しますか？
-        public const string MSG_CALIB_ASK_CANCELE = "MSG020-005";       // 校正をキャンセルするか？
+        public const string MSG_CALIB_ASK_CANCEL = "MSG020-005";       // 校正をキャンセルするか？
         /// <summary>
         /// The ids skip MSG020-007, so the calibration message numbers are not contiguous.
         /// </summary>
@@ -204,7 +204,7 @@ namespace SlurryImpedMeasApp
         public const string MSG_ANA_PROMPT_ANACSV_FILE_NAME = "MSG070-009";         // 解析結果CSVファイル名入力要求
         public const string MSG_ANA_PROMPT_WAVECSV_FILE_NAME = "MSG070-010";        // 再現波形CSVファイル名入力要求
         //解析系エラー
-        public const string ERR_ANA_FAILD_LOAD_MEAS_CSV = "ERR070-001";             // 測定CSV読込失敗
+        public const string ERR_ANA_FAILED_LOAD_MEAS_CSV = "ERR070-001";             // 測定CSV読込失敗
         /// <summary>
         /// ERR070-002 caps how many measurement CSVs can be registered, while ERR070-006 caps how
         /// many analysis result files can be exported ahead of time.
@@ -215,9 +215,9 @@ namespace SlurryImpedMeasApp
         public const string ERR_ANA_NOT_FREQ_CONSIST = "ERR070-005";                // 取込測定CSV群の周波数不整合
         public const string ERR_ANA_REGIST_ANA_CSV_MAX = "ERR070-006";              // 解析結果CSV事前出力最大出力ファイル数超過
         public const string ERR_ANA_NOT_SELECT_OK_DATA = "ERR070-007";              // 「OK」データ選択なし
-        public const string ERR_ANA_FAILD_SAVE_ANA_CSV = "ERR070-008";              // 解析結果CSVファイル保存失敗
+        public const string ERR_ANA_FAILED_SAVE_ANA_CSV = "ERR070-008";              // 解析結果CSVファイル保存失敗
         public const string ERR_ANA_NOT_SET_ANA_CSV_FILE_NAME = "ERR070-009";       // 解析結果CSVファイル名未入力
-        public const string ERR_ANA_FAILD_SAVE_WAVE_CSV = "ERR070-010";             // 再現波形CSVファイル保存失敗
+        public const string ERR_ANA_FAILED_SAVE_WAVE_CSV = "ERR070-010";             // 再現波形CSVファイル保存失敗
         public const string ERR_ANA_NOT_SET_WAVE_CSV_FILE_NAME = "ERR070-011";      // 再現波形CSVファイル名未入力
         public const string ERR_ANA_NOT_ENOUGH_ANA_SETTINGS = "ERR070-012";         // 解析設定不足
         /// <summary>

@@ -234,7 +234,7 @@ namespace SlurryImpedMeasApp
             rtn.CreateDate = creationDate;
             rtn.MeasDevice = GetCsvHeaderInfoLcr(devInfo, reqDevInfo);
             rtn.Sample = GetCsvHeaderSample(saveInfo);
-            rtn.MeasCondtions = GetCsvHeaderCondition(setupInfo);
+            rtn.MeasConditions = GetCsvHeaderCondition(setupInfo);
             return rtn;
         }
 
@@ -546,10 +546,10 @@ namespace SlurryImpedMeasApp
                     lines.Add(new string[] { "" });
                     lines.AddRange(new List<string[]>()
                     {
-                        new string[]{ Quote("Start Freq."), Quote(headerInfo.MeasCondtions.StartFrequency.ToString(FORMAT_SIGNIF_DIGITS_E)), Quote("Hz") },
-                        new string[]{ Quote("Stop Freq."), Quote(headerInfo.MeasCondtions.StopFrequency.ToString(FORMAT_SIGNIF_DIGITS_E)), Quote("Hz") },
-                        new string[]{ Quote("Div. Number"), Quote(headerInfo.MeasCondtions.Num.ToString()) },
-                        new string[]{ Quote("Meas. Interval"), Quote(headerInfo.MeasCondtions.MeasInterval.ToString("F1")), Quote("s") },
+                        new string[]{ Quote("Start Freq."), Quote(headerInfo.MeasConditions.StartFrequency.ToString(FORMAT_SIGNIF_DIGITS_E)), Quote("Hz") },
+                        new string[]{ Quote("Stop Freq."), Quote(headerInfo.MeasConditions.StopFrequency.ToString(FORMAT_SIGNIF_DIGITS_E)), Quote("Hz") },
+                        new string[]{ Quote("Div. Number"), Quote(headerInfo.MeasConditions.Num.ToString()) },
+                        new string[]{ Quote("Meas. Interval"), Quote(headerInfo.MeasConditions.MeasInterval.ToString("F1")), Quote("s") },
                     });
                     //測定LCR設定
                     lines.Add(new string[] { "" });
@@ -830,12 +830,12 @@ namespace SlurryImpedMeasApp
                         // a round trip; DateTime.TryParse reads it with the current culture.
                         newHeader.CreateDate = ParseDateTime(datetimeLine, 1);
 
-                        newHeader.MeasCondtions.StartFrequency = ParseDouble(startFreqLine, 1);
-                        newHeader.MeasCondtions.StopFrequency = ParseDouble(stopFreqLine, 1);
-                        newHeader.MeasCondtions.Num = ParseInteger(divNumLine, 1);
+                        newHeader.MeasConditions.StartFrequency = ParseDouble(startFreqLine, 1);
+                        newHeader.MeasConditions.StopFrequency = ParseDouble(stopFreqLine, 1);
+                        newHeader.MeasConditions.Num = ParseInteger(divNumLine, 1);
                         // The interval is written with one decimal ("F1"), so it is read as double
                         // and truncated toward zero; 2.5 s comes back as 2.
-                        newHeader.MeasCondtions.MeasInterval = (int)ParseDouble(measIntervalLine, 1);
+                        newHeader.MeasConditions.MeasInterval = (int)ParseDouble(measIntervalLine, 1);
 
                         newHeader.MeasDevice.SignalMode = ParseStr(levelLine, 1);
                         newHeader.MeasDevice.LevelValue = ParseStr(levelLine, 2);
@@ -855,10 +855,10 @@ namespace SlurryImpedMeasApp
 
                         newHeader.CreateDate = DateTime.MinValue;
 
-                        newHeader.MeasCondtions.StartFrequency = 0;
-                        newHeader.MeasCondtions.StopFrequency = 0;
-                        newHeader.MeasCondtions.Num = 0;
-                        newHeader.MeasCondtions.MeasInterval = 0;
+                        newHeader.MeasConditions.StartFrequency = 0;
+                        newHeader.MeasConditions.StopFrequency = 0;
+                        newHeader.MeasConditions.Num = 0;
+                        newHeader.MeasConditions.MeasInterval = 0;
 
                         newHeader.MeasDevice.SignalMode = string.Empty;
                         newHeader.MeasDevice.LevelValue = string.Empty;

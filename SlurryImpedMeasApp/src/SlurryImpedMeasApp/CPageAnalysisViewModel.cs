@@ -410,7 +410,7 @@ namespace SlurryImpedMeasApp
             if (waveErr != CWaveCsv.E_ERR_CD.SUCCESS)
             {
                 m_wlog.LogErr($"Failed save wave csv.({waveErr})({wavePath})");
-                CMessageBox.ShowErrorMessage(CGMsgId.ERR_ANA_FAILD_SAVE_WAVE_CSV);
+                CMessageBox.ShowErrorMessage(CGMsgId.ERR_ANA_FAILED_SAVE_WAVE_CSV);
             }
             else
             {

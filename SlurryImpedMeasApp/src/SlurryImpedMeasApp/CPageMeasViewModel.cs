@@ -95,12 +95,12 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// 測定中
         /// </summary>
-        public bool IsMeasing
+        public bool IsMeasuring
         {
-            get { return m_isMeasing; }
-            private set { SetProperty(ref m_isMeasing, value); }
+            get { return m_isMeasuring; }
+            private set { SetProperty(ref m_isMeasuring, value); }
         }
-        private bool m_isMeasing = false;
+        private bool m_isMeasuring = false;
 
         /// <summary>
         /// 測定開始ボタン有効
@@ -212,7 +212,7 @@ namespace SlurryImpedMeasApp
         {
             try
             {
-                if (IsMeasing)
+                if (IsMeasuring)
                 {
                     m_ctrlMeas.StopMeasMode();
                 }
@@ -291,7 +291,7 @@ namespace SlurryImpedMeasApp
                 }
             }
             DeviceStatInfo.StatLCR = devStatLCR.IsConnect ? E_CONN_DEVICE.CONNECTED : E_CONN_DEVICE.DISCONNECTED;
-            EnableStartMeas = !IsMeasing && DeviceStatInfo.EnableMeasStart(InputData.ModeInfo.MeasMode);
+            EnableStartMeas = !IsMeasuring && DeviceStatInfo.EnableMeasStart(InputData.ModeInfo.MeasMode);
         }
 
         /// <summary>
@@ -540,7 +540,7 @@ namespace SlurryImpedMeasApp
                 ClearMeasDisp();
 
                 IsAborting = false;
-                IsMeasing = true;
+                IsMeasuring = true;
                 EnableStartMeas = false;
                 m_wlog.LogInf("Start measurement. (" + m_measCsvName + ")");
 
@@ -553,7 +553,7 @@ namespace SlurryImpedMeasApp
             {
                 m_wlog.LogErr(ex);
             }
-            IsMeasing = false;
+            IsMeasuring = false;
             EnableStartMeas = DeviceStatInfo.EnableMeasStart(InputData.ModeInfo.MeasMode);
             CMessageBox.ShowErrorMessage(CGMsgId.ERR_MEAS_START, m_wlog);
         }
@@ -563,7 +563,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         public void PauseMeas(bool isPause)
         {
-            if (!IsMeasing)
+            if (!IsMeasuring)
             {
                 return;
             }
@@ -575,7 +575,7 @@ namespace SlurryImpedMeasApp
         /// </summary>
         public void StopMeas()
         {
-            if (!IsMeasing)
+            if (!IsMeasuring)
             {
                 IsAborting = false;
                 return;
@@ -668,7 +668,7 @@ namespace SlurryImpedMeasApp
 
         private void FinishMeasDisp(DataMeasFinish finish, bool hasData, bool isSaved)
         {
-            IsMeasing = false;
+            IsMeasuring = false;
             IsAborting = false;
             EnableStartMeas = DeviceStatInfo.EnableMeasStart(InputData.ModeInfo.MeasMode);
             MeasProgressText = App.AppMessage.GetMessage(finish.IsForceTerminate ? CGMsgId.MSG_MEASSTAT_ABORT : CGMsgId.MSG_MEASSTAT_COMPLETE);

@@ -25,6 +25,6 @@ namespace SlurryImpedMeasApp
         /// <summary>
         /// 測定条件
         /// </summary>
-        public DataMeasCsvConditions MeasCondtions { get; set; } = new DataMeasCsvConditions();
+        public DataMeasCsvConditions MeasConditions { get; set; } = new DataMeasCsvConditions();
     }
 }

@@ -641,11 +641,11 @@ namespace SlurryImpedMeasApp
         {
             try
             {
-                if (e.PropertyName == nameof(m_vmPageMeas.IsMeasing))
+                if (e.PropertyName == nameof(m_vmPageMeas.IsMeasuring))
                 {
                     // While a measurement runs, the main menu and the analysis page are disabled.
-                    m_vm.IsDisableMainMenu = m_vmPageMeas.IsMeasing ? true : false;
-                    m_vm.IsDisableAnalysis = m_vmPageMeas.IsMeasing ? true : false;
+                    m_vm.IsDisableMainMenu = m_vmPageMeas.IsMeasuring;
+                    m_vm.IsDisableAnalysis = m_vmPageMeas.IsMeasuring;
                 }
             }
             catch (Exception ex)

@@ -445,7 +445,7 @@ namespace SlurryImpedMeasApp
                     if (!m_vm.ExportCsv(data, path))
                     {
                         m_wlog.LogErr("Failed save analysis csv file.(" + path + ")");
-                        CMessageBox.ShowErrorMessage(CGMsgId.ERR_ANA_FAILD_SAVE_ANA_CSV);
+                        CMessageBox.ShowErrorMessage(CGMsgId.ERR_ANA_FAILED_SAVE_ANA_CSV);
                     }
                     else
                     {

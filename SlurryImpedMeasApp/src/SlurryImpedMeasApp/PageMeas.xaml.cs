@@ -563,7 +563,7 @@ namespace SlurryImpedMeasApp
         private void plotViewMeas_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             //測定中はリセットしない
-            if (!m_viewModel.IsMeasing)
+            if (!m_viewModel.IsMeasuring)
             {
                 // The axes are reset only when no run is in progress.
                 plotViewMeas.ResetAllAxes();
