@@ -29,7 +29,7 @@ namespace SlurryImpedMeasApp
         public bool IsNotConnectedNeedMeasDevice
         {
             // True for every state other than CONNECTED.
-            get { return (this.StatLCR != E_CONN_DEVICE.CONNECTED) ? true : false; }
+            get { return this.StatLCR != E_CONN_DEVICE.CONNECTED; }
         }
 
         /// <summary>各デバイス接続状態から測定開始ボタンを許可する</summary>

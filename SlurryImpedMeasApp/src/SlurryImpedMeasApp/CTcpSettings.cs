@@ -95,12 +95,9 @@ namespace SlurryImpedMeasApp
             // Settings count as complete only with a non-null address other than the Any default,
             // a non-zero port and a positive connect timeout; send and receive timeouts are not
             // checked.
-            return ((IpAddress != null) && (IpAddress != IPAddress.Any) && 
+            return (IpAddress != null) && (IpAddress != IPAddress.Any) && 
                     (Port > 0) && 
-                    (ConnectTimeoutMs > 0)
-                    )
-                    ? true
-                    : false;
+                    (ConnectTimeoutMs > 0);
         }
         #endregion
     }
