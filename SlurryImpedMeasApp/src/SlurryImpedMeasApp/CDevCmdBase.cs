@@ -80,7 +80,7 @@ namespace SlurryImpedMeasApp
                 }
                 // Stops only when every recorded error has device code RECV_STOP (2). Any other
                 // code means processing goes on.
-                if( ErrList.Where( item => item.ErrDev != (int)CInductanceMeterBase.E_ERR_CODE.RECV_STOP ).Any() )
+                if( ErrList.Where( item => item.ErrDev != (int)CDevBase.E_ERR_CODE0.RECV_STOP ).Any() )
                 {
                     return false;
                 }

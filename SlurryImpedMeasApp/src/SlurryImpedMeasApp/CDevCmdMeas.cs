@@ -192,7 +192,7 @@ namespace SlurryImpedMeasApp
                     if (m_param.Adapter.Measure(m_param.Result) == false)
                     {
                         //Check for stop error
-                        if (m_dev.LastErrCode == (int)CInductanceMeterBase.E_ERR_CODE.RECV_STOP)
+                        if (m_dev.LastErrCode == (int)CDevBase.E_ERR_CODE0.RECV_STOP)
                         {
                             //Command stopped
                             m_wlog.LogWrn(string.Format("Stop receive measure. (dev:{0}, dtl:{1})",
